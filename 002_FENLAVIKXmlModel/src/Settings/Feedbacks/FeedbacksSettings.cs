@@ -1,0 +1,18 @@
+using System.Xml.Serialization;
+
+namespace FENLAVIK.Xml.Model.Settings.Feedbacks
+{
+    /// <summary>
+    /// Feedbacks settings.
+    /// </summary>
+    [XmlRoot("FeedbacksSettings")]
+    public class FeedbacksSettings
+    {
+        /// <summary>
+        /// Gets or sets the delay time in milliseconds.
+        /// </summary>
+        /// <value>The delay.</value>
+        [XmlElement("Delay")]
+        public int Delay { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+using FENLAVIK.Comms.Messages.Enumerations.Class;
+using FENLAVIK.Comms.Messages.Enumerations.Commands;
+using FENLAVIK.Comms.Messages.Enumerations.Type;
+
+namespace FENLAVIK.Comms.Messages.DataLog
+{
+    /// <summary>
+    /// The payload is empty. Type, class and command alone identify this request.
+    /// </summary>
+    public class GetConfigRequest : MessageRequest
+    {
+        public GetConfigRequest() :
+            base(MessageType.REQ, MessageClass.DataLog, DataLogCommand.GetConfig)
+        {
+        }
+
+        public override T Accept<T>(IMessageVisitor<T> visitor)
+        {
+            return ((IMessageRequestVisitor<T>) visitor).Visit(this);
+        }
+    }
+}

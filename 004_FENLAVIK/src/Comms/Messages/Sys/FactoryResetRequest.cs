@@ -1,0 +1,24 @@
+using FENLAVIK.Comms.Messages.Enumerations.Class;
+using FENLAVIK.Comms.Messages.Enumerations.Commands;
+using FENLAVIK.Comms.Messages.Enumerations.Type;
+
+namespace FENLAVIK.Comms.Messages.Sys
+{
+    public class FactoryResetRequest : MessageRequest
+    {
+        public FactoryResetRequest() : base(MessageType.REQ, MessageClass.Sys, SysCommand.FactoryReset)
+        { }
+
+        /// <summary>
+        /// The payload argument is ignored, which gives the same empty request as the parameterless
+        /// constructor.
+        /// </summary>
+        public FactoryResetRequest(byte[] payload) : base(MessageType.REQ, MessageClass.Sys, SysCommand.FactoryReset)
+        { }
+
+        public override T Accept<T>(IMessageVisitor<T> visitor)
+        {
+            return ((IMessageRequestVisitor<T>)visitor).Visit(this);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using FENLAVIK.Comms.Messages.Enumerations.Class;
+using FENLAVIK.Comms.Messages.Enumerations.Commands;
+using FENLAVIK.Comms.Messages.Enumerations.Type;
+
+namespace FENLAVIK.Comms.Messages.Sys
+{
+    /// <summary>
+    /// Reply to a clock setting, adding no fields beyond what the base response reads.
+    /// </summary>
+    public class SetRTCResponse : MessageResponse
+    {
+        public SetRTCResponse(byte[] payload) : base(MessageType.RSP, MessageClass.Sys, SysCommand.SetRTC, payload)
+        {}
+
+        public override T Accept<T>(IMessageVisitor<T> visitor)
+        {
+            return ((IMessageResponseVisitor<T>)visitor).Visit(this);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace FENLAVIK.UI.Model.LogReview
+{
+	/// <summary>
+	/// CSV import, with session metadata kept in a separate file.
+	/// </summary>
+	public interface ILogReviewImporter
+	{
+		LogReviewCsvImportResult LoadCsv(string filePath);
+
+		void SaveMetadata(LogReviewSession session, string filePath);
+
+		LogReviewSessionMetadata LoadMetadata(string filePath);
+	}
+}
