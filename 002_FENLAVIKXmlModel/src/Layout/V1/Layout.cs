@@ -1,4 +1,3 @@
-using FENLAVIK.ExtensionMethods.Collection;
 using FENLAVIK.ExtensionMethods.Generic;
 using System;
 using System.Xml.Schema;

@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 
 namespace FENLAVIK.Xml.Model.Layout.V2
 {
+	using Settings = General.Settings;
 
 	/// <summary>
 	/// The root of a dashboard layout; Version holds a string such as LAYOUT_VERSION_2.

@@ -41,7 +41,7 @@ namespace FENLAVIK.Util.ComponentModel
 
             // Subscribers may veto the change; on cancel the storage, dispatcher and return value
             // stay as before.
-            var valuechanging = RecursiveBindableBase.OnPropertyChanging(this, propertyName, storage, value);
+            var valuechanging = this.OnPropertyChanging(this, propertyName, storage, value);
             if (!valuechanging.Cancel)
             {
                 // The old dispatcher is removed before storage is replaced, so the previous
@@ -69,7 +69,7 @@ namespace FENLAVIK.Util.ComponentModel
             }
             // Cancellation here leaves the previous value and its dispatcher in place and returns
             // false.
-            var valuechanging = RecursiveBindableBase.OnPropertyChanging(this, propertyName, storage, value);
+            var valuechanging = this.OnPropertyChanging(this, propertyName, storage, value);
             if (!valuechanging.Cancel)
             {
                 UnregisterPropertyDispatcher(propertyName);
@@ -79,7 +79,7 @@ namespace FENLAVIK.Util.ComponentModel
                 // Only values implementing INotifyPropertyValueChanged get a dispatcher; any other
                 // value leaves the entry null.
                 RegisterPropertyDispatcher<T>(storage, propertyName);
-                RecursiveBindableBase.OnPropertyChanged(this, propertyName, oldValue, newValue);
+                this.OnPropertyChanged(this, propertyName, oldValue, newValue);
                 return true;
             }
             return false;
@@ -115,7 +115,7 @@ namespace FENLAVIK.Util.ComponentModel
         {
             if (list != null)
             {
-                var dispatcher = new CollectionChangedDispatcher<T>(propertyName, list, RecursiveBindableBase.OnPropertyChanged);
+                var dispatcher = new CollectionChangedDispatcher<T>(propertyName, list, this.OnPropertyChanged);
                 PropertyDispatchers[propertyName] = dispatcher;
             }
 

@@ -1,4 +1,3 @@
-using FENLAVIK.ExtensionMethods.Collection;
 using FENLAVIK.ExtensionMethods.Generic;
 using FENLAVIK.Xml.Model.Layout.V2.General.Warnings;
 using System;

@@ -1,7 +1,5 @@
-using FENLAVIK.ExtensionMethods.Collection;
 using FENLAVIK.ExtensionMethods.Generic;
 using FENLAVIK.Xml.Model.Layout.V2.Widgets.DataChannel;
-using FENLAVIK.Xml.Utils;
 using System;
 using System.Xml.Schema;
 using System.Xml.Serialization;

@@ -1,8 +1,5 @@
-using FENLAVIK.ExtensionMethods.Collection;
 using FENLAVIK.ExtensionMethods.Generic;
-using FENLAVIK.Generic;
 using FENLAVIK.Xml.Model.Drawing;
-using FENLAVIK.Xml.Utils;
 using System;
 using System.Xml.Schema;
 using System.Xml.Serialization;

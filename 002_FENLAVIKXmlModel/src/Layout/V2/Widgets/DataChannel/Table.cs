@@ -1,4 +1,3 @@
-using FENLAVIK.ExtensionMethods.Collection;
 using FENLAVIK.ExtensionMethods.Generic;
 using FENLAVIK.Util.ComponentModel;
 using System;
