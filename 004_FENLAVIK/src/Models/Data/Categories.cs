@@ -9,7 +9,7 @@ namespace FENLAVIK.Models.Data
     /// </summary>
     public class Categories
     {
-        public static List<CategoryB> listOfCategories
+        public static List<Category> listOfCategories
         {
             get;
             private set;
@@ -17,23 +17,23 @@ namespace FENLAVIK.Models.Data
         
         static Categories()
         {
-            listOfCategories = new List<CategoryB>();
-            listOfCategories.Add(new CategoryB("Inputs"));
-            listOfCategories.Add(new CategoryB("HRTs"));
-            listOfCategories.Add(new CategoryB("Ignition"));
-            listOfCategories.Add(new CategoryB("Injection"));
-            listOfCategories.Add(new CategoryB("System"));
-            listOfCategories.Add(new CategoryB("Idle"));
+            listOfCategories = new List<Category>();
+            listOfCategories.Add(new Category("Inputs"));
+            listOfCategories.Add(new Category("HRTs"));
+            listOfCategories.Add(new Category("Ignition"));
+            listOfCategories.Add(new Category("Injection"));
+            listOfCategories.Add(new Category("System"));
+            listOfCategories.Add(new Category("Idle"));
         }
         
         /// <summary>
-        /// The duplicate check is case-sensitive, while CategoryB equality ignores case, so "idle"
+        /// The duplicate check is case-sensitive, while Category equality ignores case, so "idle"
         /// would be added next to "Idle".
         /// </summary>
         public static void AddCategory(String name)
         {
             if (!listOfCategories.Any(x=> x.Name == name))
-                listOfCategories.Add(new CategoryB(name));
+                listOfCategories.Add(new Category(name));
         }
         
     }
@@ -42,16 +42,16 @@ namespace FENLAVIK.Models.Data
     /// Equality, the == operator and the hash code all compare Name ignoring case, so they stay
     /// consistent for use in hashed collections.
     /// </summary>
-    public class CategoryB
+    public class Category
     {
         public String Name;
         
-        public CategoryB()
+        public Category()
         {
             
         }
         
-        public CategoryB(String name)
+        public Category(String name)
         {
             Name = name;
         }
@@ -64,13 +64,13 @@ namespace FENLAVIK.Models.Data
             return this.Name.Equals(name, StringComparison.OrdinalIgnoreCase);
         }
         
-        public bool IsEqual(CategoryB other)
+        public bool IsEqual(Category other)
         {
             return this.IsEqual(other.Name);
         }
         public override bool Equals(object obj)
         {
-            var p = obj as CategoryB;
+            var p = obj as Category;
             if ((object)p == null)
             {
                 return false;
@@ -78,7 +78,7 @@ namespace FENLAVIK.Models.Data
             return IsEqual(p);
         }
         
-        public static bool operator ==(CategoryB a, CategoryB b)
+        public static bool operator ==(Category a, Category b)
         {
             if (ReferenceEquals(a, b))
                 return true;
@@ -87,7 +87,7 @@ namespace FENLAVIK.Models.Data
             return a.IsEqual(b);
         }
         
-        public static bool operator !=(CategoryB a, CategoryB b)
+        public static bool operator !=(Category a, Category b)
         {
             return (!(a == b));
         }
