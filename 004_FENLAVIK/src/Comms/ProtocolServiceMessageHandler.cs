@@ -1,6 +1,7 @@
 using FENLAVIK.Comms.Messages;
 using FENLAVIK.Comms.Messages.Drivers;
 using FENLAVIK.Comms.Messages.Enumerations;
+using Status = FENLAVIK.Comms.Messages.Enumerations.Status;
 using FENLAVIK.Comms.Messages.Reporting;
 using FENLAVIK.Comms.Messages.Sys;
 using FENLAVIK.Comms.Messages.Tables;

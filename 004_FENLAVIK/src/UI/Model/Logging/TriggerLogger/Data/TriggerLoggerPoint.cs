@@ -10,7 +10,7 @@ namespace FENLAVIK.UI.Model.Logging.TriggerLogger.Data
         /// </summary>
         public double Timestamp { get; protected set; } = 0.0;
         public bool IsSimulated { get; protected set; } = false;
-        public TriggerLoggerSyncState SyncState { get; set; } = TriggerLoggerSyncState.NotInSync;
+        public TriggerLoggerSyncState SyncState { get; set; } = TriggerLoggerSyncState.NotSynced;
         protected double[] Values { get; set; }
         
         protected TriggerLoggerPoint(double timestamp, TriggerLoggerSyncState syncState, bool simulated)
