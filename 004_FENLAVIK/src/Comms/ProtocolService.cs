@@ -1,15 +1,11 @@
 using FENLAVIK.Comms.Channels;
 using FENLAVIK.Comms.Messages;
-using FENLAVIK.Comms.Messages.DataTransfer;
-using FENLAVIK.Comms.Messages.Entities;
 using FENLAVIK.Comms.Messages.Enumerations.Status;
 using FENLAVIK.Comms.Messages.FirmwareUpdate;
 using FENLAVIK.Comms.Messages.Reporting;
-using FENLAVIK.CustomEventArgs;
 using FENLAVIK.ExtensionMethods.Generic;
 using FENLAVIK.Managers;
 using FENLAVIK.Models;
-using FENLAVIK.Models.Entities;
 using FENLAVIK.Models.Firmware;
 using FENLAVIK.Properties;
 using FENLAVIK.UI.Model.Main;

@@ -1,5 +1,4 @@
 using FENLAVIK.Util.Log;
-using FENLAVIK.Util.Json;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,9 +1,5 @@
 using FENLAVIK.Comms;
-using FENLAVIK.Comms.Headers;
 using FENLAVIK.Comms.Messages;
-using FENLAVIK.Comms.Messages.FrameContent;
-using FENLAVIK.Comms.Messages.FrameContent.Requests;
-using FENLAVIK.Comms.Messages.FrameContent.Responses;
 using FENLAVIK.IO;
 using FENLAVIK.Models.Calibrations;
 using FENLAVIK.Models.Calibrations.Source;

@@ -38,7 +38,6 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using WinFormAnimation;
 
 namespace FENLAVIK.UI
 {

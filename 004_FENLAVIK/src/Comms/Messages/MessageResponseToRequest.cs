@@ -7,7 +7,6 @@ using FENLAVIK.Comms.Messages.Reporting;
 using FENLAVIK.Comms.Messages.Sys;
 using FENLAVIK.Comms.Messages.Tables;
 using FENLAVIK.Comms.Messages.TriggerLogger;
-using FENLAVIK.Comms.Messages.TwoStep;
 using System;
 
 namespace FENLAVIK.Comms.Messages

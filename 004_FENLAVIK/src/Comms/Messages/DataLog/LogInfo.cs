@@ -1,5 +1,4 @@
 using System;
-using FENLAVIK.Util.Conversion;
 
 namespace FENLAVIK.Comms.Messages.DataLog
 {

@@ -1,4 +1,3 @@
-using FENLAVIK.Models.Data.Category;
 using FENLAVIK.Models.Data.Driver;
 using FENLAVIK.Models.Data.Table;
 

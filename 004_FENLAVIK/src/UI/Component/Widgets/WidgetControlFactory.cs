@@ -15,7 +15,6 @@ using FENLAVIK.UI.Controllers.Widgets.TriggerLogger;
 using FENLAVIK.UI.Model.Main;
 using FENLAVIK.UI.Model.Widgets;
 using FENLAVIK.UI.Model.Widgets.Driver;
-using FENLAVIK.UI.Model.Widgets.Gauges;
 using FENLAVIK.UI.Model.Widgets.Histograms;
 using FENLAVIK.UI.Model.Widgets.MultiDro;
 using FENLAVIK.UI.Model.Widgets.Table;

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using FENLAVIK.ExtensionMethods.Generic;
 using FENLAVIK.ExtensionMethods.UI;
-using FENLAVIK.UI.Core.Behaviour.Drawing.Wizard.Calibration;
 using FENLAVIK.UI.Forms.MessageBoxes;
 using FENLAVIK.UI.Views.MessageBoxes;
 using FENLAVIK.UI.Views.TreeView;

@@ -1,6 +1,4 @@
-using FENLAVIK.Models.Data.Map;
 using FENLAVIK.Models.Data.Table;
-using FENLAVIK.UI.Forms.Autotune;
 using FENLAVIK.UI.Model.Autotune;
 using FENLAVIK.UI.Views.Autotune;
 using System;

@@ -4,7 +4,6 @@ using FENLAVIK.UI.Model.Main;
 using FENLAVIK.UI.Model.Settings;
 using FENLAVIK.UI.Views.Settings;
 using FENLAVIK.Util.Log;
-using FENLAVIK.Util.Resources;
 
 namespace FENLAVIK.UI.Controllers.Settings
 {

@@ -1,6 +1,4 @@
 using FENLAVIK.Util.Log;
-using FENLAVIK.Util.Resources;
-using FENLAVIK.UI.Forms.Shortcuts;
 using FENLAVIK.UI.Model.Shortcuts;
 using FENLAVIK.UI.Views.Generic;
 using System;

@@ -1,6 +1,5 @@
 #pragma warning disable CA1416
 
-using FENLAVIK.UI.Drawing;
 using System;
 using System.Drawing;
 using System.Windows.Forms;

@@ -1,5 +1,4 @@
 using FENLAVIK.Comms;
-using FENLAVIK.Exceptions;
 using FENLAVIK.ExtensionMethods.Generic;
 using FENLAVIK.IO;
 using FENLAVIK.Managers;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FENLAVIK.UI.Views.MessageBoxes;
-using FENLAVIK.Xml.Model.Preset;
 
 namespace FENLAVIK.UI.Views.Presets
 {

@@ -1,6 +1,4 @@
 using System;
-using FENLAVIK.UI.Forms.Settings;
-using FENLAVIK.UI.Forms.Settings.KeyboardShortcut;
 using FENLAVIK.UI.Views.MessageBoxes;
 
 namespace FENLAVIK.UI.Views.Settings

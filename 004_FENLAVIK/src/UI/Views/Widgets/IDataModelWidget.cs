@@ -1,5 +1,4 @@
 using FENLAVIK.Models.Data;
-using FENLAVIK.Xml.Model.Layout.V2.Shared;
 
 namespace FENLAVIK.UI.Views.Widgets
 {

@@ -3,9 +3,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 using System.IO;
 using System.Drawing;
-using FENLAVIK.UI.Component.Generic.Circular;
 using FENLAVIK.UI.Views.Generic.StackStrip;
-using CircularProgressBar;
 
 namespace FENLAVIK.UI.Component.Generic.StackStrip
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using LiveCharts.Wpf;
 using System.Windows.Controls;
 using System.Windows.Media;
 using FENLAVIK.UI.Model.Main;

@@ -12,7 +12,6 @@ using System.Windows.Shapes;
 using LiveCharts;
 using LiveCharts.Configurations;
 using LiveCharts.Definitions.Charts;
-using LiveCharts.Wpf;
 using LiveCharts.Wpf.Charts.Base;
 using FENLAVIK.ExtensionMethods.Generic;
 using FENLAVIK.ExtensionMethods.UI;

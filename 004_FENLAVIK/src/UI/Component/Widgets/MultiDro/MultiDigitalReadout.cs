@@ -1,4 +1,3 @@
-using FENLAVIK.Core.Storage.Interface;
 using FENLAVIK.ExtensionMethods.Generic;
 using FENLAVIK.ExtensionMethods.UI;
 using FENLAVIK.Models.Data.DataLink;

@@ -1,5 +1,4 @@
 using FENLAVIK.UI.Dispatcher;
-using FENLAVIK.Util.HR;
 using FENLAVIK.Util.Log;
 using System;
 using System.Collections.Generic;

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 
 using LiveCharts;
-using LiveCharts.Wpf;
-using FENLAVIK.Types.File;
 using Matrix = FENLAVIK.Types.Matrix;
 using Point = System.Drawing.Point;
 

@@ -12,12 +12,9 @@ using FENLAVIK.UI.Model.Main;
 using FENLAVIK.UI.Model.Wizards.CalibrationImport;
 using FENLAVIK.UI.Providers;
 using FENLAVIK.UI.Providers.Tables;
-using FENLAVIK.UI.Views.Options;
 using FENLAVIK.UI.Views.Presets;
 using FENLAVIK.UI.Views.Widgets.Table;
 using FENLAVIK.Xml.Model.Layout.V2.Widgets;
-using FENLAVIK.Xml.Serialization;
-using PropertyChanged;
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
@@ -26,8 +23,6 @@ using System.Linq;
 using System.Security.AccessControl;
 using System.Text;
 using System.Windows.Forms;
-using FENLAVIK.UI.Providers.Options;
-using FENLAVIK.Models.Services;
 
 namespace FENLAVIK.UI.Component.Widgets.Table
 {

@@ -3,8 +3,6 @@ using System.Diagnostics;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using FENLAVIK.ExtensionMethods.Generic;
-using FENLAVIK.Net.Connection;
-using FENLAVIK.UI.Model.Help.Update;
 using FENLAVIK.UI.Views.Help.Update;
 using FENLAVIK.Update;
 using FENLAVIK.Util.Events;

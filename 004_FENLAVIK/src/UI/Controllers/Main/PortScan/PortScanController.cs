@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using FENLAVIK.UI.Model.Main.PortScan;
 using FENLAVIK.UI.Views.Main.PortScan;
 using FENLAVIK.Comms.Model.Devices;
-using FENLAVIK.Comms.Devices.Protocols.PortScan;
 using FENLAVIK.Comms.Devices.Serial;
 using FENLAVIK.Comms.Devices.Controller;
 using FENLAVIK.Comms.Devices.Model;

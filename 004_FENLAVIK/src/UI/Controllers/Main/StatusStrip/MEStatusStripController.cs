@@ -4,8 +4,6 @@ using FENLAVIK.UI.Component.Main.StatusStrip;
 using FENLAVIK.UI.Model.Main.StatusStrip;
 using FENLAVIK.UI.Views.Main.StatusStrip;
 using FENLAVIK.Util.ComponentModel;
-using FENLAVIK.Util.Concurrent;
-using FENLAVIK.Util.Windows.Forms;
 using System;
 using System.Collections.Generic;
 using System.Threading;

@@ -8,7 +8,6 @@ namespace FENLAVIK.UI.Controllers.Widgets.MultiDro
     using FENLAVIK.Models;
     using FENLAVIK.Models.Data;
     using FENLAVIK.Models.Data.DataLink;
-    using FENLAVIK.Models.Data.DataTable;
     using FENLAVIK.Properties;
     using FENLAVIK.UI.Model.Widgets.MultiDro;
     using FENLAVIK.UI.Providers;

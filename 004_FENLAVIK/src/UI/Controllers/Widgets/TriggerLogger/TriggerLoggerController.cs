@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using LiveCharts.Wpf;
 using FENLAVIK.Comms.Messages.TriggerLogger;
 using FENLAVIK.UI.Controllers.Widgets.TriggerLogger.Channel;
 using FENLAVIK.UI.Controllers.Widgets.TriggerLogger.Channel.Components.DigitalSignal;

@@ -2,8 +2,6 @@ using Svg;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using FENLAVIK.UI.Component.Logging.Pc;
-using FENLAVIK.UI.Component.Widgets.Controls;
 
 namespace FENLAVIK.UI.Views.Logging.Pc
 {

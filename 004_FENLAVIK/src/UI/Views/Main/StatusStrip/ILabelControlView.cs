@@ -1,4 +1,3 @@
-using FENLAVIK.Util.Attribute;
 using System;
 using System.Drawing;
 

@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using LiveCharts.Wpf;
-using FENLAVIK.Models.Service;
 using FENLAVIK.UI.Model.Logging.TriggerLogger.Channel;
 using FENLAVIK.UI.Views.Widgets.TriggerLogger.Channel;
 using FENLAVIK.Util.ComponentModel;
