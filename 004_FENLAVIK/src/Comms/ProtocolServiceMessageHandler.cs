@@ -399,7 +399,7 @@ namespace FENLAVIK.Comms
                 // response can load only the entities whose hash changed.
                 if (ECUDataModel.GetOverallHash() != sysRsp.Hash)
                 {
-                    ProtocolService.SendMessageFrame(new GetHashRequest(HashReqMode.PER_TABLE_PER_DRIVER_PROTECTED));
+                    ProtocolService.SendMessageFrame(new GetHashRequest(HashReqMode.DETAILED));
                 }
                 else
                 {

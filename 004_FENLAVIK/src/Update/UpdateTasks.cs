@@ -5,6 +5,7 @@ using System.Xml.Serialization;
 using static FENLAVIK.Properties.Settings;
 using System.Collections.Generic;
 using FENLAVIK.Xml.Model.Net.Update;
+using static FENLAVIK.Net.Connection;
 using FENLAVIK.Net;
 
 namespace FENLAVIK.Update

@@ -394,7 +394,7 @@ namespace FENLAVIK.Comms.Devices.Model
                     // The factory may return null, and a CRC mismatch also yields null. In both
                     // cases the decoder is back at frame start and ReadMessageInternal keeps
                     // reading.
-                    decodedMessage = MessageFactory.createMessage(frameBytesBuffer.ToArray());
+                    decodedMessage = MessageFactory.createMessage(frameBytesBuffer.ToArray(), 0);
                     decodeBuffer.Clear();
                     decodingState = DecodingSate.READ_FRAME_START_CH0;
                     Logger.LogInfo(MethodBase.GetCurrentMethod().DeclaringType.Name + ":" + MethodBase.GetCurrentMethod().Name + ":Decoded Message [" + decodedMessage?.ToString() + "]");

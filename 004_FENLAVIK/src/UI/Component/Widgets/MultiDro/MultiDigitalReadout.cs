@@ -110,14 +110,14 @@ namespace FENLAVIK.UI.Component.Widgets.MultiDro
 
             ToolStripMenuItem verticalMenuItem = new ToolStripMenuItem()
             {
-                Text = DradaZa.Strings.Vertical
+                Text = Strings.Vertical
             };
             verticalMenuItem.Click += AlignVerticalClick;
 
             layoutMenuItem.DropDownItems.Add(verticalMenuItem);
             ToolStripMenuItem horizontalMenuItem = new ToolStripMenuItem()
             {
-                Text = DradaZa.Strings.Horizontal
+                Text = Strings.Horizontal
             };
             horizontalMenuItem.Click += AlignHorizontalClick;
 

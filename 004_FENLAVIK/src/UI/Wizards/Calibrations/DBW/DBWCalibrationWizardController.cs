@@ -639,7 +639,7 @@ namespace FENLAVIK.UI.Wizards.Calibrations.DBW
                                 {
                                     controller.SetDuty(0);
                                     monitoringTimer.Enabled = false;
-                                    controller.View.ShowNotification(true, string.Format(Properties.Strings.DBWIncorrectWiringDetected,
+                                    controller.View.ShowNotification(true, string.Format(Strings.DBWIncorrectWiringDetected,
                                         controller.MeasurementUnitDataProvider.GetLabel(controller.tpps1_raw.Value - tpps1_ref),
                                         controller.MeasurementUnitDataProvider.GetLabel(TPPS_EXP_CHANGE_RAW)), "Error");
 
@@ -671,7 +671,7 @@ namespace FENLAVIK.UI.Wizards.Calibrations.DBW
                                 {
                                     controller.SetDuty(0);
                                     monitoringTimer.Enabled = false;
-                                    controller.View.ShowNotification(true, string.Format(Properties.Strings.DBWIncorrectWiringDetected,
+                                    controller.View.ShowNotification(true, string.Format(Strings.DBWIncorrectWiringDetected,
                                         $"{controller.tpps1_raw.Value - tpps1_ref} {TPPS_EXP_CHANGE_RAW}"),
                                         "Error");
 

@@ -135,7 +135,7 @@ namespace FENLAVIK.UI.Controllers.Widgets.Driver.DriverParam
                 //Display invalid message
                 View.SetInput(DriverModelParamMeasurementUnitDataProvider.GetLabel(Model.Value));
 
-                View.MessageBoxDialog.ShowError(validateResult.Message, FENLAVIK.Strings.Error);
+                View.MessageBoxDialog.ShowError(validateResult.Message, Strings.Error);
                 // The normal back colour replaces the dirty colour because the input now matches
                 // the stored value again.
                 View.SetTextBackColor(Theme.DriveConfigBackColor);
@@ -148,7 +148,7 @@ namespace FENLAVIK.UI.Controllers.Widgets.Driver.DriverParam
             else if (validateResult.Result == ValidationResultType.Warning)
             {
                 //Display wjarning message
-                DialogResult warningResult = View.MessageBoxDialog.ShowQuestionWithWarning(validateResult.Message, FENLAVIK.Strings.Warning);
+                DialogResult warningResult = View.MessageBoxDialog.ShowQuestionWithWarning(validateResult.Message, Strings.Warning);
 
                 if (warningResult == DialogResult.Yes)
                 {
@@ -176,7 +176,7 @@ namespace FENLAVIK.UI.Controllers.Widgets.Driver.DriverParam
 
                 dupMessage += ".";
 
-                DialogResult warningResult = View.MessageBoxDialog.ShowQuestionWithWarning(dupMessage, FENLAVIK.Strings.Error);
+                DialogResult warningResult = View.MessageBoxDialog.ShowQuestionWithWarning(dupMessage, Strings.Error);
 
                 if (warningResult == DialogResult.Yes)
                 {
