@@ -11,4 +11,8 @@ namespace FENLAVIK.Xml.Model.Settings.KeyboardShortcuts
         T Visit(KeyCombo obj);
         T Visit(Group obj);
     }
+
+    public interface IKeyboardShortcutsVisitor : IKeyboardShortcutsVisitor<object>
+    {
+    }
 }

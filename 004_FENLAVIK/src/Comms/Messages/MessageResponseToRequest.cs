@@ -197,6 +197,11 @@ namespace FENLAVIK.Comms.Messages
             return true;
         }
 
+        public override bool Visit(PWLockSetStateResponse frame)
+        {
+            return true;
+        }
+
         public override bool Visit(SetDBWDutyResponse frame)
         {
             return true;

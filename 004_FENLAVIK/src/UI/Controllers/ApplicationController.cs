@@ -34,6 +34,7 @@ using Drawing = System.Drawing;
 
 namespace FENLAVIK.UI.Controllers
 {
+    using Util = FENLAVIK.Models.Data.Util;
     public class ApplicationController
     {
         public IApplicationModel ApplicationModel { get; private set; }

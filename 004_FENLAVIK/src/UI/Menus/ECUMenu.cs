@@ -26,6 +26,7 @@ using FENLAVIK.Xml.Model.Layout.V2.Widgets;
 using FENLAVIK.Xml.Model.Layout.V2.Widgets.Utilities;
 
 namespace FENLAVIK.UI.Menus {
+    using Util = FENLAVIK.Models.Data.Util;
     public class ECUMenu : FENLAVIKMenu {
 
         private TuningAssistantView tuningAssistantView;

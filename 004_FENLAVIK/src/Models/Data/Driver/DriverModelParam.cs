@@ -6,7 +6,7 @@ using System.Xml.Serialization;
 namespace FENLAVIK.Models.Data.Driver
 {
     [XmlRoot("DriverModelParam")]
-	public class DriverModelParam : Util.ComponentModel.RecursiveBindableBase, ICloneable
+	public class DriverModelParam : FENLAVIK.Util.ComponentModel.RecursiveBindableBase, ICloneable
     {
 		[XmlElement("ValidationGroup")]
 		public string ValidationGroup { get; set; }

@@ -557,7 +557,7 @@ namespace FENLAVIK.Models.Data.Table
                 if(!Tuned[(rowIdx * Cols) + j + startIdx])
                 {
                     float step = Math.Abs(Input0[j + startIdx] - Input0[startIdx]);
-                    Output[(rowIdx * Cols) + j + startIdx] = Util.Mathematics.Utils.Interpolate(startCellVal, stopCellVal, step, totalRange);
+                    Output[(rowIdx * Cols) + j + startIdx] = FENLAVIK.Util.Mathematics.Utils.Interpolate(startCellVal, stopCellVal, step, totalRange);
                 }
             }
         }
@@ -583,7 +583,7 @@ namespace FENLAVIK.Models.Data.Table
                 if(!Tuned[((startIdx + j) * Cols) + colIdx])
                 {
                     float step = Math.Abs(Input1[j + startIdx] - Input1[startIdx]);
-                    Output[((startIdx + j) * Cols) + colIdx] = Util.Mathematics.Utils.Interpolate(startCellVal, stopCellVal, step, totalRange);
+                    Output[((startIdx + j) * Cols) + colIdx] = FENLAVIK.Util.Mathematics.Utils.Interpolate(startCellVal, stopCellVal, step, totalRange);
                 }
             }
         }

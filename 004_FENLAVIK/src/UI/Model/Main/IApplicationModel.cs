@@ -2,6 +2,7 @@ using FENLAVIK.Comms;
 using FENLAVIK.IO;
 using FENLAVIK.Managers;
 using FENLAVIK.Models;
+using FENLAVIK.UI.Controllers.Tools;
 using FENLAVIK.UI.Model.Autotune;
 using FENLAVIK.UI.Model.Faults;
 using FENLAVIK.UI.Model.Layout;
@@ -46,6 +47,7 @@ namespace FENLAVIK.UI.Model.Main
         IPlaybackStripModel PlaybackStripModel { get; }
         IUndoService UndoService { get; }
         IDataModelTreeViewModel DataModelTreeViewModel { get; }
+        PWProtectionController PWProtectionController { get; }
         WidgetLayout WidgetLayout { get; set; }
         Tab CurrentTab { get; set; }
         string DefaultLayoutFileName { get; }

@@ -6,10 +6,10 @@ using System.Windows.Forms;
 using FENLAVIK.ExtensionMethods.Generic;
 using FENLAVIK.ExtensionMethods.UI;
 using FENLAVIK.Models.Data.Faults;
-using Util = FENLAVIK.Models.Data.Util;
 
 namespace FENLAVIK.UI.Views.Faults
 {
+    using Util = FENLAVIK.Models.Data.Util;
     /// <summary>
     /// The diagnostics workspace: the ECU's fault log - active codes and historic records with their
     /// freeze frames. Pure view: the presenter supplies the display rows. The tab stays hidden until

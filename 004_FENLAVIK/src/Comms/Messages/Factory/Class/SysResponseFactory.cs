@@ -36,6 +36,9 @@ namespace FENLAVIK.Comms.Messages.Factory.Class {
             else if (SysCommand.PWLockSetState == myCommand) {
                 messageFrame = new PWLockSetStateResponse(myPayload);
             }
+            else if (SysCommand.SetRTC == myCommand) {
+                messageFrame = new SetRTCResponse(myPayload);
+            }
 
             return messageFrame;
         }

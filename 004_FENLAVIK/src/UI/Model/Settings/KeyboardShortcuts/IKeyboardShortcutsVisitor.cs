@@ -10,4 +10,8 @@ namespace FENLAVIK.UI.Model.Settings.KeyboardShortcuts {
         T Visit(KeyCombo obj);
         T Visit(Group obj);
     }
+
+    public interface IKeyboardShortcutsVisitor : IKeyboardShortcutsVisitor<object>
+    {
+    }
 }
