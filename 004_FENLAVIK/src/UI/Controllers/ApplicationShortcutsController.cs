@@ -61,42 +61,40 @@ namespace FENLAVIK.UI.Controllers
 
         private void OnKeyboardShortcutTriggered(object sender, IShortcut e)
         {
-            switch (e.Id)
+            // -> Layout
+            if (e.Id == KeyboardShortcutsIds.LAYOUT_TAB_JUMP_NEXT)
             {
-                // -> Layout
-                case KeyboardShortcutsIds.LAYOUT_TAB_JUMP_NEXT:
-                    // Next/previous only act when a widget layout is loaded.
-                    if (Model.WidgetLayout != null)
+                // Next/previous only act when a widget layout is loaded.
+                if (Model.WidgetLayout != null)
+                {
+                    View.SelectNextTab();
+                }
+            }
+            else if (e.Id == KeyboardShortcutsIds.LAYOUT_TAB_JUMP_PREVIOUS)
+            {
+                if (Model.WidgetLayout != null)
+                {
+                    View.SelectPrviousTab();
+                }
+            }
+            else
+            {
+                // Any id not matched above is tried as a numbered tab jump; ids that do not
+                // match the pattern are ignored.
+                Match matches = Regex.Match(e.Id, KeyboardShortcutsIds.LAYOUT_TAB_JUMP_TO_NUMBER_REGEX);
+                if (matches.Success)
+                {
+                    int index = 0;
+                    // TryParse guards against a captured group that does not fit in an Int32,
+                    // in which case the shortcut is ignored.
+                    if (Int32.TryParse(matches.Groups[1].Value, out index))
                     {
-                        View.SelectNextTab();
+                        // The captured number is treated as 1-based while SelectTab takes a
+                        // 0-based index, so shortcut "1" selects the first tab; a captured "0"
+                        // yields -1.
+                        View.SelectTab(index - 1);
                     }
-                    break;
-
-                case KeyboardShortcutsIds.LAYOUT_TAB_JUMP_PREVIOUS:
-                    if (Model.WidgetLayout != null)
-                    {
-                        View.SelectPrviousTab();
-                    }
-                    break;
-
-                default:
-                    // Any id not matched above is tried as a numbered tab jump; ids that do not
-                    // match the pattern are ignored.
-                    Match matches = Regex.Match(e.Id, KeyboardShortcutsIds.LAYOUT_TAB_JUMP_TO_NUMBER_REGEX);
-                    if (matches.Success)
-                    {
-                        int index = 0;
-                        // TryParse guards against a captured group that does not fit in an Int32,
-                        // in which case the shortcut is ignored.
-                        if (Int32.TryParse(matches.Groups[1].Value, out index))
-                        {
-                            // The captured number is treated as 1-based while SelectTab takes a
-                            // 0-based index, so shortcut "1" selects the first tab; a captured "0"
-                            // yields -1.
-                            View.SelectTab(index - 1);
-                        }
-                    }
-                    break;
+                }
             }
         }
 

@@ -1,4 +1,3 @@
-using FENLAVIK.UI.Component.Legacy.UI;
 using FENLAVIK.UI.Model.Layout;
 using FENLAVIK.UI.Model.Main;
 using FENLAVIK.UI.Views.Generic;

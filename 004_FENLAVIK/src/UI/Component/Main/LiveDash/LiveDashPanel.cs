@@ -1,4 +1,3 @@
-using FileHelper;
 using FENLAVIK.Models.Data.DataLink;
 using FENLAVIK.UI.Component.Widgets.MultiDro;
 using System;
