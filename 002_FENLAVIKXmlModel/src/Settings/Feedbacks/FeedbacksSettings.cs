@@ -14,5 +14,11 @@ namespace FENLAVIK.Xml.Model.Settings.Feedbacks
         /// <value>The delay.</value>
         [XmlElement("Delay")]
         public int Delay { get; set; }
+
+        /// <summary>
+        /// The user's data link warning thresholds; a file without the element reads as none.
+        /// </summary>
+        [XmlArray("DataLinkWarnings"), XmlArrayItem("DataLinkWarning")]
+        public DataLinkWarningSetting[] DataLinkWarnings { get; set; }
     }
 }

@@ -22,6 +22,8 @@ namespace FENLAVIK.Util.Config
         public const string SETTINGS_FOLDER_NAME = "settings";
         public const string SETTINGS_FEEDBACKS_FILE_NAME = "FeedbackSettings.xml";
         public const string SETTINGS_SHORTCUTS_FILE_NAME = "KeyboardShortcutsSettings.xml";
+        public const string LIVE_DASH_CARDS_FILE_NAME = "LiveDashCards.xml";
+        public const string NAVIGATION_FAVORITES_FILE_NAME = "NavigationFavorites.xml";
         #endregion Folder & File Names
 
         #region Paths
@@ -80,6 +82,13 @@ namespace FENLAVIK.Util.Config
         public static readonly string SETTINGS_FOLDER_PATH = Path.Combine(PREFERENCES_FOLDER_PATH , SETTINGS_FOLDER_NAME);
         public static readonly string SETTINGS_FEEDBACKS_FILE_PATH = Path.Combine(SETTINGS_FOLDER_PATH, SETTINGS_FEEDBACKS_FILE_NAME);
         public static readonly string SETTINGS_SHORTCUTS_FILE_PATH = Path.Combine(SETTINGS_FOLDER_PATH, SETTINGS_SHORTCUTS_FILE_NAME);
+
+        /// <summary>
+        /// Per-DEF live dash cards and tree favourites, for example
+        /// PROGRAM_DATA\preferences\LiveDashCards.xml.
+        /// </summary>
+        public static readonly string LIVE_DASH_CARDS_FILE_PATH = Path.Combine(PREFERENCES_FOLDER_PATH, LIVE_DASH_CARDS_FILE_NAME);
+        public static readonly string NAVIGATION_FAVORITES_FILE_PATH = Path.Combine(PREFERENCES_FOLDER_PATH, NAVIGATION_FAVORITES_FILE_NAME);
         #endregion Paths
     }
 }

@@ -1,5 +1,6 @@
 using FENLAVIK.Models.Data.DataLink;
 using FENLAVIK.Models.Data.DataLink.Feedbacks;
+using Feedbacks = FENLAVIK.Models.Data.DataLink.Feedbacks;
 using FENLAVIK.UI.Component.Main.StatusStrip;
 using FENLAVIK.UI.Model.Main.StatusStrip;
 using FENLAVIK.UI.Views.Main.StatusStrip;
