@@ -9,6 +9,7 @@ namespace FENLAVIK.Util.Config
         public const string RESOURCES_FOLDER_NAME = "resources";
         public const string PREFERENCES_FOLDER_NAME = "preferences";
         public const string AUTOTUNE_PREFERENCES_FILE_NAME = "AutotunePrefs.xml";
+        public const string NAVIGATION_FAVORITES_FILE_NAME = "NavigationFavorites.xml";
         public const string LAYOUTS_FOLDER_NAME = "layouts";
         public const string LAYOUTS_EXTENSION = ".xml";
         public const string CALIBRATION_EXTENSION = ".mecal";
@@ -34,6 +35,7 @@ namespace FENLAVIK.Util.Config
         public static readonly string RESOURCES_FOLDER_PATH = Path.Combine(PROGRAM_DATA, RESOURCES_FOLDER_NAME);
         public static readonly string PREFERENCES_FOLDER_PATH = Path.Combine(PROGRAM_DATA, PREFERENCES_FOLDER_NAME);
         public static readonly string AUTOTUNE_PREFERENCES_FILE_PATH = Path.Combine(PREFERENCES_FOLDER_PATH, AUTOTUNE_PREFERENCES_FILE_NAME);
+        public static readonly string NAVIGATION_FAVORITES_FILE_PATH = Path.Combine(PREFERENCES_FOLDER_PATH, NAVIGATION_FAVORITES_FILE_NAME);
 
         public static readonly string USER_PRESETS_FOLDER_NAME = "presets";
         public static readonly string USER_PRESETS_FOLDER_PATH = Path.Combine(PROGRAM_DATA, USER_PRESETS_FOLDER_NAME);

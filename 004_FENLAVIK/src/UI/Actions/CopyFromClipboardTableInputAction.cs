@@ -1,6 +1,6 @@
 using FENLAVIK.Models.Data.Table;
 using System;
-using System.Windows;
+using System.Windows.Forms;
 
 namespace FENLAVIK.UI.Actions
 {

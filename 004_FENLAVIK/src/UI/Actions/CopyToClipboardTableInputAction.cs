@@ -1,7 +1,7 @@
 using FENLAVIK.Models.Data.Table;
 using System;
 using System.Linq;
-using System.Windows;
+using System.Windows.Forms;
 
 namespace FENLAVIK.UI.Actions
 {

@@ -77,7 +77,7 @@ namespace FENLAVIK.UI.Model.Undo
             if (e.IsProperty(nameof(IApplicationModel.DeviceStatus)))
             {
                 var status = _applicationModel.DeviceStatus;
-                if (status.DeviceCommsStatus == DeviceCommsStatus.NOT_CONNECTED
+                if (status.DeviceCommsStatus == DeviceCommsStatus.CLOSED
                     || status.DeviceCommsStatus == DeviceCommsStatus.UNKNOWN)
                 {
                     // Clear keeps the bindings, so edits after reconnecting on the same model are

@@ -204,7 +204,7 @@ namespace FENLAVIK.UI.Providers.Dro
               case Models.Data.DataLink.DataType.Percent:
                 label = value.ToString("#0.0# %");
                 break;
-              case Models.Data.DataLink.DataType.Standard:
+              case Models.Data.DataLink.DataType.Normal:
               default:
                 label = base.GetLabel(format, obj);
                 break;

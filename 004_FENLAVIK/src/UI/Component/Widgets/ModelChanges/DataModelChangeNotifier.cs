@@ -129,7 +129,7 @@ namespace FENLAVIK.UI.Component.Widgets.ModelChanges
             return dataModel;
         }
 
-        public M Visit(Driver dataLink)
+        public M Visit(FENLAVIK.Xml.Model.Layout.V2.Widgets.DataChannel.Driver dataLink)
         {
             M dataModel = null;
             DriverModel driverModel;
@@ -141,7 +141,7 @@ namespace FENLAVIK.UI.Component.Widgets.ModelChanges
             return dataModel;
         }
 
-        public M Visit(Table dataLink)
+        public M Visit(FENLAVIK.Xml.Model.Layout.V2.Widgets.DataChannel.Table dataLink)
         {
             M dataModel = null;
             TableModel tableModel;

@@ -236,7 +236,7 @@ namespace FENLAVIK.UI.Component.Widgets.ModelChanges
 			return dataModel;
 		}
 
-		public M? Visit(Table dataLink)
+		public M? Visit(FENLAVIK.Xml.Model.Layout.V2.Widgets.DataChannel.Table dataLink)
 		{
 			M? dataModel = null;
 			if (ApplicationModel.DeviceDataModel != null && ApplicationModel.DeviceDataModel.AllTables.TryGetValue(dataLink.Id, out TableModel tableModel))

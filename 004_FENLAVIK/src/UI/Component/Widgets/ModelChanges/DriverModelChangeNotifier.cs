@@ -10,7 +10,7 @@ namespace FENLAVIK.UI.Component.Widgets.ModelChanges
     public class DriverModelChangeNotifier :
         DataModelChangeNotifier<DriverModel>
     {
-        public DriverModelChangeNotifier(IApplicationModel applicationModel, Driver dataId) :
+        public DriverModelChangeNotifier(IApplicationModel applicationModel, FENLAVIK.Xml.Model.Layout.V2.Widgets.DataChannel.Driver dataId) :
             base(applicationModel, dataId)
         {
         }

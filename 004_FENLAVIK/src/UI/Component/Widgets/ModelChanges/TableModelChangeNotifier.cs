@@ -10,7 +10,7 @@ namespace FENLAVIK.UI.Component.Widgets.ModelChanges
     public class TableModelChangeNotifier :
         DataModelChangeNotifier<TableModel>
     {
-        public TableModelChangeNotifier(IApplicationModel applicationModel, Table dataId) :
+        public TableModelChangeNotifier(IApplicationModel applicationModel, FENLAVIK.Xml.Model.Layout.V2.Widgets.DataChannel.Table dataId) :
             base(applicationModel, dataId)
         {
         }

@@ -1,3 +1,4 @@
+using FENLAVIK.UI.Component.Widgets.Component;
 using FENLAVIK.UI.Model.Generic.ComboBox;
 using FENLAVIK.UI.Views.Generic.ComboBox;
 using System;

@@ -1,5 +1,7 @@
 using FENLAVIK.UI.Model.Logging.OnBoard;
 using FENLAVIK.UI.Views.Logging.OnBoard;
+using DataLoggingConfiguration = FENLAVIK.UI.Views.Logging.OnBoard.DataLoggingConfiguration;
+using DataLoggingInformation = FENLAVIK.UI.Views.Logging.OnBoard.DataLoggingInformation;
 using FENLAVIK.Util.ComponentModel;
 using FENLAVIK.Util.Log;
 using System;

@@ -12,6 +12,9 @@ namespace FENLAVIK.UI.Model.Wizards.CalibrationImport
         Incompatible,
         ManualMap,
         Converted,
-        Derived
+        Derived,
+        Moved,
+        Remapped,
+        Resized
     }
 }

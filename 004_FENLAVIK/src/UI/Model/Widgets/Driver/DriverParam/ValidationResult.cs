@@ -3,13 +3,6 @@ using System.Collections.Generic;
 
 namespace FENLAVIK.UI.Model.Widgets.Driver.DriverParam
 {
-    public enum ValidationResultType
-    {
-        Valid, // The change is allowed
-        UserApproval, // Ask the user to allow the change 
-        Invalid // The change is not allowed
-    }
-
     /// <summary>
     /// Outcome of a validation, with an optional message, the clashing entries and a default to
     /// offer.

@@ -1,0 +1,12 @@
+using FENLAVIK.Models.Data.Table;
+using FENLAVIK.Xml.Model.Layout.V2.Widgets;
+
+namespace FENLAVIK.UI.Model.Widgets.Table
+{
+    /// <summary>
+    /// A 2D table widget bound to one table model.
+    /// </summary>
+    public interface ITable2DWidgetModel : IDataModelWidgetModel<TableModel, Table2DWidget>
+    {
+    }
+}
