@@ -164,7 +164,7 @@ namespace FENLAVIK.UI.Component
             // caller gets null.
             switch (widgetType)
             {
-                case WidgetType.Text: // Digital readout
+                case WidgetType.DigitalReadout: // Digital readout
                     widget = new DigitalReadoutWidget();
                     DigitalReadoutWidget dWidget = (DigitalReadoutWidget)widget;
 

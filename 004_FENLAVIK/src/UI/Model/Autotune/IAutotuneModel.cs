@@ -20,7 +20,7 @@ namespace FENLAVIK.UI.Model.Autotune
         event EventHandler<AutotuneFeedbackEventArgs> FeedbackChanged;
 
         /// <summary>
-        /// Row, column and new value of a corrected cell.
+        /// Column (x), row (y) and new value of a corrected cell.
         /// </summary>
         event EventHandler<Tuple<int, int, float>> ValueChanged;
     }

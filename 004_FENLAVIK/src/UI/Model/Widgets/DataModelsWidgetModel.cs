@@ -16,9 +16,9 @@ namespace FENLAVIK.UI.Model.Widgets
     /// <typeparam name="M">The type of data model to represent on the widget.</typeparam>
     /// <typeparam name="W">The type of widget that this data models widget model is for.</typeparam>
     public class DataModelsWidgetModel<M, W>: 
-        WidgetModel<W> 
+        WidgetModel<W>, IDataModelsWidgetModel<M, W>
         where M: DataModel
-        where W: Widget, IDataModelsWidgetModel<M, W>
+        where W: Widget
     {
         #region Fields
 
