@@ -153,7 +153,8 @@ namespace FENLAVIK.UI.Model.Autotune
         private static AutotuneStorageModel LoadPreferences()
         {
             // A missing or unreadable file gives empty preferences, with which Start refuses.
-            return AutotuneStorageModel.Load(Defaults.AUTOTUNE_PREFERENCES_FILE_PATH) ?? new AutotuneStorageModel();
+            string path = Defaults.AUTOTUNE_PREFERENCES_FILE_PATH;
+            return (System.IO.File.Exists(path) ? AutotuneStorageModel.Load(path) : null) ?? new AutotuneStorageModel();
         }
 
         private static DataLinkModel GetDataLink(DeviceDataModel deviceDataModel, ushort id, string name)
