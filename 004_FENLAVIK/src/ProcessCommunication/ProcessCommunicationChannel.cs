@@ -91,6 +91,10 @@ namespace FENLAVIK.ProcessCommunication
             CurrentProcess = Process.GetCurrentProcess();
             this.PipeNamePrefix = DefaultPipePrefix;
             this.PipeName = GetPipeNameForProcess(CurrentProcess);
+            // Mono cannot serve this pipe name (it must be a file path there), and other mono
+            // processes cannot be told apart from this program: every process is its own main
+            // process and serves no pipe.
+            if (Type.GetType("Mono.Runtime") != null) { MainProcess = CurrentProcess; return; }
             MainProcess = GetMainProcess();
             this.MainProcess.EnableRaisingEvents = true;
             this.MainProcess.Exited += MainProcess_Exited;

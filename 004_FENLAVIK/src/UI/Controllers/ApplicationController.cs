@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Threading.Tasks;
-using System.Windows;
 using FENLAVIK.Comms;
 using FENLAVIK.Comms.Messages;
 using FENLAVIK.Comms.Messages.Sys;
@@ -267,7 +266,7 @@ namespace FENLAVIK.UI.Controllers
                 return;
             }
 
-            using (LayoutResolutionSelector layoutResolutionSelector = new(ApplicationModel, new Drawing.Size((int)SystemParameters.PrimaryScreenWidth, (int)SystemParameters.PrimaryScreenHeight)))
+            using (LayoutResolutionSelector layoutResolutionSelector = new(ApplicationModel, System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size))
             {
                 layoutResolutionSelector.ShowDialog();
             }
@@ -579,9 +578,9 @@ namespace FENLAVIK.UI.Controllers
         protected void RegisterEvents()
         {
             // These handlers are added to the global emitter and are never removed in this class.
-            EventEmitter.Global.On(Events.ApplicationGlobal.Close, new Action<object, object>(OnCloseEvent));
-            EventEmitter.Global.On(Events.ApplicationGlobal.AddWidget, new Action<object, object>(OnAddWidgetEvent));
-            EventEmitter.Global.On(Events.ApplicationGlobal.CriticalError, new Action<object, object>(OnCriticalErrorEvent));
+            EventEmitter.Global.On(FENLAVIK.Events.ApplicationGlobal.Close, new Action<object, object>(OnCloseEvent));
+            EventEmitter.Global.On(FENLAVIK.Events.ApplicationGlobal.AddWidget, new Action<object, object>(OnAddWidgetEvent));
+            EventEmitter.Global.On(FENLAVIK.Events.ApplicationGlobal.CriticalError, new Action<object, object>(OnCriticalErrorEvent));
         }
     }
 }

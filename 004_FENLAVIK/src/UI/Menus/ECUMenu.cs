@@ -7,23 +7,18 @@ using System;
 using System.Windows.Forms;
 using FENLAVIK.UI.Component.Main.PortScan;
 using FENLAVIK.UI.Controllers.Menus;
-using FENLAVIK.UI.Model.Data.MetaData;
 using FENLAVIK.UI.Model.Main;
 using FENLAVIK.UI.Model.Settings.KeyboardShortcuts;
 using FENLAVIK.Comms;
-using FENLAVIK.Firmware;
 using FENLAVIK.Models.Data.DataLink;
 using FENLAVIK.Models.Data.Table;
-using FENLAVIK.UI.Forms.Top;
 using FENLAVIK.UI.Forms.Tools.TuningAssistant;
 using FENLAVIK.Events;
 using System.Xml.Serialization;
 using FENLAVIK.Util.Events;
-using FENLAVIK.Events.Actions.ConsoleEvents;
 using FENLAVIK.Util;
 using FENLAVIK.Util.Generic;
 using FENLAVIK.Xml.Model.Layout.V2.Widgets;
-using FENLAVIK.Xml.Model.Layout.V2.Widgets.Utilities;
 
 namespace FENLAVIK.UI.Menus {
     using Util = FENLAVIK.Models.Data.Util;

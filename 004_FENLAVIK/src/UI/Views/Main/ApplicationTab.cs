@@ -109,7 +109,7 @@ namespace FENLAVIK.UI.Views.Main
         private void ShowTablePicker(Point screenPoint)
         {
             if (availableTables.Count == 0) return;
-            var picker = new DefItemPickerPopup(availableTables.Select(DefPickerItem.FromTable), "No DEF tables loaded", requireSingleOrEmptySelection: true);
+            var picker = new DefItemPickerPopup(availableTables.Select(DefPickerItem.FromTable), "No DEF tables loaded", showTableFilters: true);
             ShowPicker(picker, screenPoint, item =>
             {
                 if (item.Value is TableModel table)

@@ -13,7 +13,7 @@ namespace FENLAVIK.UI.Component.Main.PortScan
     /// </summary>
     public class PortScanForm : Form, IPortScanView
     {
-        private readonly ListView deviceList = new ListView { Dock = DockStyle.Fill, View = System.Windows.Forms.View.Details, FullRowSelect = true, MultiSelect = false, HideSelection = false };
+        private readonly ListView deviceList = new ListView { Dock = DockStyle.Fill, View = System.Windows.Forms.View.Details, FullRowSelect = true, MultiSelect = false, HideSelection = false, BackColor = Theme.Surface, ForeColor = Theme.TextPrimary };
         private readonly Label statusLabel = new Label { Dock = DockStyle.Top, Height = 24, TextAlign = ContentAlignment.MiddleLeft };
         private bool accepted;
 
@@ -25,7 +25,8 @@ namespace FENLAVIK.UI.Component.Main.PortScan
             ClientSize = new Size(460, 240);
             MinimizeBox = false;
             MaximizeBox = false;
-            StartPosition = FormStartPosition.CenterParent;
+            // Opened at start, before the main window shows, so it is centred on the screen.
+            StartPosition = FormStartPosition.CenterScreen;
             BackColor = Theme.ApplicationBackColour;
             ForeColor = Theme.ForeTextColor;
 

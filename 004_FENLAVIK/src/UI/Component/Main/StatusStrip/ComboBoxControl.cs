@@ -26,7 +26,7 @@ namespace FENLAVIK.UI.Component.Main.StatusStrip
 
         public void SetItems(object[] items)
         {
-            this.InvokeIfRequired(() =>
+            Run(() =>
             {
                 BeginUpdate();
                 Items.Clear();
@@ -40,7 +40,25 @@ namespace FENLAVIK.UI.Component.Main.StatusStrip
         /// </summary>
         public void SetSelectedItem(object item)
         {
-            this.InvokeIfRequired(() => SelectedIndex = item == null ? -1 : Items.IndexOf(item));
+            Run(() => SelectedIndex = item == null ? -1 : Items.IndexOf(item));
+        }
+
+        /// <summary>
+        /// Runs the change on the UI thread. Timers keep reporting while the strip is built and
+        /// while it closes; without a window handle the change is made directly, and a change that
+        /// meets the handle going away is dropped.
+        /// </summary>
+        private void Run(Action action)
+        {
+            if (IsDisposed || Disposing) return;
+            try
+            {
+                if (IsHandleCreated) this.InvokeIfRequired(action);
+                else action();
+            }
+            catch (Exception e) when ((e is ObjectDisposedException || e is InvalidOperationException) && (IsDisposed || Disposing || !IsHandleCreated))
+            {
+            }
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 using FENLAVIK.ExtensionMethods.UI;
@@ -30,34 +31,43 @@ namespace FENLAVIK.UI.Component.Main.StatusStrip
             InitialForeColor = ForeColor;
         }
 
+        /// <summary>
+        /// The label keeps the size set through this view, even where the strip asks for the
+        /// preferred size (Mono does).
+        /// </summary>
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            return Size;
+        }
+
         public void AdjustWidthToImageSize()
         {
-            this.InvokeIfRequired(() => { if (Image != null) Width = Image.Width + Padding.Horizontal; });
+            Run(() => { if (Image != null) Width = Image.Width + Padding.Horizontal; });
         }
 
         public void AdjustWidthToTextSize()
         {
-            this.InvokeIfRequired(() => Width = TextRenderer.MeasureText(Text, Font).Width + Padding.Horizontal);
+            Run(() => Width = TextRenderer.MeasureText(Text, Font).Width + Padding.Horizontal);
         }
 
         public void SetToolTip(string tooltip)
         {
-            this.InvokeIfRequired(() => toolTip.SetToolTip(this, tooltip));
+            Run(() => toolTip.SetToolTip(this, tooltip));
         }
 
         public void SetText(string text)
         {
-            this.InvokeIfRequired(() => Text = text);
+            Run(() => Text = text);
         }
 
         public void SetImage(Bitmap image)
         {
-            this.InvokeIfRequired(() => Image = image);
+            Run(() => Image = image);
         }
 
         public void SetSize(Size size)
         {
-            this.InvokeIfRequired(() => Size = size);
+            Run(() => Size = size);
         }
 
         public void SetSize(int width, int height)
@@ -67,22 +77,22 @@ namespace FENLAVIK.UI.Component.Main.StatusStrip
 
         public void SetWidth(int width)
         {
-            this.InvokeIfRequired(() => Width = width);
+            Run(() => Width = width);
         }
 
         public void SetHeight(int height)
         {
-            this.InvokeIfRequired(() => Height = height);
+            Run(() => Height = height);
         }
 
         public void SetForeColor(Color color)
         {
-            this.InvokeIfRequired(() => ForeColor = color);
+            Run(() => ForeColor = color);
         }
 
         public void SetBackColor(Color color)
         {
-            this.InvokeIfRequired(() => BackColor = color);
+            Run(() => BackColor = color);
         }
 
         protected override void Dispose(bool disposing)
@@ -92,6 +102,24 @@ namespace FENLAVIK.UI.Component.Main.StatusStrip
                 toolTip.Dispose();
             }
             base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Runs the change on the UI thread. Timers keep reporting while the strip is built and
+        /// while it closes; without a window handle the change is made directly, and a change that
+        /// meets the handle going away is dropped.
+        /// </summary>
+        private void Run(Action action)
+        {
+            if (IsDisposed || Disposing) return;
+            try
+            {
+                if (IsHandleCreated) this.InvokeIfRequired(action);
+                else action();
+            }
+            catch (Exception e) when ((e is ObjectDisposedException || e is InvalidOperationException) && (IsDisposed || Disposing || !IsHandleCreated))
+            {
+            }
         }
     }
 }

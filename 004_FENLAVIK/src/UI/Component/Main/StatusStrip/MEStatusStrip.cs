@@ -96,6 +96,18 @@ namespace FENLAVIK.UI.Component.Main.StatusStrip
         }
 
         /// <summary>
+        /// Mono keeps the placement a stack layout at the default size gave the items (all
+        /// overflow, hidden) when the strip is docked, and its flow layout never resets it. A stack
+        /// pass at the real size does.
+        /// </summary>
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            LayoutStyle = ToolStripLayoutStyle.StackWithOverflow;
+            LayoutStyle = ToolStripLayoutStyle.Flow;
+        }
+
+        /// <summary>
         /// Appends at the end of the strip, outside the warning block. The separator is not
         /// tracked, so ClearWarningItems leaves it in place.
         /// </summary>

@@ -1,4 +1,4 @@
-using System.Drawing;
+using System;
 using System.Windows.Forms;
 
 namespace FENLAVIK.UI.Component.Main.StatusStrip
@@ -15,6 +15,9 @@ namespace FENLAVIK.UI.Component.Main.StatusStrip
             Size = control.Size;
             Margin = new Padding(1, 1, 1, 1);
             control.SizeChanged += (sender, e) => Size = control.Size;
+            // The host holds nothing that needs a finalizer. Mono's host disposes its control even
+            // when finalized, off the UI thread, which fails at process exit.
+            GC.SuppressFinalize(this);
         }
     }
 }

@@ -98,9 +98,19 @@ namespace FENLAVIK.UI.Component.Main.StatusStrip
             RunOnUiThread(Reload);
         }
 
+        /// <summary>
+        /// An event that meets the center closing is dropped.
+        /// </summary>
         private void RunOnUiThread(Action action)
         {
-            if (!IsDisposed) this.InvokeAsync(action);
+            if (IsDisposed || Disposing) return;
+            try
+            {
+                this.InvokeAsync(action);
+            }
+            catch (InvalidOperationException) when (IsDisposed || Disposing || !IsHandleCreated)
+            {
+            }
         }
 
         private void SetExpanded(bool value)
