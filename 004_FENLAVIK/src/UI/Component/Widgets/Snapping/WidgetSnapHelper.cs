@@ -17,7 +17,7 @@ namespace FENLAVIK.UI.Component.Widgets.Snapping
         private const int GuidePadding = 8;
 
         public static WidgetSnapResult Snap(Control parent, BasicControl activeWidget, Rectangle proposedBounds,
-            WidgetSnapOperation operation, bool smartSnapEnabled, int tolerance)
+            WidgetSnapOperation operation, bool smartSnapEnabled, int tolerance = DefaultTolerance)
         {
             // activeWidget.MinimumSize is read here before the null check below, so a null
             // activeWidget throws instead of returning unsnapped bounds.

@@ -2,10 +2,7 @@ using System;
 using System.Drawing;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
-using System.Windows.Forms.Integration;
 
-using LiveCharts;
-using Matrix = FENLAVIK.Types.Matrix;
 using Point = System.Drawing.Point;
 
 namespace FENLAVIK.UI.Component.Widgets.Table
