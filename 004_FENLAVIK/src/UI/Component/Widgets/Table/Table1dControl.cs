@@ -4,6 +4,7 @@ using FENLAVIK.ExtensionMethods.UI;
 using FENLAVIK.IO;
 using FENLAVIK.Lib;
 using FENLAVIK.Models;
+using FENLAVIK.Models.Data;
 using FENLAVIK.Models.Data.Table;
 using FENLAVIK.UI.Forms.MessageBoxes;
 using FENLAVIK.UI.Forms.Presets;

@@ -35,6 +35,7 @@ using System.Xml.Linq;
 
 namespace FENLAVIK.UI.Component.Widgets.Table
 {
+    using Settings = FENLAVIK.Properties.Settings;
     public class Table2dControl : DataModelWidgetControl<TableModel>, IAutotuneView, IDataModelWidget<TableModel>, IBasicControl, ITable2DControl
     {
         private const float SmoothRelaxStrength = 0.5f;
@@ -317,7 +318,7 @@ namespace FENLAVIK.UI.Component.Widgets.Table
                 table.Input1.ArrayValuesChanged -= this.Input1_ArrayValuesChanged;
                 table.CurrentPositionChanged -= this.DataModel_CurrentPositionChanged;
             }
-            base.OnDataModelChanged(table);
+            base.OnDataModelChanging(table);
         }
 
         /// <summary>

@@ -11,6 +11,7 @@ using FENLAVIK.Util.Xml;
 using FENLAVIK.Xml.Model.Layout.V2.Widgets;
 using System;
 using System.Windows.Forms;
+using PropertyValueChangedEventArgs = FENLAVIK.Util.ComponentModel.PropertyValueChangedEventArgs;
 
 namespace FENLAVIK.UI.Controllers.Widgets.Table
 {
