@@ -174,6 +174,13 @@ namespace FENLAVIK.UI.Forms.Wizards
             if (e.Item.Tag is CalibrationImportCandidate candidate)
             {
                 candidate.Selected = e.Item.Checked && candidate.Importable;
+                // A tick that ItemCheck could not refuse is taken back here.
+                if (e.Item.Checked && !candidate.Importable)
+                {
+                    updatingChecks = true;
+                    e.Item.Checked = false;
+                    updatingChecks = false;
+                }
                 UpdateSummary();
             }
         }

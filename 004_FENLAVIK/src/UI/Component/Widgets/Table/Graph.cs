@@ -66,7 +66,8 @@ namespace FENLAVIK.UI.Component.Widgets.Table
         public string YTitle { get; set; }
 
         /// <summary>
-        /// The chart follows the table's Input0 and output arrays and its Input0 data link.
+        /// The chart follows the table's Input0 and output arrays and its Input0 data link. A new
+        /// table also sets both titles from its data links.
         /// </summary>
         public TableModel TableModel
         {
@@ -83,6 +84,8 @@ namespace FENLAVIK.UI.Component.Widgets.Table
                 {
                     tableModel.Input0.ArrayValuesChanged += Table_ArrayValuesChanged;
                     tableModel.Output.ArrayValuesChanged += Table_ArrayValuesChanged;
+                    XTitle = FuelRatioDisplayService.FormatDataLinkName(tableModel.Input0DataLink);
+                    YTitle = FuelRatioDisplayService.FormatDataLinkName(tableModel.OutputDataLink);
                 }
                 dragIndex = -1;
                 hoverIndex = -1;
