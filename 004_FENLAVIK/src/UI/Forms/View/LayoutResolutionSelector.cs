@@ -94,7 +94,7 @@ namespace FENLAVIK.UI.Forms.View
             layoutsList = new ListView
             {
                 Dock = DockStyle.Fill,
-                View = View.Details,
+                View = System.Windows.Forms.View.Details,
                 FullRowSelect = true,
                 HideSelection = false,
                 MultiSelect = false,
@@ -303,8 +303,8 @@ namespace FENLAVIK.UI.Forms.View
             {
                 // Only ever turns the start-up check off; leaving the box unticked never turns it
                 // back on.
-                Settings.Default.ResolutionWarningCheck = false;
-                Settings.Default.Save();
+                Properties.Settings.Default.ResolutionWarningCheck = false;
+                Properties.Settings.Default.Save();
             }
         }
     }

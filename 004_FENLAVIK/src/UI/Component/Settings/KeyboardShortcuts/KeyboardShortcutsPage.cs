@@ -191,7 +191,7 @@ namespace FENLAVIK.UI.Component.Settings.KeyboardShortcuts
     }
     private void OnSearchTextBoxTextChanged(object sender, EventArgs e)
     {
-      SearchTextChanged.InvokeSafe(this, searchTextBox.Text);
+      this.InvokeSafe(SearchTextChanged, this, searchTextBox.Text);
     }
     public IMenuShortcutControl CreateMenuShortcutControl()
     {

@@ -62,7 +62,7 @@ namespace FENLAVIK.UI.Controllers.Help.Update
                            if (UpdateView.ShowDialog(Strings.UpdateConfirmCloseTitle, Strings.UpdateConfirmCloseText) == DialogResult.Yes)
                            {
                                Process.Start(filePath);
-                               EventEmitter.Global.Emit(Events.ApplicationGlobal.Close, this, false);
+                               EventEmitter.Global.Emit(FENLAVIK.Events.ApplicationGlobal.Close, this, false);
                            }
                            // Closes the form whether or not the user agreed to restart.
                            UpdateView.CloseForm();

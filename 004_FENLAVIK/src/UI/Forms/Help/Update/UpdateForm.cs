@@ -55,7 +55,7 @@ namespace FENLAVIK.UI.Forms.Help.Update
 
             checkBoxShowBeta.MouseClick += CheckBoxShowBetaClick;
             // Setting Checked in code does not raise MouseClick, so no confirmation appears here.
-            checkBoxShowBeta.Checked = Settings.Default.EnableBetaTest;
+            checkBoxShowBeta.Checked = Properties.Settings.Default.EnableBetaTest;
             checkBoxShowBeta.Visible = false;
 
             progressBar.Maximum = 100;
@@ -70,10 +70,10 @@ namespace FENLAVIK.UI.Forms.Help.Update
             // after confirmation, so its state follows the setting.
             checkBoxShowBeta.Checked = false;
             // Turning betas off needs no confirmation, and the box stays cleared.
-            if (Settings.Default.EnableBetaTest)
+            if (Properties.Settings.Default.EnableBetaTest)
             {
-                Settings.Default.EnableBetaTest = false;
-                Settings.Default.Save();
+                Properties.Settings.Default.EnableBetaTest = false;
+                Properties.Settings.Default.Save();
                 RefreshUpdatesList();
                 return;
             }
@@ -82,8 +82,8 @@ namespace FENLAVIK.UI.Forms.Help.Update
                     MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
             {
                 checkBoxShowBeta.Checked = true;
-                Settings.Default.EnableBetaTest = true;
-                Settings.Default.Save();
+                Properties.Settings.Default.EnableBetaTest = true;
+                Properties.Settings.Default.Save();
                 RefreshUpdatesList();
                 return;
             }
@@ -370,7 +370,7 @@ namespace FENLAVIK.UI.Forms.Help.Update
             foreach (ReleaseApplication app in Updates.Applications)
             {
                 // Betas are filtered on every refresh, so toggling the setting needs no new fetch.
-                if (app is BetaApplication && Settings.Default.EnableBetaTest == false)
+                if (app is BetaApplication && Properties.Settings.Default.EnableBetaTest == false)
                     continue;
                 // Values are positional and follow the column order: check box, name, version. The
                 // notes column supplies its own button text.

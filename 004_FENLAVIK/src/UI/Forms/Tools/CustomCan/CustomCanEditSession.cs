@@ -58,7 +58,7 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             {
                 var result = OemStreamReservedIds.GetForCanSettings(
                     ApplicationModel.DeviceDataModel?.GetDriverModel(8224));
-                EventEmitter.Global.Emit(Events.ApplicationGlobal.CustomCanReservedIds, this, result);
+                EventEmitter.Global.Emit(FENLAVIK.Events.ApplicationGlobal.CustomCanReservedIds, this, result);
             }
             else
             {

@@ -322,12 +322,12 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             _canMessageArea.BorderStyle = BorderStyle.FixedSingle;
 
             VisualDesignerTheme.ApplyToButton(_btnSetDataSourceForVariable);
-            VisualDesignerTheme.ApplyToButton(_btnDeleteVariable, isDestructive: true);
+            VisualDesignerTheme.ApplyToButton(_btnDeleteVariable, destructive: true);
             VisualDesignerTheme.ApplyToButton(_btnChangeBroadcastTrigger);
             VisualDesignerTheme.ApplyToButton(_btnChangeCanId);
             VisualDesignerTheme.ApplyToButton(_btnAddMessage);
-            VisualDesignerTheme.ApplyToButton(_btnDeleteMessage, isDestructive: true);
-            VisualDesignerTheme.ApplyToButton(_btnFinish, isPrimary: true);
+            VisualDesignerTheme.ApplyToButton(_btnDeleteMessage, destructive: true);
+            VisualDesignerTheme.ApplyToButton(_btnFinish, primary: true);
             VisualDesignerTheme.ApplyToButton(_btnCancel);
             VisualDesignerTheme.ApplyDisabledTextFix(this);
         }
@@ -1024,7 +1024,7 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             }
             var msg = ti.Message;
 
-            CanBitGridRenderer.DrawMessageGrid(e.Graphics, _canMessageArea.Size, Font);
+            CanBitGridRenderer.DrawMessageGrid(e.Graphics, _canMessageArea.Size, Font, null, null, false, 0, 0, false);
             var signals = new List<CanBitGridRenderer.SignalRender>();
             for (int i = 0; i < msg.Signals.Length; i++)
             {
@@ -1054,7 +1054,7 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
                 if (CanBitGridRenderer.TryComputeSpan(
                         _dragStartBit,
                         _dragCurrentBit,
-                        linear: false,
+                        bigEndian: false,
                         out int previewStart,
                         out int previewLength))
                 {
@@ -1220,7 +1220,7 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             if (!CanBitGridRenderer.TryComputeSpan(
                     _dragStartBit,
                     _dragCurrentBit,
-                    linear: false,
+                    bigEndian: false,
                     out int startBit,
                     out int bitLength))
             {

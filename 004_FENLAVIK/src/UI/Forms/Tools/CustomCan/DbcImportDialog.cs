@@ -2,6 +2,7 @@ using DbcParserLib.Model;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using Message = DbcParserLib.Model.Message;
 
 namespace FENLAVIK.UI.Forms.Tools.CustomCan
 {

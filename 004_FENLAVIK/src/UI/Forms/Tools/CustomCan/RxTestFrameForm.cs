@@ -39,7 +39,7 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
 			txtBytes = new TextBox { Location = new Point(128, 12), Size = new Size(320, 23), Text = "00 00 00 00 00 00 00 00", Font = new Font(FontFamily.GenericMonospace, 9f) };
 			txtBytes.TextChanged += delegate { Recalculate(); };
 			lblMux = new Label { Location = new Point(12, 42), Size = new Size(436, 15) };
-			list = new ListView { Location = new Point(12, 62), Size = new Size(436, 256), View = View.Details, FullRowSelect = true, HeaderStyle = ColumnHeaderStyle.Nonclickable };
+			list = new ListView { Location = new Point(12, 62), Size = new Size(436, 256), View = System.Windows.Forms.View.Details, FullRowSelect = true, HeaderStyle = ColumnHeaderStyle.Nonclickable };
 			list.Columns.Add("Write to Channel", 170);
 			list.Columns.Add("Bits", 70);
 			list.Columns.Add("Raw", 90);

@@ -7,6 +7,8 @@ using System.Text;
 using System.Threading;
 using System.Timers;
 using System.Windows.Forms;
+using PropertyValueChangedEventArgs = FENLAVIK.Util.ComponentModel.PropertyValueChangedEventArgs;
+using PropertyValueChangedEventHandler = FENLAVIK.Util.ComponentModel.PropertyValueChangedEventHandler;
 
 namespace FENLAVIK.UI.Wizards.Calibrations.DBW
 {
