@@ -597,12 +597,12 @@ namespace FENLAVIK.UI.Forms.Tools.TuningAssistant
 
         private float CellWidth(Rectangle plot)
         {
-            return plot.Width / (float)Math.Max(1, Result.VeTable.Cols);
+            return plot.Width / (float)Math.Max(1, (int)Result.VeTable.Cols);
         }
 
         private float CellHeight(Rectangle plot)
         {
-            return plot.Height / (float)Math.Max(1, Result.VeTable.Rows);
+            return plot.Height / (float)Math.Max(1, (int)Result.VeTable.Rows);
         }
 
         private static int LabelStep(int count, int pixels, int minPixels)
