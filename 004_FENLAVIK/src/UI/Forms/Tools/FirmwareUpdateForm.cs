@@ -72,7 +72,7 @@ namespace FENLAVIK.UI.Forms.Tools
 
         public DeviceDataInformationModel CurrentModelInformation
         {
-            set => this.InvokeIfRequired(() => currentLabel.Text = value?.ToString() ?? "No device information available");
+            set => this.InvokeIfRequired(() => currentLabel.Text = value == null ? "No device information available" : value + Environment.NewLine + "Firmware: " + value.FWVersion);
         }
 
         public DeviceDataInformationModel TargetModelInformation
