@@ -20,6 +20,12 @@ namespace FENLAVIK.Models.Data.Driver
         [XmlElement(ElementName = "ConfigValidation")]
         public ConfigValidationOptions ConfigValidation { get; set; }
 
+        /// <summary>
+        /// A locked driver is shown read-only in its widget until the user confirms the unlock.
+        /// </summary>
+        [XmlElement(ElementName = "Locked")]
+        public bool Locked { get; set; }
+
         [XmlIgnore]
 		private int numberOfConfigs;
 

@@ -141,7 +141,7 @@ namespace FENLAVIK.UI.Component.Widgets.Driver.PropertyGrid
             // untouched.
             if (result.Result == ValidationResultType.Warning)
             {
-                DialogResult confirm = owner.MessageBoxDialog.ShowQuestionWithWarning(result.Message, Strings.Warning, includeCancel: false);
+                DialogResult confirm = owner.MessageBoxDialog.ShowQuestionWithWarning(result.Message, Strings.Warning, cancelable: false);
                 if (confirm != DialogResult.Yes)
                 {
                     return;
@@ -163,7 +163,7 @@ namespace FENLAVIK.UI.Component.Widgets.Driver.PropertyGrid
                 }
                 message += ".";
 
-                DialogResult confirm = owner.MessageBoxDialog.ShowQuestionWithWarning(message, Strings.Error, includeCancel: false);
+                DialogResult confirm = owner.MessageBoxDialog.ShowQuestionWithWarning(message, Strings.Error, cancelable: false);
                 if (confirm != DialogResult.Yes)
                 {
                     return;

@@ -1,6 +1,7 @@
 namespace FENLAVIK.UI.Controllers.Widgets.Driver.DriverParam
 {
     using System;
+    using System.Linq;
     using System.Windows.Forms;
 
     using FENLAVIK.Models.Data.Driver;
