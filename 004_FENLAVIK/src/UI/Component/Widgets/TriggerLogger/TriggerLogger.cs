@@ -322,22 +322,22 @@ namespace FENLAVIK.UI.Component.Widgets.TriggerLogger
 
         private void OnSaveSelected(object sender, EventArgs e)
         {
-            SaveSelectedToFile.InvokeSafe(this, EventArgs.Empty);
+            this.InvokeSafe(SaveSelectedToFile, this, EventArgs.Empty);
         }
 
         private void OnSaveClick(object sender, EventArgs e)
         {
-            SaveToFile.InvokeSafe(this, EventArgs.Empty);
+            this.InvokeSafe(SaveToFile, this, EventArgs.Empty);
         }
 
         private void OnLoadClick(object sender, EventArgs e)
         {
-            LoadFromFile.InvokeSafe(this, EventArgs.Empty);
+            this.InvokeSafe(LoadFromFile, this, EventArgs.Empty);
         }
 
         private void OnToggleButtonClick(object sender, EventArgs e)
         {
-            ToggleButtonClick.InvokeSafe(this, e);
+            this.InvokeSafe(ToggleButtonClick, this, e);
         }
 
         /// <summary>
@@ -392,7 +392,7 @@ namespace FENLAVIK.UI.Component.Widgets.TriggerLogger
 
             // Setting Checked from code, as SetChecked does, also raises this event, so handlers
             // see both user changes and their own updates.
-            ChannelEnabledStateChanged.InvokeSafe(this, new Tuple<TriggerLoggerChannelId, bool>(channelId, checkBox.Checked));
+            this.InvokeSafe(ChannelEnabledStateChanged, this, new Tuple<TriggerLoggerChannelId, bool>(channelId, checkBox.Checked));
         }
 
         /// <summary>

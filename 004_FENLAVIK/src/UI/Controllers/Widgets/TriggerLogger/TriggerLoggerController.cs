@@ -14,6 +14,7 @@ using FENLAVIK.UI.Views.Widgets.TriggerLogger.Channel;
 using FENLAVIK.Util.ComponentModel;
 using FENLAVIK.Util.Log;
 using FENLAVIK.Xml.Model.Layout.V2.Widgets;
+using PropertyValueChangedEventArgs = FENLAVIK.Util.ComponentModel.PropertyValueChangedEventArgs;
 
 namespace FENLAVIK.UI.Controllers.Widgets.TriggerLogger
 {

@@ -13,6 +13,10 @@ namespace FENLAVIK.UI.Model.Logging.TriggerLogger
         List<ITriggerLoggerChannelModel> Channels { get; }
         List<TriggerLoggerChannelId> ChannelsIds { get; }
         ITriggerLoggerChannelModel TriggerLoggerEventsChannel { get; }
+        /// <summary>
+        /// The data channel with that id; null for the sync events id.
+        /// </summary>
+        ITriggerLoggerChannelModel this[TriggerLoggerChannelId id] { get; }
 
         bool IsEnabled { get; }
         bool IsStarted { get; }
