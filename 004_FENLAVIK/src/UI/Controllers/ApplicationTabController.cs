@@ -262,6 +262,9 @@ namespace FENLAVIK.UI.Controllers
         private void ApplicationTabModel_WidgetAdded(object sender, Widget w)
         {
             IBasicControl control = ApplicationTabView.AddWidgetControl(w, ApplicationTabModel.Settings);
+            // A gauge widget has no control and stays in the model only.
+            if (control == null)
+                return;
             // The close menu removes the widget from the model; the control itself is disposed in
             // WidgetRemoved. The fuel and ignition references are cleared here because
             // WidgetRemoved does not touch them.
@@ -338,6 +341,8 @@ namespace FENLAVIK.UI.Controllers
             foreach (Widget w in (ApplicationTabModel.Tab.Widgets))
             {
                 IBasicControl control = ApplicationTabView.AddWidgetControl(w, ApplicationTabModel.Settings);
+                if (control == null)
+                    continue;
                 control.WidgetMenu.CloseClick += (s, e) =>
                 {
                     ApplicationTabModel.Tab.Widgets.Remove(w);

@@ -1,13 +1,11 @@
 using FENLAVIK.Models.Data.Table;
 using FENLAVIK.UI.Component.Widgets.Driver;
-using FENLAVIK.UI.Component.Widgets.Gauges;
 using FENLAVIK.UI.Component.Widgets.Histograms;
 using FENLAVIK.UI.Component.Widgets.MultiDro;
 using FENLAVIK.UI.Component.Widgets.Table;
 using FENLAVIK.UI.Component.Widgets.TriggerLogger;
 using FENLAVIK.UI.Controllers.Autotune;
 using FENLAVIK.UI.Controllers.Widgets.Driver;
-using FENLAVIK.UI.Controllers.Widgets.Gauges;
 using FENLAVIK.UI.Controllers.Widgets.Histograms;
 using FENLAVIK.UI.Controllers.Widgets.MultiDro;
 using FENLAVIK.UI.Controllers.Widgets.Table;
@@ -73,17 +71,12 @@ namespace FENLAVIK.UI.Component.Widgets {
                 return driver;
             }
 
+            /// <summary>
+            /// The gauge control (CustomGauge) is WPF and is not built, so a gauge widget gets no
+            /// control: the tab skips it and it stays in the layout.
+            /// </summary>
             public BasicControl Visit(GaugeWidget widget) {
-                // Gauge and histogram controls receive the widget directly as well as through
-                // their controller's model.
-                var gauge = new CustomGauge(ApplicationModel, widget);
-
-                var gaugeController = new GaugeController(gauge, new WidgetModel<GaugeWidget>());
-                // The widget is assigned to the model after construction because this controller
-                // takes no widget argument.
-                gaugeController.Model.Widget = widget;
-
-                return gauge;
+                return null;
             }
 
             public BasicControl Visit(HistogramWidget widget) {
@@ -117,7 +110,7 @@ namespace FENLAVIK.UI.Component.Widgets {
             }
 
             public BasicControl Visit(TriggerLoggerWidget widget) {
-                var triggerLogger = new TriggerLogger();
+                var triggerLogger = new TriggerLogger.TriggerLogger();
 
                 new TriggerLoggerController(triggerLogger, new TriggerLoggerWidgetModel(ApplicationModel), widget);
 

@@ -194,6 +194,9 @@ namespace FENLAVIK.UI.Views.Main
             this.InvokeIfRequired(() =>
             {
                 widgetControl = WidgetControlFactory.CreateWidget(widget, settings);
+                // A gauge widget has no control (see WidgetControlFactory), so nothing is added.
+                if (widgetControl == null)
+                    return;
                 widgetControls.Add(widgetControl);
                 mainPanel.Controls.Add(widgetControl);
                 // Index 0 puts the newest widget at the top of the z-order.

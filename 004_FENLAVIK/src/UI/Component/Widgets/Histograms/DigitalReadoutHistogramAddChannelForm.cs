@@ -35,9 +35,6 @@ namespace FENLAVIK.UI.Component.Widgets.Histograms
             MinimizeBox = false;
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
-            Padding = new Padding(8);
 
             List<DataLinkModel> dataLinkModels = new List<DataLinkModel>();
             if (applicationModel?.DeviceDataModel != null)
@@ -45,7 +42,7 @@ namespace FENLAVIK.UI.Component.Widgets.Histograms
                 dataLinkModels.AddRange(applicationModel.DeviceDataModel.AllDataLinks.Values.OrderBy(model => model.Name));
             }
 
-            var grid = new TableLayoutPanel { ColumnCount = 5, AutoSize = true, Dock = DockStyle.Top };
+            var grid = new TableLayoutPanel { ColumnCount = 5, AutoSize = true, Location = new Point(8, 8) };
             grid.Controls.Add(new Label { Text = "Channel", AutoSize = true }, 1, 0);
             grid.Controls.Add(new Label { Text = "Minimum", AutoSize = true }, 3, 0);
             grid.Controls.Add(new Label { Text = "Maximum", AutoSize = true }, 4, 0);
@@ -85,15 +82,18 @@ namespace FENLAVIK.UI.Component.Widgets.Histograms
                 maximumBoxes.Add(maximumBox);
             }
 
-            var okButton = new Button { Text = "OK" };
+            // The dialog is sized to the rows, with the buttons under them on the right.
+            Size gridSize = grid.GetPreferredSize(Size.Empty);
             var cancelButton = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
+            var okButton = new Button { Text = "OK" };
             okButton.Click += OkButton_Click;
-            var buttons = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft, Dock = DockStyle.Bottom, AutoSize = true };
-            buttons.Controls.Add(cancelButton);
-            buttons.Controls.Add(okButton);
+            ClientSize = new Size(Math.Max(gridSize.Width, 2 * cancelButton.Width + 8) + 16, gridSize.Height + cancelButton.Height + 24);
+            cancelButton.Location = new Point(ClientSize.Width - 8 - cancelButton.Width, gridSize.Height + 16);
+            okButton.Location = new Point(cancelButton.Left - 8 - okButton.Width, cancelButton.Top);
 
-            Controls.Add(buttons);
             Controls.Add(grid);
+            Controls.Add(okButton);
+            Controls.Add(cancelButton);
             AcceptButton = okButton;
             CancelButton = cancelButton;
         }
