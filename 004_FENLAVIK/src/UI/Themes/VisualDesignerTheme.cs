@@ -81,7 +81,7 @@ namespace FENLAVIK.UI.Themes {
 			grid.CommandsBackColor = PanelBack;
 			grid.CommandsBorderColor = Line;
 			grid.CommandsForeColor = Fore;
-			grid.DisabledItemForeColor = DisabledFore;
+			typeof(PropertyGrid).GetProperty("DisabledItemForeColor")?.SetValue(grid, DisabledFore); // absent from Mono's PropertyGrid
 			grid.HelpBackColor = Color.FromArgb(39, 45, 52);
 			grid.HelpBorderColor = Line;
 			grid.HelpForeColor = MutedFore;

@@ -83,7 +83,7 @@ namespace FENLAVIK.UI.Component.Widgets.Driver
             driverPropertyGrid.CommandsDisabledLinkColor = Theme.TextMuted;
             driverPropertyGrid.CommandsForeColor = Theme.TextSecondary;
             driverPropertyGrid.CommandsLinkColor = Theme.AccentTelemetry;
-            driverPropertyGrid.DisabledItemForeColor = Theme.TextMuted;
+            typeof(System.Windows.Forms.PropertyGrid).GetProperty("DisabledItemForeColor")?.SetValue(driverPropertyGrid, Theme.TextMuted); // absent from Mono's PropertyGrid
             driverPropertyGrid.Dock = DockStyle.Fill;
             driverPropertyGrid.HelpBackColor = Theme.SurfaceHeader;
             driverPropertyGrid.HelpForeColor = Theme.TextSecondary;
