@@ -52,14 +52,14 @@ namespace FENLAVIK.UI.Component.Main.StatusStrip
             ToolStripLabelControl tslTx = new ToolStripLabelControl();
             Tx = tslTx.CustomLabel;
             Tx.SetBackColor(Theme.StatusInactive);
-            Tx.SetImage(Resources.arrowupred24);
+            Tx.SetImage(Properties.Resources.arrowupred24);
             Tx.AdjustWidthToImageSize();
             Items.Add(tslTx);
 
             ToolStripLabelControl tslRx = new ToolStripLabelControl();
             Rx = tslRx.CustomLabel;
             Rx.SetBackColor(Theme.StatusInactive);
-            Rx.SetImage(Resources.arrowdownred24);
+            Rx.SetImage(Properties.Resources.arrowdownred24);
             Rx.AdjustWidthToImageSize();
             Items.Add(tslRx);
 
