@@ -61,9 +61,6 @@ namespace FENLAVIK.UI.Component.Main.StatusStrip
             clearButton.Click += (sender, e) => this.model.ClearAll();
             list.DrawItem += List_DrawItem;
 
-            // The handle is made now, on the UI thread, so model events from other threads can
-            // always be queued to it, even while the center is hidden.
-            if (!IsHandleCreated) { var handle = Handle; }
             this.model.NotificationAdded += Model_NotificationAdded;
             this.model.NotificationRemoved += Model_NotificationRemoved;
             this.model.NotificationsCleared += Model_NotificationsChanged;
@@ -99,7 +96,8 @@ namespace FENLAVIK.UI.Component.Main.StatusStrip
         }
 
         /// <summary>
-        /// An event that meets the center closing is dropped.
+        /// Queued to the window's UI thread. An event that comes before the window exists, or
+        /// while the center closes, is dropped; the next one reloads the whole list.
         /// </summary>
         private void RunOnUiThread(Action action)
         {
