@@ -11,6 +11,19 @@ namespace FENLAVIK.Properties
     {
         public static Settings Default { get; } = (Settings)Synchronized(new Settings());
 
+        /// <summary>
+        /// Sets every setting to its own value first: Mono's settings store writes a setting that was not set
+        /// as an empty value, which would replace its default at the next start.
+        /// </summary>
+        public override void Save()
+        {
+            foreach (SettingsProperty property in Properties)
+            {
+                this[property.Name] = this[property.Name];
+            }
+            base.Save();
+        }
+
         [UserScopedSetting]
         [DefaultSettingValue("Volt")]
         public MeasurementUnitType AnalogReadings
