@@ -127,6 +127,7 @@ namespace FENLAVIK.UI
             TaskDispatcherRegistry.INSTANCE.Init(SynchronizationContext.Current);
             this.UITaskDispatcher = TaskDispatcherRegistry.INSTANCE.GetHighSpeedDispatcher();
             InitializeComponent();
+            this.tabMenuStrip.MinimumSize = new Size(0, 30); // Mono's ToolStrip does not grow a flow layout to fit its items
             PixelLayoutScaling.Apply(this, "MainForm", true);
             // A stored value of zero or less means no saved width, so the designer default of 220
             // stays.
