@@ -49,6 +49,7 @@ namespace FENLAVIK.Diagnostics
         [DllImport("kernel32.dll")]
         private static extern uint GetCurrentThreadId();
 
+        private static readonly bool OnMono = Type.GetType("Mono.Runtime") != null; // no user32 or kernel32 there
         private const uint GR_GDIOBJECTS = 0;
         private const uint GR_USEROBJECTS = 1;
         private const uint HandleWarningThreshold = 8000;
@@ -130,7 +131,7 @@ namespace FENLAVIK.Diagnostics
             }
 
             // ---- UI-HANG WATCHDOG SETUP -------------------------------------------------------
-            uiNativeThreadId = GetCurrentThreadId();
+            uiNativeThreadId = OnMono ? 0 : GetCurrentThreadId();
             uiThread = Thread.CurrentThread;
             Interlocked.Exchange(ref lastUiTickUtcTicks, DateTime.UtcNow.Ticks);
             hangActive = false;
@@ -410,8 +411,8 @@ namespace FENLAVIK.Diagnostics
 
             using (Process proc = Process.GetCurrentProcess())
             {
-                user = GetGuiResources(proc.Handle, GR_USEROBJECTS);
-                gdi = GetGuiResources(proc.Handle, GR_GDIOBJECTS);
+                user = OnMono ? 0 : GetGuiResources(proc.Handle, GR_USEROBJECTS);
+                gdi = OnMono ? 0 : GetGuiResources(proc.Handle, GR_GDIOBJECTS);
                 handles = proc.HandleCount;
                 threads = proc.Threads.Count;
                 workingSet = proc.WorkingSet64;
