@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Ports;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -29,7 +28,7 @@ namespace EcuSim
     /// One simulated unit. Tables and drivers live in the model and take the program's writes, so
     /// GetTable, GetDriver and the hashes reflect them; StoreInNVM only acknowledges.
     /// </summary>
-    class Ecu
+    partial class Ecu
     {
         /// <summary>
         /// 10 Hz reports, as ProtocolService.ECU_FREQ_MS. With reporting off an empty report goes
@@ -45,10 +44,27 @@ namespace EcuSim
         private readonly DateTime started = DateTime.UtcNow;
         private readonly object writeLock = new object();
 
-        private SerialPort port;
+        private Stream port;
         private DateTime lastWrite = DateTime.MinValue;
         private volatile bool contacted;
         private volatile bool reporting;
+
+        /// <summary>
+        /// The links reported, in report order; each follows its own sine unless the unit's own
+        /// state holds a value for it (see stateValues).
+        /// </summary>
+        private readonly DataLinkModel[] links;
+
+        /// <summary>
+        /// Link values set by the unit's own state (status links, the throttle model), reported in
+        /// place of the link's sine.
+        /// </summary>
+        private readonly System.Collections.Concurrent.ConcurrentDictionary<ushort, float> stateValues = new System.Collections.Concurrent.ConcurrentDictionary<ushort, float>();
+
+        /// <summary>
+        /// The firmware version GetECUInfo reports.
+        /// </summary>
+        private string fwVersion;
 
         private class Request
         {
@@ -61,11 +77,17 @@ namespace EcuSim
             this.model = model;
             this.uuid = uuid;
             this.sendHash = sendHash;
+            links = model.AllDataLinks.Values.Where(l => l.Id != model.DUMMY_DATA_LINK_ID).OrderBy(l => l.Id).ToArray();
+            fwVersion = model.VersionInformation.FWVersion;
         }
 
-        public void Run(SerialPort serialPort, CancellationToken token)
+        /// <summary>
+        /// Answers on a byte stream (a serial port's BaseStream, or any duplex stream) until the
+        /// token is cancelled or the stream fails. A read that times out throws TimeoutException.
+        /// </summary>
+        public void Run(Stream stream, CancellationToken token)
         {
-            port = serialPort;
+            port = stream;
             Thread streamer = new Thread(() => StreamLoop(token)) { IsBackground = true };
             streamer.Start();
 
@@ -204,6 +226,7 @@ namespace EcuSim
                     Log("SetRTC {0:00}.{1:00}.{2} {3:00}:{4:00}", p[0], p[1], BitConverter.ToUInt16(p, 2), p[4], p[5]);
                     return new SetRTCResponse(Status(MessageStatus.Success)).ToArray();
                 }
+                return AnswerSys(r);
             }
             else if (cls == MessageClass.Reporting)
             {
@@ -236,20 +259,25 @@ namespace EcuSim
                     return AnswerDriver(r, BitConverter.ToUInt16(p, 0));
                 }
             }
-            else if (cls == MessageClass.DataLog && cmd == DataLogCommand.IsSupported)
+            else if (cls == MessageClass.DataLog)
             {
-                Log("DataLog.IsSupported: not supported");
-                return new IsSupportedResponse(new byte[] { MessageStatus.Failure, 0, 0, 0, 0 }).ToArray();
+                return AnswerDataLog(r);
             }
-            else if (cls == MessageClass.TriggerLogger && cmd == (byte)TriggerLoggerCommand.IsSupported)
+            else if (cls == MessageClass.TriggerLogger)
             {
-                Log("TriggerLogger.IsSupported: not supported");
-                return new TriggerLogger.IsSupportedResponse(Status(MessageStatus.Failure)).ToArray();
+                return AnswerTriggerLogger(r);
             }
             else if (cls == MessageClass.DBW)
             {
-                // SetDBWDuty expects no reply.
-                return null;
+                return AnswerDBW(r);
+            }
+            else if (cls == MessageClass.Faults)
+            {
+                return AnswerFaults(r);
+            }
+            else if (cls == MessageClass.FirmwareUpdate)
+            {
+                return AnswerFirmwareUpdate(r);
             }
 
             Log("request {0}/{1}: unsupported", cls, cmd);
@@ -382,14 +410,14 @@ namespace EcuSim
         }
 
         /// <summary>
-        /// "product\0model\0version\0fwVersion\0uuid\0hash\0", as GetECUInfoResponse splits it; an
-        /// empty hash means none.
+        /// "product\0model\0version\0fwVersion\0uuid\0hash\0features\0", as GetECUInfoResponse
+        /// splits it; an empty hash means none.
         /// </summary>
         private string Info()
         {
             DeviceDataInformationModel info = model.VersionInformation;
             string hash = sendHash ? model.GetOverallHash().ToString("X4") : "";
-            return string.Join("\0", info.ProductName, info.ModelName, info.Version, info.FWVersion, uuid, hash, "");
+            return string.Join("\0", info.ProductName, info.ModelName, info.Version, fwVersion, uuid, hash, Features(), "");
         }
 
         /// <summary>
@@ -476,13 +504,15 @@ namespace EcuSim
         /// </summary>
         private void StreamLoop(CancellationToken token)
         {
-            DataLinkModel[] links = model.AllDataLinks.Values.Where(l => l.Id != model.DUMMY_DATA_LINK_ID).OrderBy(l => l.Id).ToArray();
             while (!token.WaitHandle.WaitOne(REPORT_PERIOD_MS))
             {
                 if (!contacted)
                 {
                     continue;
                 }
+                TickDataLog();
+                TickFaults();
+                TickTriggerLogger();
                 if (reporting)
                 {
                     Write(new SendReportResponse(ReportPayload(links), ReportingVersion.V1, null).ToArray());
@@ -495,28 +525,56 @@ namespace EcuSim
         }
 
         /// <summary>
-        /// V1: status, count, then id and float per link. Each link follows its own slow sine
-        /// between 10 % and 90 % of its range (0..100 when the DEF gives none).
+        /// V1: status, count, then id and float per link, as LiveValue gives them.
         /// </summary>
-        private byte[] ReportPayload(DataLinkModel[] links)
+        private byte[] ReportPayload(DataLinkModel[] reported)
         {
-            double t = (DateTime.UtcNow - started).TotalSeconds;
             List<byte> payload = new List<byte>(Status(MessageStatus.Success));
-            payload.AddRange(BitConverter.GetBytes((ushort)links.Length));
-            for (int i = 0; i < links.Length; i++)
+            payload.AddRange(BitConverter.GetBytes((ushort)reported.Length));
+            foreach (DataLinkModel link in reported)
             {
-                float min = links[i].MinValue;
-                float max = links[i].MaxValue;
-                if (max <= min)
-                {
-                    min = 0;
-                    max = 100;
-                }
-                double sine = Math.Sin(2 * Math.PI * t / (10 + 2 * i) + i);
-                payload.AddRange(BitConverter.GetBytes(links[i].Id));
-                payload.AddRange(BitConverter.GetBytes((float)(min + (max - min) * (0.5 + 0.4 * sine))));
+                payload.AddRange(BitConverter.GetBytes(link.Id));
+                payload.AddRange(BitConverter.GetBytes(LiveValue(link.Id)));
             }
             return payload.ToArray();
+        }
+
+        /// <summary>
+        /// The link's value now: the one the unit's state holds, else the link's own slow sine
+        /// between 10 % and 90 % of its range (0..100 when the DEF gives none); 0 for a link the
+        /// unit does not report.
+        /// </summary>
+        internal float LiveValue(ushort id)
+        {
+            float held;
+            if (stateValues.TryGetValue(id, out held))
+            {
+                return held;
+            }
+            int i = Array.FindIndex(links, l => l.Id == id);
+            if (i < 0)
+            {
+                return 0;
+            }
+            float min = links[i].MinValue;
+            float max = links[i].MaxValue;
+            if (max <= min)
+            {
+                min = 0;
+                max = 100;
+            }
+            double t = (DateTime.UtcNow - started).TotalSeconds;
+            double sine = Math.Sin(2 * Math.PI * t / (10 + 2 * i) + i);
+            return (float)(min + (max - min) * (0.5 + 0.4 * sine));
+        }
+
+        /// <summary>
+        /// The id of the DEF's link with this data key (RPM, TPS, ...), or null.
+        /// </summary>
+        internal ushort? LinkByKey(DataLinkKey key)
+        {
+            DataLinkModel link = links.FirstOrDefault(l => key.Equals(l.DataKey));
+            return link?.Id;
         }
 
         #endregion

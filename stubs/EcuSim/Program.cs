@@ -8,6 +8,9 @@ using System.Threading;
 using FENLAVIK.IO;
 using FENLAVIK.Models;
 
+// The tests run the stand-in in their own process, on a stream instead of a serial port.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("FENLAVIK.Tests")]
+
 namespace EcuSim
 {
     static class Program
@@ -86,7 +89,7 @@ namespace EcuSim
                 Console.WriteLine("EcuSim: {0} / {1} / DEF {2} / FW {3} on {4}; {5} links, {6} tables, {7} drivers. Ctrl+C stops.",
                     model.VersionInformation.ProductName, model.VersionInformation.ModelName, model.VersionInformation.Version,
                     model.VersionInformation.FWVersion, portName, model.AllDataLinks.Count, model.AllTables.Count, model.AllDrivers.Count);
-                ecu.Run(port, stop.Token);
+                ecu.Run(port.BaseStream, stop.Token);
             }
             return 0;
         }
