@@ -890,7 +890,7 @@ namespace FENLAVIK.UI.Component.TreeView
         /// </summary>
         private void HideNativeNavigationScrollBar()
         {
-            if (this.treeView.IsHandleCreated && Environment.OSVersion.Platform != PlatformID.Unix) // no user32 under Mono
+            if (this.treeView.IsHandleCreated && Type.GetType("Mono.Runtime") == null) // no user32 under Mono
                 ShowScrollBar(this.treeView.Handle, SB_VERT, false);
         }
 

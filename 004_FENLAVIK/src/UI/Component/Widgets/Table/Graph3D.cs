@@ -153,7 +153,7 @@ namespace FENLAVIK.UI.Component.Widgets.Table
 
         private static Control GetControlUnderPointer(Point screenPoint)
         {
-            IntPtr handle = Environment.OSVersion.Platform == PlatformID.Unix ? IntPtr.Zero : WindowFromPoint(screenPoint); // no user32 under Mono
+            IntPtr handle = Type.GetType("Mono.Runtime") != null ? IntPtr.Zero : WindowFromPoint(screenPoint); // no user32 under Mono
             if (handle == IntPtr.Zero)
                 return null;
 

@@ -58,7 +58,7 @@ namespace FENLAVIK.UI.Controllers.Settings.KeyboardShortcuts
                 {
                     var keyCombo = keyCombos[i];
 
-                    char displayKey = System.Environment.OSVersion.Platform == System.PlatformID.Unix ? (char)0 : (char)MapVirtualKey((uint)keyCombo.KeyValue, MAPVK_VK_TO_CHAR); // no user32 under Mono: the key name is used
+                    char displayKey = System.Type.GetType("Mono.Runtime") != null ? (char)0 : (char)MapVirtualKey((uint)keyCombo.KeyValue, MAPVK_VK_TO_CHAR); // no user32 under Mono: the key name is used
 
                     if (i > 0)
                     {
