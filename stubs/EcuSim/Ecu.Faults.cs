@@ -78,13 +78,13 @@ namespace EcuSim
                 }
                 if (r.Command == FaultsCommand.GetOccurrence && p.Length >= 2)
                 {
-                    // Past the last record: InvalidParam, which the program reads as end of history.
+                    // Newest first; past the oldest: InvalidParam, which the program reads as end of history.
                     ushort ordinal = BitConverter.ToUInt16(p, 0);
                     if (ordinal >= faultRecords.Count)
                     {
                         return Reply(r, MessageStatus.InvalidParam);
                     }
-                    byte[] record = faultRecords[ordinal];
+                    byte[] record = faultRecords[faultRecords.Count - 1 - ordinal];
                     return new FaultsGetOccurrenceResponse(Status(MessageStatus.Success).Concat(U16(ordinal)).Concat(U16(record.Length)).Concat(record).ToArray()).ToArray();
                 }
                 if (r.Command == FaultsCommand.Clear)

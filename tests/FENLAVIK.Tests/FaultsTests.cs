@@ -47,7 +47,7 @@ namespace FENLAVIK.Tests
                 Assert.Empty(failures);
                 Assert.DoesNotContain(report.Summary, e => e.IsActive || e.Count > 0);
                 Assert.True(report.Summary.Single(e => e.Code == 901).Lifetime >= 1);
-                Assert.Equal(FaultRecordType.Clear, report.Records.Last().Type);
+                Assert.Equal(FaultRecordType.Clear, report.Records.First().Type);
                 Assert.True(SpinWait.SpinUntil(() => faults.ActiveCodes.Count == 0, 5000));
             }
         }
