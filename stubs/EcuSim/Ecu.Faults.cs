@@ -145,6 +145,7 @@ namespace EcuSim
                     w.Passing = passing;
                 }
 
+                // Battery low: the engine stalls (RPM 0) while it lasts.
                 if (watches[1].Passing != stalled)
                 {
                     stalled = watches[1].Passing;
