@@ -217,6 +217,8 @@ namespace FENLAVIK.UI.Controllers.Tools
             else
             {
                 message = "Update failed.\n" + status;
+                ApplicationModel.ProtocolService.SetReportingState(true);
+                ApplicationModel.ProtocolService.EnableDeviceChannelTimeout();
                 Logger.LogError("{0}:{1}:{2}", nameof(FirmwareUpdateController), nameof(Finish), message);
                 View.UpdateProgress("Update failed.", 0, FWImageFile.FirmwareData.Size);
                 View.MessageBoxDialog.DisplayError(message, TITLE);
@@ -260,6 +262,8 @@ namespace FENLAVIK.UI.Controllers.Tools
             {
                 ApplicationModel.ProtocolService.MessageFrameReceived -= ProtocolService_MessageFrameReceived;
                 ApplicationModel.ProtocolService.StopFirmwareUpdate();
+                ApplicationModel.ProtocolService.SetReportingState(true);
+                ApplicationModel.ProtocolService.EnableDeviceChannelTimeout();
             }
 
             Model.PropertyChanged -= Model_PropertyChanged;
