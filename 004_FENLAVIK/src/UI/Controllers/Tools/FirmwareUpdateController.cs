@@ -217,11 +217,11 @@ namespace FENLAVIK.UI.Controllers.Tools
             else
             {
                 message = "Update failed.\n" + status;
-                ApplicationModel.ProtocolService.SetReportingState(true);
-                ApplicationModel.ProtocolService.EnableDeviceChannelTimeout();
                 Logger.LogError("{0}:{1}:{2}", nameof(FirmwareUpdateController), nameof(Finish), message);
                 View.UpdateProgress("Update failed.", 0, FWImageFile.FirmwareData.Size);
                 View.MessageBoxDialog.DisplayError(message, TITLE);
+                ApplicationModel.ProtocolService.SetReportingState(true);
+                ApplicationModel.ProtocolService.EnableDeviceChannelTimeout();
             }
         }
 
