@@ -220,6 +220,8 @@ namespace FENLAVIK.UI.Controllers.Tools
                 Logger.LogError("{0}:{1}:{2}", nameof(FirmwareUpdateController), nameof(Finish), message);
                 View.UpdateProgress("Update failed.", 0, FWImageFile.FirmwareData.Size);
                 View.MessageBoxDialog.DisplayError(message, TITLE);
+                ApplicationModel.ProtocolService.SetReportingState(true);
+                ApplicationModel.ProtocolService.EnableDeviceChannelTimeout();
             }
         }
 
@@ -260,6 +262,8 @@ namespace FENLAVIK.UI.Controllers.Tools
             {
                 ApplicationModel.ProtocolService.MessageFrameReceived -= ProtocolService_MessageFrameReceived;
                 ApplicationModel.ProtocolService.StopFirmwareUpdate();
+                ApplicationModel.ProtocolService.SetReportingState(true);
+                ApplicationModel.ProtocolService.EnableDeviceChannelTimeout();
             }
 
             Model.PropertyChanged -= Model_PropertyChanged;
