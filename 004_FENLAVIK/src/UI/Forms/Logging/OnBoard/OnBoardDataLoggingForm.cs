@@ -267,6 +267,8 @@ namespace FENLAVIK.UI.Forms.Logging.OnBoard
         {
             TabControl.Enabled = information.IsSupported;
             frequencies.Items.AddRange(information.AvailableFrequencies.ConvertAll(val => (object)val).ToArray());
+            // The configuration can have been shown before its frequency was in the list.
+            UpdateConfiguration(Configuration);
         }
         void UpdateConfiguration(DataLoggingConfiguration configuration)
         {
