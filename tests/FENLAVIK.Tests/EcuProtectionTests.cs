@@ -1,0 +1,121 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using AdvancedWizardControl.Wizard;
+using FENLAVIK.Comms.Messages.Enumerations.Status;
+using FENLAVIK.Comms.Messages.Sys;
+using FENLAVIK.Comms.Messages.Tables;
+using FENLAVIK.IO;
+using FENLAVIK.Models;
+using FENLAVIK.Models.Data.DataLink;
+using FENLAVIK.Models.Data.Table;
+using FENLAVIK.UI.Wizards.Calibrations.DBW;
+using Xunit;
+
+namespace FENLAVIK.Tests
+{
+    /// <summary>
+    /// Password lock, factory reset and the drive-by-wire wizard against the ECU stand-in.
+    /// </summary>
+    public class EcuProtectionTests
+    {
+        [Fact]
+        public void UnitKeepsItsLockAndRefusesAWrongPassword()
+        {
+            using (var link = new EcuLink())
+            {
+                var controller = link.Model.PWProtectionController;
+                Assert.True(SpinWait.SpinUntil(() => controller.State != null, 10000));
+                Assert.False(controller.State.IsLocked);
+
+                Assert.True(controller.SetState(true, false, "secret", "Tuner Joe, 555-0100").IsSuccessful);
+                Assert.True(SpinWait.SpinUntil(() => controller.State.IsLocked, 10000));
+                Assert.Equal("Tuner Joe, 555-0100", controller.State.TunerContact);
+
+                var wrong = controller.SetState(false, false, "guess", "");
+                Assert.False(wrong.IsSuccessful);
+                Assert.Equal(MessageStatus.InvalidParam.Name, wrong.Message);
+
+                Assert.True(controller.SetState(false, false, "secret", "").IsSuccessful);
+                Assert.True(SpinWait.SpinUntil(() => !controller.State.IsLocked, 10000));
+            }
+        }
+
+        [Fact]
+        public void FactoryResetBringsBackTheDefsTableValues()
+        {
+            using (var link = new EcuLink())
+            {
+                var table = link.Model.DeviceDataModel.GetTableModel(4608);
+                float factory = table.Output[0];
+                table.Output[0] = factory + 10;
+                table.Store();
+                Assert.Equal(factory + 10, ReadFromUnit(link, table).Output[0]);
+
+                var response = link.Model.ProtocolService.SendMessageFrame(new FactoryResetRequest()).AwaitResponse() as FactoryResetResponse;
+                Assert.True(response.Status.IsSuccessful());
+                // The unit restarts; the program reconnects and reads the changed table afresh.
+                Assert.True(SpinWait.SpinUntil(() => table.Output[0] == factory, 30000));
+            }
+        }
+
+        [Fact]
+        public void DbwWizardMinMaxStepWritesThePositionTables()
+        {
+            using (var link = new EcuLink())
+            {
+                var model = link.Model.DeviceDataModel;
+                DataLinkModel Link(DataLinkKey key) => model.GetDataLinkModelForSource(key);
+                TableModel Table(TableKey key) => model.GetTableModelForSource(key);
+                Assert.True(link.Model.CanPerformOperation(UI.Model.Main.AppOperation.DBWAutoCalib).IsSuccessful);
+
+                using (var wizard = new DBWCalibrationWizard(link.Model,
+                    Link(DataLinkKey.PPS1_RAW), Link(DataLinkKey.PPS2_RAW), Link(DataLinkKey.TPPS1_RAW), Link(DataLinkKey.TPPS2_RAW),
+                    Link(DataLinkKey.PPS1_VAL), Link(DataLinkKey.PPS2_VAL), Link(DataLinkKey.TPPS1_VAL), Link(DataLinkKey.TPPS2_VAL),
+                    Link(DataLinkKey.DBW_PWM), Link(DataLinkKey.DBW_BATT_V_MULT),
+                    Table(TableKey.PPS1_HRT), Table(TableKey.PPS2_HRT), Table(TableKey.TPPS1_HRT), Table(TableKey.TPPS2_HRT),
+                    Table(TableKey.DBW_FRICTION_COMP_TBL), Table(TableKey.DBW_SPRING_COMP_TBL)))
+                {
+                    float before = ReadFromUnit(link, Table(TableKey.TPPS1_HRT)).Input0[0];
+                    var stored = new ManualResetEventSlim();
+                    // The controller stores TPPS1, TPPS2, PPS1 and PPS2 in that order.
+                    Table(TableKey.PPS2_HRT).Persisted += (s, e) => stored.Set();
+                    var pwm = Link(DataLinkKey.DBW_PWM);
+                    wizard.Show();
+                    // Pedal released, Next; pedal pressed, Next: the throttle sweep starts.
+                    var pages = wizard.Controls.OfType<AdvancedWizard>().Single();
+                    pages.ClickNext();
+                    pages.ClickNext();
+                    Assert.True(Pump(() => stored.IsSet, 30000));
+                    // Closed once the friction/spring sweep has begun closing the throttle; closing stops it.
+                    Assert.True(Pump(() => pwm.Value == 0, 5000) && Pump(() => pwm.Value < 0, 5000));
+                    wizard.Close();
+
+                    // The sweep met the open and closed stops: TPPS1 rises with the throttle, TPPS2 falls.
+                    var tpps1 = ReadFromUnit(link, Table(TableKey.TPPS1_HRT));
+                    Assert.NotEqual(before, tpps1.Input0[0]);
+                    Assert.True(tpps1.Input0[0] < tpps1.Input0[15]);
+                    Assert.Equal(new[] { 0f, 100f }, new[] { tpps1.Output[0], tpps1.Output[15] });
+                    var tpps2 = ReadFromUnit(link, Table(TableKey.TPPS2_HRT));
+                    Assert.Equal(new[] { 100f, 0f }, new[] { tpps2.Output[0], tpps2.Output[15] });
+                }
+            }
+        }
+
+        /// <summary>Waits for the condition while the UI thread's messages are handled.</summary>
+        private static bool Pump(Func<bool> condition, int timeoutMs)
+        {
+            return SpinWait.SpinUntil(() => { Application.DoEvents(); return condition(); }, timeoutMs);
+        }
+
+        /// <summary>The table as the unit answers GetTable now.</summary>
+        private static TableModel ReadFromUnit(EcuLink link, TableModel table)
+        {
+            var response = (GetTableResponse)link.Model.ProtocolService.SendEntityMessageRequest(new GetTableRequest(table));
+            var copy = new DeviceDataModel(null, new FileSource(EcuLink.SampleDef)).GetTableModel(table.Id);
+            copy.Deserialize(response.SerializedTable);
+            return copy;
+        }
+    }
+}
