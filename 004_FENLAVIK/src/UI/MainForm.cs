@@ -130,10 +130,14 @@ namespace FENLAVIK.UI
             this.tabMenuStrip.MinimumSize = new Size(0, 30); // Mono's ToolStrip does not grow a flow layout to fit its items
             PixelLayoutScaling.Apply(this, "MainForm", true);
             // A stored value of zero or less means no saved width, so the designer default of 220
-            // stays.
+            // stays and is the width to restore.
             if (FENLAVIK.Properties.Settings.Default.AutohideLeftPanelSplitterDistance > 0)
             {
                 this.splitContainer.SplitterDistance = FENLAVIK.Properties.Settings.Default.AutohideLeftPanelSplitterDistance;
+            }
+            else
+            {
+                FENLAVIK.Properties.Settings.Default.AutohideLeftPanelSplitterDistance = this.splitContainer.SplitterDistance;
             }
             String fileText = String.Empty;
 
@@ -309,7 +313,9 @@ namespace FENLAVIK.UI
 
         private void DataTree_MouseLeave(object sender, EventArgs e)
         {
-            if (this.autoHide)
+            // Moving onto one of the tree's own controls also raises MouseLeave, so the tree
+            // collapses only once the pointer is outside it.
+            if (this.autoHide && !this.dataTree.ClientRectangle.Contains(this.dataTree.PointToClient(Control.MousePosition)))
             {
                 // Collapses only when auto-hide is on. The handler is detached so the 20-pixel
                 // width is never saved as the preferred distance.
@@ -322,17 +328,24 @@ namespace FENLAVIK.UI
         private void DataTree_SizeChanged(object sender, EventArgs e)
         {
             // Runs on every size change of the tree, including user splitter drags, and writes the
-            // settings to disk each time.
-            FENLAVIK.Properties.Settings.Default.AutohideLeftPanelSplitterDistance = this.splitContainer.SplitterDistance;
-            FENLAVIK.Properties.Settings.Default.Save();
+            // settings to disk each time. With auto-hide on the program collapses and restores the
+            // tree, so only a width set with it off is the one to restore.
+            if (!this.autoHide)
+            {
+                FENLAVIK.Properties.Settings.Default.AutohideLeftPanelSplitterDistance = this.splitContainer.SplitterDistance;
+                FENLAVIK.Properties.Settings.Default.Save();
+            }
         }
 
         private void DataTree_MouseEnter(object sender, EventArgs e)
         {
-            // Always restores the saved distance, even when auto-hide is off. In that case the
-            // saved value is normally the current one, so nothing visibly moves.
+            // Restores the saved distance only when auto-hide is on; with it off the tree keeps the
+            // width the user gave it.
             this.dataTree.SizeChanged -= DataTree_SizeChanged;
-            this.splitContainer.SplitterDistance = FENLAVIK.Properties.Settings.Default.AutohideLeftPanelSplitterDistance;
+            if (this.autoHide)
+            {
+                this.splitContainer.SplitterDistance = FENLAVIK.Properties.Settings.Default.AutohideLeftPanelSplitterDistance;
+            }
             this.dataTree.SizeChanged += DataTree_SizeChanged;
         }
 
