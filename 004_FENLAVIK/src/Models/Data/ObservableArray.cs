@@ -7,16 +7,32 @@ namespace FENLAVIK.Models.Data
 {
     /// <summary>
     /// A fixed-length array that reports value changes and remembers which indices changed since
-    /// the last ResetDirtyFlags. With EventsEnabled false, changes are still tracked but not raised.
+    /// the last ResetDirtyFlags. With EventsEnabled false, changes are still tracked but not raised;
+    /// switching events back on raises them as one event.
     /// </summary>
     public class ObservableArray<T> : IEnumerable<T>
     {
         private T[] values;
         private bool[] dirty;
+        private List<ArrayValueChange<T>> held = new List<ArrayValueChange<T>>();
+        private bool eventsEnabled = true;
 
         public event ArrayValuesChangedEventHandler<T> ArrayValuesChanged;
 
-        public bool EventsEnabled { get; set; } = true;
+        public bool EventsEnabled
+        {
+            get { return eventsEnabled; }
+            set
+            {
+                eventsEnabled = value;
+                if (value && held.Count > 0)
+                {
+                    var changes = held;
+                    held = new List<ArrayValueChange<T>>();
+                    OnArrayValuesChanged(changes);
+                }
+            }
+        }
 
         public ObservableArray(int length)
         {
@@ -118,6 +134,10 @@ namespace FENLAVIK.Models.Data
             if (EventsEnabled)
             {
                 ArrayValuesChanged?.Invoke(this, new ArrayValuesChangedEventArgs<T>(changes));
+            }
+            else
+            {
+                held.AddRange(changes);
             }
         }
     }

@@ -1765,13 +1765,6 @@ namespace FENLAVIK.UI.Component.Widgets.Table
                         // unselected neighbours, and only for Q/W/A/S.
                         this.ApplyDataGridSelectedCellDrag(selectedCells, e.KeyCode);
                     }
-
-                    if (valueFromMessageBox)
-                    {
-                        // At this point actual cell has been updated ... just need to update label
-                        KeyEventArgs enterKey = new KeyEventArgs(Keys.Return);
-                        this.DataGridView_KeyUp(this, enterKey);
-                    }
                 }
                 finally
                 {
@@ -1780,6 +1773,14 @@ namespace FENLAVIK.UI.Component.Widgets.Table
                     this.DataModel.Output.EventsEnabled = true;
                     this.DataModel.Input0.EventsEnabled = true;
                     this.DataModel.Input1.EventsEnabled = true;
+                }
+
+                // After the events above, so the save below commits the edit as one undo step.
+                if (valueFromMessageBox)
+                {
+                    // At this point actual cell has been updated ... just need to update label
+                    KeyEventArgs enterKey = new KeyEventArgs(Keys.Return);
+                    this.DataGridView_KeyUp(this, enterKey);
                 }
             } // if ( valueSet )
 

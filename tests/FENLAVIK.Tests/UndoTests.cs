@@ -1,0 +1,32 @@
+using FENLAVIK.Models.Data.Table;
+using Xunit;
+
+namespace FENLAVIK.Tests
+{
+    public class UndoTests
+    {
+        [Fact]
+        public void KeyEditOfA2dTableMadeWithEventsOffIsOneUndoStep()
+        {
+            using (var link = new EcuLink())
+            {
+                TableModel fuel = link.Model.DeviceDataModel.GetTableModel(4352);
+                var undo = link.Model.UndoService;
+                float before = fuel.Output[9];
+
+                // As Table2dControl does for W: events off while the selected cells step, on again,
+                // then saved on key up.
+                fuel.Output.EventsEnabled = fuel.Input0.EventsEnabled = fuel.Input1.EventsEnabled = false;
+                fuel.Output[9] = before + fuel.IncrementValue;
+                fuel.Output.EventsEnabled = fuel.Input0.EventsEnabled = fuel.Input1.EventsEnabled = true;
+                fuel.Save();
+
+                Assert.True(undo.CanUndo);
+                undo.Undo();
+                Assert.Equal(before, fuel.Output[9]);
+                undo.Redo();
+                Assert.Equal(before + fuel.IncrementValue, fuel.Output[9]);
+            }
+        }
+    }
+}
