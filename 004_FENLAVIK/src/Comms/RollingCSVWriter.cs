@@ -24,7 +24,7 @@ namespace FENLAVIK.Comms
         private StreamWriter Stream { get; set; }
         public int LineCount { get; private set; }
         public int MaxLines { get; set; }
-        public string Delimiter { get; private set; } = ",";
+        public string Delimiter { get; set; } = ",";
         public string[] Headers { get; set; }
 
         public RollingCSVWriter(int maxLines)
@@ -150,8 +150,11 @@ namespace FENLAVIK.Comms
             // Load the csv into the output vals dictionary
             using (var reader = new StreamReader(source.Open()))
             {
-                // always take the first line as the headers
-                var header = reader.ReadLine().Split(Delimiter.ToCharArray());
+                // always take the first line as the headers; the character after the time header is
+                // the delimiter the log was written with
+                var headerLine = reader.ReadLine();
+                var delimiter = headerLine.Substring(TIME_HEADER.Length, 1).ToCharArray();
+                var header = headerLine.Split(delimiter);
                 for (var i = 0; i < header.Length; i++)
                 {
                     header[i] = header[i].Trim();
@@ -174,7 +177,7 @@ namespace FENLAVIK.Comms
 
                     while(line != null)
                     {
-                        var lineItems = line.Split(Delimiter.ToCharArray());
+                        var lineItems = line.Split(delimiter);
                         
                         if(lineItems.Length > 0)
                         {

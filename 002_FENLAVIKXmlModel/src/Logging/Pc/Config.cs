@@ -22,6 +22,11 @@ namespace FENLAVIK.Xml.Model.Logging.Pc
 	public class Config
 	{
 		#region Properties
+		/// <summary>
+		/// Keeps whitespace in the elements, so a Tab delimiter is read back as a tab.
+		/// </summary>
+		[XmlAttribute("space", Namespace = "http://www.w3.org/XML/1998/namespace")]
+		public string Space { get; set; } = "preserve";
 		[XmlElement("ProductName")]
 		public string ProductName {get; set;}
 		[XmlElement("ModelName")]

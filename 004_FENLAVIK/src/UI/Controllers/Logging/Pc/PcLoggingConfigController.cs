@@ -36,7 +36,7 @@ namespace FENLAVIK.UI.Controllers.Logging.Pc
             var delimiter = Delimiters.Comma;
 
             foreach (var d in delimiters) {
-                if (Model.LoggingConfig.DefaultConfig.Delimiter.Equals(d)) {
+                if (Model.LoggingConfig.DefaultConfig.Delimiter.Equals(((char)d).ToString())) {
                     delimiter = d;
                     break;
                 }

@@ -237,6 +237,7 @@ namespace FENLAVIK.UI.Model.Logging.Pc
                 var headers = new List<string> { MARKER_HEADER };
                 headers.AddRange(channels.Select(channel => channel.Name));
                 Writer.Headers = headers.ToArray();
+                Writer.Delimiter = LoggingConfig.DefaultConfig.Delimiter;
                 Writer.Save(folder);
                 SampleTimer.Change(0, GetPeriodMs());
             }
