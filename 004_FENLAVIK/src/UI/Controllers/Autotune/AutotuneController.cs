@@ -15,10 +15,12 @@ namespace FENLAVIK.UI.Controllers.Autotune
 
         public IAutotuneView View { get; set; }
         public IAutotuneModel Model { get; set; }
+        private TableModel TableModel { get; set; }
         public AutotuneController(IAutotuneView view, IAutotuneModel model, TableModel tableModel)
         {
             this.View = view;
             this.Model = model;
+            this.TableModel = tableModel;
             View.DataModelChanging += View_DataModelChanging;
             View.DataModelChanged += View_DataModelChanged;
             View.Disposed += View_Disposed;
@@ -49,6 +51,7 @@ namespace FENLAVIK.UI.Controllers.Autotune
 
         private void View_DataModelChanged(object sender, TableModel e)
         {
+            this.TableModel = e;
             // A null table leaves the feedback handlers detached.
             if (e != null)
             {
@@ -66,6 +69,12 @@ namespace FENLAVIK.UI.Controllers.Autotune
             if(e.PropertyName.Equals("Started") && !Model.Started)
             {
                 View.AutotuneFeedbackUpdate(ChrosshairFeedback.Normal);
+            }
+            // Start reads the saved settings again, so the shown table is checked again as a target.
+            else if (e.PropertyName.Equals("Started"))
+            {
+                View_DataModelChanging(this, TableModel);
+                View_DataModelChanged(this, TableModel);
             }
         }
 

@@ -215,9 +215,31 @@ namespace FENLAVIK.UI.Model.Autotune
         }
 
         /// <summary>
+        /// A step may not take the cell further than the max neighbour variation from a cell next
+        /// to it (left, right, above or below); a step that narrows the difference is allowed.
+        /// </summary>
+        private bool WithinNeighborVariation(int x, int y, float value)
+        {
+            float current = FuellingTable.Output[(y * FuellingTable.Cols) + x];
+            foreach (var cell in new[] { Tuple.Create(x - 1, y), Tuple.Create(x + 1, y), Tuple.Create(x, y - 1), Tuple.Create(x, y + 1) })
+            {
+                if (cell.Item1 >= 0 && cell.Item1 < FuellingTable.Cols && cell.Item2 >= 0 && cell.Item2 < FuellingTable.Rows)
+                {
+                    float neighbour = FuellingTable.Output[(cell.Item2 * FuellingTable.Cols) + cell.Item1];
+                    if (Math.Abs(value - neighbour) > Preferences.MaxNeighborVariation && Math.Abs(value - neighbour) > Math.Abs(current - neighbour))
+                    {
+                        return false;
+                    }
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
         /// One step: corrects the current cell by one step size when the engine has stayed near
-        /// its centre since the previous step, runs inside the limits and the error is outside the
-        /// deadband. A negative error is lean and adds fuel.
+        /// its centre since the previous step, runs inside the limits, the error is outside the
+        /// deadband and the step keeps within the max neighbour variation. A negative error is
+        /// lean and adds fuel.
         /// </summary>
         private void StepTimer_Elapsed(object state)
         {
@@ -247,7 +269,10 @@ namespace FENLAVIK.UI.Model.Autotune
                         {
                             float value = FuellingTable.Output[index];
                             value += error < 0 ? Preferences.StepSize : -Preferences.StepSize;
-                            change = new Tuple<int, int, float>(x, y, value);
+                            if (WithinNeighborVariation(x, y, value))
+                            {
+                                change = new Tuple<int, int, float>(x, y, value);
+                            }
                         }
                     }
                     insideCell = true;
