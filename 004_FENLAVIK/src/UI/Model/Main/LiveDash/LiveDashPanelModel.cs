@@ -28,7 +28,7 @@ namespace FENLAVIK.UI.Model.Main.LiveDash
             ResolveChannels();
         }
 
-        private IApplicationModel ApplicationModel { get; set; }
+        public IApplicationModel ApplicationModel { get; private set; }
 
         public IReadOnlyList<LiveDashChannel> Channels
         {
