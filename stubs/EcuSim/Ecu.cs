@@ -59,7 +59,7 @@ namespace EcuSim
         /// Link values set by the unit's own state (status links, the throttle model), reported in
         /// place of the link's sine.
         /// </summary>
-        private readonly System.Collections.Concurrent.ConcurrentDictionary<ushort, float> stateValues = new System.Collections.Concurrent.ConcurrentDictionary<ushort, float>();
+        internal readonly System.Collections.Concurrent.ConcurrentDictionary<ushort, float> stateValues = new System.Collections.Concurrent.ConcurrentDictionary<ushort, float>();
 
         /// <summary>
         /// The firmware version GetECUInfo reports.

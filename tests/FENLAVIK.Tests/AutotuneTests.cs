@@ -1,8 +1,5 @@
-using System.Collections.Concurrent;
 using System.IO;
-using System.Reflection;
 using System.Threading;
-using EcuSim;
 using FENLAVIK.Models.Autotune;
 using FENLAVIK.Models.Data.DataLink;
 using FENLAVIK.UI.Component.Widgets;
@@ -40,7 +37,7 @@ namespace FENLAVIK.Tests
 
                     // The engine holds the centre of cell (2, 2), 58 with neighbours 54, 62, 53 and
                     // 63, running lean: each step adds 1 until 60 would be 7 from 53.
-                    var state = (ConcurrentDictionary<ushort, float>)typeof(Ecu).GetField("stateValues", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(link.Ecu);
+                    var state = link.Ecu.stateValues;
                     state[rpm] = 2500;
                     state[map] = 60;
                     state[tps] = 50;

@@ -37,6 +37,10 @@ namespace FENLAVIK.Tests
                     logging.SendStopRequest();
                     // The program reads the logs again once the unit is idle.
                     Assert.True(SpinWait.SpinUntil(() => logging.IsIdle && logging.Logs.Count == 1 && logging.Logs[0].NumEntries >= 20, 10000));
+                    // A summary asked while recording may arrive after the stop; one asked now is final.
+                    var listed = logging.Logs;
+                    logging.SendGetLogsSummaryRequest();
+                    Assert.True(SpinWait.SpinUntil(() => !ReferenceEquals(logging.Logs, listed), 10000));
                     var log = logging.Logs[0];
                     Assert.Equal(3, log.NumChannels);
                     Assert.True(log.DurationSec > 0);
