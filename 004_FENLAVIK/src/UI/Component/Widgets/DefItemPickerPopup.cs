@@ -162,6 +162,16 @@ namespace FENLAVIK.UI.Component.Widgets
             return button;
         }
 
+        /// <summary>
+        /// Mono's ContainerControl offers every key to all ToolStripMenuItems, which cast the
+        /// search box's top-level control (the drop-down, not a Form) to Form and throw; there no
+        /// key is a command key here.
+        /// </summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            return Type.GetType("Mono.Runtime") == null && base.ProcessCmdKey(ref msg, keyData);
+        }
+
         private void SearchBox_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode != Keys.Escape)

@@ -142,7 +142,9 @@ namespace FENLAVIK.UI.Views.Main
             // from ItemSelected) find nothing left to close.
             canvasPickerDropDown = null;
             dropDown.Close();
-            dropDown.Dispose();
+            // Mono keeps a closed drop-down as its keyboard capture and reads its handle on the
+            // next click, so there it is left undisposed, as one that closes by itself.
+            if (Type.GetType("Mono.Runtime") == null) dropDown.Dispose();
         }
 
         /// <summary>

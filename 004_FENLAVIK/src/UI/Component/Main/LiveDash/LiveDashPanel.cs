@@ -638,7 +638,9 @@ namespace FENLAVIK.UI.Component.Main.LiveDash
             // and close requests that come back in find nothing left to close.
             this.dataLinkPickerDropDown = null;
             dropDown.Close();
-            dropDown.Dispose();
+            // Mono keeps a closed drop-down as its keyboard capture and reads its handle on the
+            // next click, so there it is left undisposed, as one that closes by itself.
+            if (Type.GetType("Mono.Runtime") == null) dropDown.Dispose();
         }
 
         private void MoveTile(LiveDashTile tile, int delta)

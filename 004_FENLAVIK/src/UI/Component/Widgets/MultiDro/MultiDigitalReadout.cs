@@ -398,7 +398,9 @@ namespace FENLAVIK.UI.Component.Widgets.MultiDro
                 // close see no picker and do not dispose it twice.
                 dataLinkPickerDropDown = null;
                 dropDown.Close();
-                dropDown.Dispose();
+                // Mono keeps a closed drop-down as its keyboard capture and reads its handle on the
+                // next click, so there it is left undisposed, as one that closes by itself.
+                if (Type.GetType("Mono.Runtime") == null) dropDown.Dispose();
             }
         }
 
