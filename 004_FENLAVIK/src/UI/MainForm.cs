@@ -273,7 +273,7 @@ namespace FENLAVIK.UI
                     object.ReferenceEquals(this.currentItem, this.FaultsTab.TabToolStripItem))
                 {
                     if (this.tabMenuStrip.Items.Count > 0)
-                        this.tabMenuStrip.Items[0].PerformClick();
+                        ClickTab(this.tabMenuStrip.Items[0]);
                 }
             };
         }
@@ -294,6 +294,8 @@ namespace FENLAVIK.UI
                 if (this.currentItem != null) this.currentItem.Checked = false;
                 this.currentItem = clickedItem;
                 if (this.currentItem != null) this.currentItem.Checked = true;
+                // Mono leaves the focus on the tab just taken out of the panel, losing keys.
+                if (Type.GetType("Mono.Runtime") != null) this.mainPanel.Focus();
             }
         }
 
@@ -447,7 +449,7 @@ namespace FENLAVIK.UI
                 // Shows the first tab. When no user tab is displayed, that is the faults tab.
                 if (this.tabMenuStrip.Items.Count > 0)
                 {
-                    this.tabMenuStrip.Items[0].PerformClick();
+                    ClickTab(this.tabMenuStrip.Items[0]);
                 }
             }));
         }
@@ -468,7 +470,7 @@ namespace FENLAVIK.UI
                     // not in the strip, does nothing.
                     if (index >= 0 && (index + 1) < this.tabMenuStrip.Items.Count)
                     {
-                        this.tabMenuStrip.Items[index + 1].PerformClick();
+                        ClickTab(this.tabMenuStrip.Items[index + 1]);
                     }
                 }
             }));
@@ -489,7 +491,7 @@ namespace FENLAVIK.UI
                     // selected.
                     if ((index - 1) >= 0)
                     {
-                        this.tabMenuStrip.Items[index - 1].PerformClick();
+                        ClickTab(this.tabMenuStrip.Items[index - 1]);
                     }
                 }
             }));
@@ -502,9 +504,29 @@ namespace FENLAVIK.UI
                 // Out-of-range indexes are ignored.
                 if (index < this.tabMenuStrip.Items.Count && index >= 0)
                 {
-                    this.tabMenuStrip.Items[index].PerformClick();
+                    ClickTab(this.tabMenuStrip.Items[index]);
                 }
             }));
+        }
+
+        /// <summary>
+        /// Mono's PerformClick does not raise the strip's ItemClicked, where the tab is switched,
+        /// so there the handler is called as well.
+        /// </summary>
+        private void ClickTab(ToolStripItem item)
+        {
+            item.PerformClick();
+            if (Type.GetType("Mono.Runtime") != null) TabMenuStrip_ItemClicked(this.tabMenuStrip, new ToolStripItemClickedEventArgs(item));
+        }
+
+        /// <summary>
+        /// Mono passes an Alt+character that no mnemonic took, such as the tab keys' Alt+1, on to
+        /// the form's first MenuStrip, the tab strip, which then holds every key until a click;
+        /// there such a character ends here.
+        /// </summary>
+        protected override bool ProcessDialogChar(char charCode)
+        {
+            return base.ProcessDialogChar(charCode) || (Type.GetType("Mono.Runtime") != null && ModifierKeys.HasFlag(Keys.Alt));
         }
 
         public virtual void CloseView()

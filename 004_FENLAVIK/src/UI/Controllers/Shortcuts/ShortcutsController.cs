@@ -47,7 +47,8 @@ namespace FENLAVIK.UI.Controllers.Shortcuts
         }
         protected void OnViewKeyDown(object sender, KeyEventArgs e)
         {
-           suppressKey =  Model.ProcessKey(e.Control, e.Alt, e.Shift, e.KeyValue);
+           // KeyCode is KeyValue without the modifier bits, which Mono's KeyValue keeps.
+           suppressKey =  Model.ProcessKey(e.Control, e.Alt, e.Shift, (int)e.KeyCode);
             if (suppressKey)
             {
                 e.Handled = true;
