@@ -27,10 +27,20 @@ namespace FENLAVIK.Tests
         [Fact]
         public void FirstTabIsShownAfterALayoutLoadsAndTheTabKeysSwitchTabs()
         {
+            // The program keeps its UI dispatchers in statics, bound to the first UI thread of the
+            // process; a domain of its own gives this main window its own, whichever window
+            // another test opened before.
+            AppDomain domain = AppDomain.CreateDomain(nameof(TabKeysTests), null, AppDomain.CurrentDomain.SetupInformation);
+            domain.DoCallBack(ShowTabsAndPressTheTabKeys);
+            Assert.Null(domain.GetData("failure"));
+            Assert.Equal(new[] { "Main", "Tables", "Main", "Tables" }, (string[])domain.GetData("shown"));
+        }
+
+        private static void ShowTabsAndPressTheTabKeys()
+        {
             // As Program.Main: the start reads the layouts folder.
             Directory.CreateDirectory(Defaults.MELAYOUTS_FOLDER_PATH);
             var shown = new List<string>();
-            Exception failure = null;
             var thread = new Thread(() =>
             {
                 try
@@ -73,16 +83,15 @@ namespace FENLAVIK.Tests
                 }
                 catch (Exception ex)
                 {
-                    failure = ex;
+                    AppDomain.CurrentDomain.SetData("failure", ex.ToString());
                 }
             });
             thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
-            Assert.True(thread.Join(TimeSpan.FromSeconds(90)));
-            Assert.Null(failure);
-
-            Assert.Equal(new[] { "Main", "Tables", "Main", "Tables" }, shown);
+            if (!thread.Join(TimeSpan.FromSeconds(90)))
+                AppDomain.CurrentDomain.SetData("failure", "the main window did not close");
+            AppDomain.CurrentDomain.SetData("shown", shown.ToArray());
         }
     }
 }
