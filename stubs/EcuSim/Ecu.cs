@@ -339,9 +339,21 @@ namespace EcuSim
                 return Reply(r, MessageStatus.InvalidParam);
             }
 
+            // The unit's custom CAN links (the program's CustomCanEditSession reads them) follow the
+            // messages it holds: on while one is enabled; the stand-in has no CAN bus, so there is
+            // no traffic, message state or error.
+            void CustomCanState()
+            {
+                if (id != FENLAVIK.Models.Data.Driver.DriverModel.DRV_CUSTOM_CAN_ID) return;
+                var config = FENLAVIK.Models.Data.CustomCan.CustomCanConfig.Decode(driver.GetPrivateData());
+                stateValues[2332] = config.RxMessages.Any(m => m.Enabled) || config.TxMessages.Any(m => m.Enabled) ? 1 : 0;
+                foreach (ushort link in new ushort[] { 2331, 2333, 2334, 2335 }) stateValues[link] = 0;
+            }
+
             if (cmd == DriversCommand.GetDriver)
             {
                 Log("GetDriver {0} {1}", id, driver.Name);
+                CustomCanState();
                 return new GetDriverResponse(Entity(id, Sized(driver.Serialize()))).ToArray();
             }
             if (cmd == DriversCommand.SetDriver)
@@ -354,6 +366,7 @@ namespace EcuSim
                     return Reply(r, MessageStatus.InvalidParam);
                 }
                 driver.Deserialize(serialized);
+                CustomCanState();
                 return new SetDriverResponse(Entity(id)).ToArray();
             }
             if (cmd == DriversCommand.StoreInNVM)

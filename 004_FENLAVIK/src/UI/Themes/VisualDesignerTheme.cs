@@ -22,6 +22,18 @@ namespace FENLAVIK.UI.Themes {
 		public static readonly Color Danger = Color.FromArgb(232, 92, 92);
 		public static readonly Color Line = Color.FromArgb(72, 82, 94);
 
+		/// <summary>
+		/// The control's DeviceDpi. Mono's WinForms has no DeviceDpi, and a method naming it fails
+		/// to compile there, so under Mono this gives 96 without reaching it.
+		/// </summary>
+		public static int Dpi(Control control) {
+			return Type.GetType("Mono.Runtime") != null ? 96 : DeviceDpi(control);
+		}
+
+		static int DeviceDpi(Control control) {
+			return control.DeviceDpi;
+		}
+
 		public static void ApplyToToolStrip(ToolStrip strip) {
 			strip.BackColor = ShellBack;
 			strip.ForeColor = Fore;
@@ -39,8 +51,8 @@ namespace FENLAVIK.UI.Themes {
 			// Items are at least font height plus DPI-scaled padding, and never below a DPI-scaled
 			// minimum. At 144 DPI with an 18 px font, that is max(18+6, 33) = 33.
 			comboBox.ItemHeight = Math.Max(
-				comboBox.Font.Height + Math.Max(2, (int) Math.Round(4 * comboBox.DeviceDpi / 96d)),
-				Math.Max(18, (int) Math.Round(22 * comboBox.DeviceDpi / 96d)));
+				comboBox.Font.Height + Math.Max(2, (int) Math.Round(4 * Dpi(comboBox) / 96d)),
+				Math.Max(18, (int) Math.Round(22 * Dpi(comboBox) / 96d)));
 			comboBox.DrawItem -= DrawComboBoxItem;
 			comboBox.DrawItem += DrawComboBoxItem;
 		}
@@ -77,19 +89,19 @@ namespace FENLAVIK.UI.Themes {
 		public static void ApplyToPropertyGrid(PropertyGrid grid) {
 			grid.BackColor = PanelBack;
 			grid.CategoryForeColor = Accent;
-			grid.CategorySplitterColor = Line;
+			typeof(PropertyGrid).GetProperty("CategorySplitterColor")?.SetValue(grid, Line); // absent from Mono's PropertyGrid
 			grid.CommandsBackColor = PanelBack;
-			grid.CommandsBorderColor = Line;
+			typeof(PropertyGrid).GetProperty("CommandsBorderColor")?.SetValue(grid, Line); // absent from Mono's PropertyGrid
 			grid.CommandsForeColor = Fore;
 			typeof(PropertyGrid).GetProperty("DisabledItemForeColor")?.SetValue(grid, DisabledFore); // absent from Mono's PropertyGrid
 			grid.HelpBackColor = Color.FromArgb(39, 45, 52);
-			grid.HelpBorderColor = Line;
+			typeof(PropertyGrid).GetProperty("HelpBorderColor")?.SetValue(grid, Line); // absent from Mono's PropertyGrid
 			grid.HelpForeColor = MutedFore;
 			grid.LineColor = Line;
-			grid.SelectedItemWithFocusBackColor = AccentSelected;
-			grid.SelectedItemWithFocusForeColor = Fore;
+			typeof(PropertyGrid).GetProperty("SelectedItemWithFocusBackColor")?.SetValue(grid, AccentSelected); // absent from Mono's PropertyGrid
+			typeof(PropertyGrid).GetProperty("SelectedItemWithFocusForeColor")?.SetValue(grid, Fore); // absent from Mono's PropertyGrid
 			grid.ViewBackColor = RowBack;
-			grid.ViewBorderColor = Line;
+			typeof(PropertyGrid).GetProperty("ViewBorderColor")?.SetValue(grid, Line); // absent from Mono's PropertyGrid
 			grid.ViewForeColor = Fore;
 			ApplyToNestedToolStrips(grid);
 		}
@@ -175,7 +187,7 @@ namespace FENLAVIK.UI.Themes {
 			// The text area is everything to the right of the glyph plus a gap. At 96 DPI with a
 			// 13 px glyph and a 4 px gap, text starts at x = 17.
 			int glyphWidth = GetDisabledGlyphWidth(e.Graphics, box);
-			int spacing = Math.Max(2, (int) Math.Round(4 * box.DeviceDpi / 96d));
+			int spacing = Math.Max(2, (int) Math.Round(4 * Dpi(box) / 96d));
 			Rectangle bounds = new Rectangle(
 				glyphWidth + spacing,
 				0,
@@ -203,7 +215,7 @@ namespace FENLAVIK.UI.Themes {
 
 			// Without visual styles, the glyph is taken as 13 px at 96 DPI, scaled by DPI. At 120
 			// DPI that is 16.
-			return (int) Math.Round(13 * box.DeviceDpi / 96d);
+			return (int) Math.Round(13 * Dpi(box) / 96d);
 		}
 
 		static void PaintDisabledGroupBox(object sender, PaintEventArgs e) {
@@ -214,7 +226,7 @@ namespace FENLAVIK.UI.Themes {
 
 			// Only the caption strip is repainted; the frame lines are left as the system drew
 			// them. The caption starts 8 px in at 96 DPI and is never less than 4 px in.
-			int horizontalInset = Math.Max(4, (int) Math.Round(8 * box.DeviceDpi / 96d));
+			int horizontalInset = Math.Max(4, (int) Math.Round(8 * Dpi(box) / 96d));
 			Size textSize = TextRenderer.MeasureText(
 				e.Graphics,
 				box.Text,
@@ -267,8 +279,8 @@ namespace FENLAVIK.UI.Themes {
 				button.ClientRectangle,
 				Line,
 				ButtonBorderStyle.Solid);
-			int horizontalInset = Math.Max(4, (int) Math.Round(8 * button.DeviceDpi / 96d));
-			int verticalInset = Math.Max(1, (int) Math.Round(2 * button.DeviceDpi / 96d));
+			int horizontalInset = Math.Max(4, (int) Math.Round(8 * Dpi(button) / 96d));
+			int verticalInset = Math.Max(1, (int) Math.Round(2 * Dpi(button) / 96d));
 			Rectangle textBounds = Rectangle.Inflate(button.ClientRectangle, -horizontalInset, -verticalInset);
 			TextRenderer.DrawText(
 				e.Graphics,
@@ -346,7 +358,7 @@ namespace FENLAVIK.UI.Themes {
 				? comboBox.GetItemText(comboBox.Items[e.Index])
 				: comboBox.Text;
 			Color foreColor = comboBox.Enabled ? Fore : DisabledFore;
-			int horizontalInset = Math.Max(2, (int) Math.Round(3 * comboBox.DeviceDpi / 96d));
+			int horizontalInset = Math.Max(2, (int) Math.Round(3 * Dpi(comboBox) / 96d));
 			Rectangle textRectangle = new Rectangle(
 				e.Bounds.X + horizontalInset, e.Bounds.Y,
 				Math.Max(0, e.Bounds.Width - horizontalInset * 2), e.Bounds.Height);

@@ -112,8 +112,8 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             {
                 // Padding and minimum row height scale from 96 DPI. At 144 DPI they come to 12 and
                 // 36 pixels.
-                int itemPaddingY = Math.Max(4, (int)Math.Round(8f * DeviceDpi / 96f));
-                int minRowHeight = Math.Max(18, (int)Math.Round(24f * DeviceDpi / 96f));
+                int itemPaddingY = Math.Max(4, (int)Math.Round(8f * VisualDesignerTheme.Dpi(this) / 96f));
+                int minRowHeight = Math.Max(18, (int)Math.Round(24f * VisualDesignerTheme.Dpi(this) / 96f));
                 lstboxMessages.ItemHeight = Math.Max(
                     minRowHeight,
                     (int)Math.Ceiling(lstboxMessages.Font.GetHeight(g) + itemPaddingY));
@@ -333,7 +333,7 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             {
                 e.Graphics.FillRectangle(brush, e.Bounds);
             }
-            int itemPadding = Math.Max(4, (int)Math.Round(8f * DeviceDpi / 96f));
+            int itemPadding = Math.Max(4, (int)Math.Round(8f * VisualDesignerTheme.Dpi(this) / 96f));
             Rectangle textBounds = new Rectangle(
                 e.Bounds.X + itemPadding,
                 e.Bounds.Y,

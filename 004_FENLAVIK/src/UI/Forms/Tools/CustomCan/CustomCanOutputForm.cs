@@ -202,8 +202,8 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             {
                 // The same padding formula is used in DrawItem, so the row height and the text
                 // inset stay consistent at any DPI.
-                int horizontalPadding = Math.Max(4, (int)Math.Round(8f * DeviceDpi / 96f));
-                int minRowHeight = Math.Max(18, (int)Math.Round(24f * DeviceDpi / 96f));
+                int horizontalPadding = Math.Max(4, (int)Math.Round(8f * VisualDesignerTheme.Dpi(this) / 96f));
+                int minRowHeight = Math.Max(18, (int)Math.Round(24f * VisualDesignerTheme.Dpi(this) / 96f));
                 // Rows are at least 24 px at 96 DPI, or the font height plus padding if that is
                 // larger.
                 _lstMessages.ItemHeight = Math.Max(minRowHeight, (int)Math.Ceiling(_lstMessages.Font.GetHeight(measureGraphics) + horizontalPadding));
@@ -665,7 +665,7 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             using (var brush = new SolidBrush(background))
                 e.Graphics.FillRectangle(brush, e.Bounds);
 
-            int horizontalPadding = Math.Max(4, (int)Math.Round(8f * DeviceDpi / 96f));
+            int horizontalPadding = Math.Max(4, (int)Math.Round(8f * VisualDesignerTheme.Dpi(this) / 96f));
             var textRect = new Rectangle(
                 e.Bounds.X + horizontalPadding,
                 e.Bounds.Y,
@@ -1083,8 +1083,8 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             // The prompt is centred within that grid.
             int cellWidth = _canMessageArea.Width / 9;
             int cellHeight = _canMessageArea.Height / 9;
-            int width = Math.Min(8 * cellWidth - 24, Math.Max(220, (int)Math.Round(280f * DeviceDpi / 96f)));
-            int height = Math.Max(44, (int)Math.Round(48f * DeviceDpi / 96f));
+            int width = Math.Min(8 * cellWidth - 24, Math.Max(220, (int)Math.Round(280f * VisualDesignerTheme.Dpi(this) / 96f)));
+            int height = Math.Max(44, (int)Math.Round(48f * VisualDesignerTheme.Dpi(this) / 96f));
             var gridBounds = new Rectangle(cellWidth, cellHeight, 8 * cellWidth, 8 * cellHeight);
             var placeholderBounds = new Rectangle(
                 gridBounds.Left + (gridBounds.Width - width) / 2,
