@@ -281,7 +281,8 @@ namespace FENLAVIK.UI.Controllers
 
             // Does nothing when automatic update checks are turned off in settings. Otherwise the
             // update list is fetched in the background, and this continuation also runs off the UI
-            // thread.
+            // thread. Under Mono a form built off the UI thread never paints, so there the
+            // continuation runs on the UI thread, as ShowUpdateForm does.
             UpdateTasks.StartNewGetUpdates(null).ContinueWith((previousTask) =>
             {
                 if (previousTask.Status == TaskStatus.Faulted)
@@ -338,7 +339,7 @@ namespace FENLAVIK.UI.Controllers
                         }
                     }
                 }
-            });
+            }, Type.GetType("Mono.Runtime") != null ? TaskScheduler.FromCurrentSynchronizationContext() : TaskScheduler.Current);
         }
 
         private void ApplicationView_Closing(object sender, CancelEventArgs e)
