@@ -448,6 +448,8 @@ namespace FENLAVIK.UI
                 if (this.tabMenuStrip.Items.Count > 0)
                 {
                     this.tabMenuStrip.Items[0].PerformClick();
+                    if (Type.GetType("Mono.Runtime") != null) // Mono's PerformClick does not raise the strip's ItemClicked
+                        TabMenuStrip_ItemClicked(this.tabMenuStrip, new ToolStripItemClickedEventArgs(this.tabMenuStrip.Items[0]));
                 }
             }));
         }

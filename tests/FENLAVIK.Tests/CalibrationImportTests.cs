@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using FENLAVIK.IO;
+using FENLAVIK.UI.Component.Wizards;
+using Xunit;
+
+namespace FENLAVIK.Tests
+{
+    public class CalibrationImportTests
+    {
+        [Fact]
+        public void CalibrationFileIsReviewedAndImportedIntoTheConnectedUnit()
+        {
+            var form = MainWindow.Open();
+            using (var link = new EcuLink(model: MainWindow.Model(form)))
+            {
+                string mecal = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sample.mecal");
+                // File > Load calibration, after the file dialog
+                Ui.Post(() => link.Model.LoadCalibration(new FileSource(mecal)));
+                Assert.StartsWith("Import review", Ui.Answer("Import"));
+                Ui.Answer("OK"); // the calibration's notes
+                Ui.Post(() => Ui.Find<Button>(Application.OpenForms.OfType<LoadCalibrationWizard>().Single(), b => b.Text == "Load Calibration").PerformClick());
+                Ui.Answer("Yes");
+                Ui.Answer("OK"); // loaded
+
+                Assert.Equal(50.5f, link.EcuModel.GetTableModel(4352).Output[2]);
+                Assert.Equal(950f, link.EcuModel.GetDriverModel(8208).ConfigParams[0].Value);
+            }
+            MainWindow.Close(form);
+        }
+    }
+}

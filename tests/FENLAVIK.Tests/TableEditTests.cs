@@ -1,0 +1,79 @@
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using FENLAVIK.UI.Component.Widgets;
+using FENLAVIK.UI.Component.Widgets.Table;
+using FENLAVIK.UI.Forms.MessageBoxes;
+using FENLAVIK.Xml.Model.Layout.V2.General;
+using FENLAVIK.Xml.Model.Layout.V2.Widgets;
+using FENLAVIK.Xml.Model.Layout.V2.Widgets.DataChannel;
+using Xunit;
+
+namespace FENLAVIK.Tests
+{
+    public class TableEditTests
+    {
+        private static Control Widget(EcuLink link, Widget widget) =>
+            Ui.Show(() => new WidgetControlFactory(link.Model).CreateWidget(widget, new Settings()));
+
+        private static Control Surface(Control widget) => Ui.Get(() => Ui.All(widget).First(c => c.GetType().Name.EndsWith("GridSurface")));
+
+        /// <summary>A key pressed and released on the grid; a formula or value key opens its input box, answered with the text.</summary>
+        private static void Key(Control surface, Keys key, string input = null)
+        {
+            Ui.Post(() => { Ui.Call(surface, "OnKeyDown", new KeyEventArgs(key)); Ui.Call(surface, "OnKeyUp", new KeyEventArgs(key)); });
+            if (input != null)
+                Ui.Answer("OK", dialog => Ui.Find<InputBox>(dialog).Input = input);
+        }
+
+        private static void UnitHolds(EcuLink link, ushort table, int index, float value) =>
+            Assert.True(SpinWait.SpinUntil(() => System.Math.Abs(link.EcuModel.GetTableModel(table).Output[index] - value) < 1e-3, 10000), $"the unit's table {table}[{index}] to be {value}");
+
+        [Fact]
+        public void ValueInterpolationAndFormulaOnA2DSelectionReachTheUnitAndSaveStoresThem()
+        {
+            using (var link = new EcuLink())
+            {
+                var table = link.Model.DeviceDataModel.GetTableModel(4352);
+                var control = (Table2dControl)Widget(link, new Table2DWidget { Table = new Table { Id = 4352 } });
+                var surface = Surface(control);
+                Ui.Until(() => control.ContextMenu?.MenuItems.Count > 0, "the table's menu");
+
+                Ui.Do(() => Ui.Call(surface, "SetCurrentCell", 1, 1));
+                Key(surface, Keys.Return, "55");
+                UnitHolds(link, 4352, 0, 55f);
+
+                Ui.Do(() => Ui.Call(surface, "SelectOutputRow", 2));
+                float first = table.Output[8], last = table.Output[15];
+                Ui.Do(() => control.ContextMenu.MenuItems.Cast<MenuItem>().SelectMany(m => m.MenuItems.Cast<MenuItem>()).First(m => m.Text == "Horizontally").PerformClick());
+                UnitHolds(link, 4352, 12, first + (last - first) * (table.Input0[4] - table.Input0[0]) / (table.Input0[7] - table.Input0[0]));
+
+                Ui.Do(() => Ui.Call(surface, "SelectOutputRow", 3));
+                float doubled = table.Output[16] * 2;
+                Key(surface, Keys.Oemplus, "*2");
+                UnitHolds(link, 4352, 16, doubled);
+                Assert.Equal(table.Output.ToArray(), link.EcuModel.GetTableModel(4352).Output.ToArray());
+
+                Ui.Until(() => table.NonVolatileMemoryDirty, "the unsaved change");
+                Ui.Do(() => Ui.Find<Button>(control, b => b.Text == "Save").PerformClick());
+                Ui.Until(() => !table.NonVolatileMemoryDirty, "the unit to store the table");
+            }
+        }
+
+        [Fact]
+        public void StepOnA1DTableCellReachesTheUnit()
+        {
+            using (var link = new EcuLink())
+            {
+                var table = link.Model.DeviceDataModel.GetTableModel(4608);
+                var surface = Surface(Widget(link, new Table1DWidget { Table = new Table { Id = 4608 } }));
+                Ui.Until(() => (int)surface.GetType().GetProperty("RowCount").GetValue(surface) == 17, "the table's cells");
+
+                float stepped = table.Output[2] + table.IncrementValue;
+                Ui.Do(() => Ui.Call(surface, "SetCurrentCell", 3, 1));
+                Key(surface, Keys.W);
+                UnitHolds(link, 4608, 2, stepped);
+            }
+        }
+    }
+}
