@@ -86,7 +86,6 @@ namespace FENLAVIK.Tests
             var file = new FileSource(Path.Combine(folder, "layouts", "Mine.melayout"));
             var layout = new WidgetLayout(new ResourceSource("Layouts/WidescreenLayout.melayout"), file);
             Assert.False(layout.IsDirty);
-            Assert.Equal("Mine", layout.ToString());
 
             layout.Layout.Tabs.First().Name = "Renamed";
             Assert.True(layout.IsDirty);

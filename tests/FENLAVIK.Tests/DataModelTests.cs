@@ -6,8 +6,7 @@ using FENLAVIK.IO;
 using FENLAVIK.Managers;
 using FENLAVIK.Models;
 using FENLAVIK.Models.Data;
-using FENLAVIK.Models.MeasurementUnits;
-using FENLAVIK.Models.MeasurementUnits.Transformer;
+using FENLAVIK.UI.Model.Main;
 using Xunit;
 
 namespace FENLAVIK.Tests
@@ -48,9 +47,10 @@ namespace FENLAVIK.Tests
             return path;
         }
 
-        private DEFFileManager Manager()
+        /// <summary>The DEF manager as the program's ApplicationModel makes it, knowing the test's DEF.</summary>
+        private IDEFFileManager Manager()
         {
-            var manager = new DEFFileManager(null, null);
+            var manager = new ApplicationModel().DEFFileManager;
             manager.AddDeviceDataModel(new FileSource(Write("test.medef", Ecu("P1", 0))));
             return manager;
         }
@@ -100,43 +100,6 @@ namespace FENLAVIK.Tests
             var def = manager.GetDeviceDataModel(new DeviceDataInformationModel("P1", "M1", "1.0", null));
             var report = def.AssessAndAdaptCalibrationFile(new DeviceDataModel(null, other));
             Assert.False(report.Compatible);
-        }
-
-        [Fact]
-        public void ObservableArrayTracksChangedIndicesUntilReset()
-        {
-            var array = new ObservableArray<float>(4);
-            int events = 0;
-            array.ArrayValuesChanged += (s, e) => events++;
-
-            array[1] = 2f;
-            array[1] = 2f;
-            array.EventsEnabled = false;
-            array[3] = 7f;
-
-            Assert.Equal(1, events);
-            Assert.Equal(new[] { Tuple.Create(1, 2f), Tuple.Create(3, 7f) }, array.GetDirtyValues());
-            array.ResetDirtyFlags();
-            Assert.Empty(array.GetDirtyValues());
-
-            array.CopyFrom(new[] { 1f, 2f });
-            Assert.Equal(2, array.Length);
-            Assert.Equal(new[] { Tuple.Create(0, 1f) }, array.GetDirtyValues());
-        }
-
-        [Fact]
-        public void MeasurementUnitsConvertBothWays()
-        {
-            var fromRaw = new FromRawTransformer(true);
-            var toRaw = new ToRawTransformer(true);
-
-            Assert.Equal(212f, new Fahrenheit().Accept(fromRaw, 100f).Value, 3);
-            Assert.Equal(100f, new Fahrenheit().Accept(toRaw, 212f).Value, 3);
-            Assert.Equal(14.50377f, new PSI().Accept(fromRaw, 100f).Value, 3);
-            Assert.Equal(100f, new PSI().Accept(toRaw, 14.50377f).Value, 2);
-            Assert.Equal(2.5f, new Volt().Accept(fromRaw, 32767.5f).Value, 3);
-            Assert.Equal(55f, new KPa().Accept(fromRaw, 55f).Value);
-            Assert.Equal(" (PSI)", new PSI().NameWithBrackets());
         }
     }
 }

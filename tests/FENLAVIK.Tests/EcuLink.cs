@@ -50,6 +50,10 @@ namespace FENLAVIK.Tests
             SpinWait.SpinUntil(() => Model.DeviceStatus == DeviceStatus.CONNECTED, 10000);
         }
 
+        /// <summary>Makes the unit's own state hold a link's value (a throttle held open, an engine speed).</summary>
+        public void Hold(ushort link, float value) =>
+            ((ConcurrentDictionary<ushort, float>)typeof(Ecu).GetField("stateValues", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Ecu))[link] = value;
+
         public void Dispose()
         {
             Model.ProtocolService.Offline();

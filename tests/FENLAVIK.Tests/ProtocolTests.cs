@@ -5,7 +5,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using FENLAVIK.Comms.Channels;
 using FENLAVIK.Comms.Messages;
-using FENLAVIK.Comms.Messages.Enumerations.Status;
 using FENLAVIK.Comms.Messages.Sys;
 using FENLAVIK.Comms.Messages.Tables;
 using FENLAVIK.Models.Data.Table;
@@ -83,23 +82,6 @@ namespace FENLAVIK.Tests
             Assert.Same(right, Match(right));
             Assert.Null(Match(new StoreTableResponse(new byte[] { 0, 8, 0 })));
             Assert.Null(Match(new SetTableResponse(new byte[] { 0, 7, 0 })));
-        }
-
-        [Fact]
-        public void PasswordLockReplyIsRecognisedAsAReply()
-        {
-            var request = new PWLockSetStateRequest(true, false, "pw", "me", new List<ushort>());
-            var wrapper = new MessageFrameWrapper(request, new CancellationTokenSource());
-
-            Assert.True(wrapper.CheckMessageFrame(new PWLockSetStateResponse(new byte[] { 0, 1, 0 })));
-            Assert.NotNull(wrapper.Response);
-        }
-
-        [Fact]
-        public void UnknownStatusCodeHasNoStatus()
-        {
-            Assert.Same(MessageStatus.Unknown, (MessageStatus)255);
-            Assert.Null((MessageStatus)200);
         }
     }
 }

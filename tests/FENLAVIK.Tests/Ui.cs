@@ -33,6 +33,13 @@ namespace FENLAVIK.Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             ready.Wait();
+            // The windows the tests left open are closed before the test domain unloads, not finalized after it.
+            AppDomain.CurrentDomain.DomainUnload += (sender, e) => started.Send(state =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    form.Dispose();
+                Application.ExitThread();
+            }, null);
             return started;
         }
 
@@ -70,13 +77,19 @@ namespace FENLAVIK.Tests
             target.GetType().GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(target, args);
 
+        /// <summary>A shown window, e.g. the parent of the program's menus.</summary>
+        public static Form Window() => Get(() =>
+        {
+            var window = new Form { Width = 1200, Height = 700 };
+            window.Show();
+            return window;
+        });
+
         /// <summary>A control placed in a shown window, as a tab shows a widget.</summary>
         public static T Show<T>(Func<T> create) where T : Control => Get(() =>
         {
             var control = create();
-            var host = new Form { Width = 1200, Height = 700 };
-            host.Controls.Add(control);
-            host.Show();
+            Window().Controls.Add(control);
             return control;
         });
 
