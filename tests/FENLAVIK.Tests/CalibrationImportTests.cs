@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using FENLAVIK.IO;
 using FENLAVIK.UI.Component.Wizards;

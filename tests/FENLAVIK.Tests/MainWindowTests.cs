@@ -3,8 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using FENLAVIK.IO;
-using FENLAVIK.ProcessCommunication;
-using FENLAVIK.UI;
 using FENLAVIK.UI.Model.Layout;
 using Xunit;
 

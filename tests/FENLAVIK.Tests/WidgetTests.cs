@@ -23,12 +23,13 @@ namespace FENLAVIK.Tests
                 var dro = Ui.Show(() => Ui.Find<DigitalReadoutControl>(factory.CreateWidget(new DigitalReadoutWidget { DataLinks = { new DataLink { Id = 1 } } }, new Settings())).Parent);
                 var histogram = Ui.Show(() => factory.CreateWidget(new HistogramWidget { DataLinks = { new DataLink { Id = 1 } } }, new Settings()));
                 var plot = Ui.Get(() => Ui.Find<PlotView>(histogram));
+                long shown = System.DateTime.Now.Ticks;
 
                 string Shown() => (string)typeof(DigitalReadoutControl).GetField("value", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                     .GetValue(Ui.Find<DigitalReadoutControl>(dro));
                 string first = Ui.Get(Shown);
                 Ui.Until(() => Shown() != first && float.TryParse(Shown(), out float rpm) && rpm >= 0 && rpm <= 9000, "the readout to show new RPM values");
-                Ui.Until(() => plot.Model.Series.OfType<LineSeries>().Any(s => s.ItemsSource is DataLinkModelValue[] points && points.Select(p => p.Value).Distinct().Count() >= 3), "the histogram to plot the RPM values");
+                Ui.Until(() => plot.Model.Series.OfType<LineSeries>().Any(s => s.ItemsSource is DataLinkModelValue[] points && points.Where(p => p.Ticks > shown).Select(p => p.Value).Distinct().Count() >= 3), "the histogram to plot the RPM values");
             }
         }
     }
