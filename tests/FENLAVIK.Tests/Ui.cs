@@ -49,7 +49,8 @@ namespace FENLAVIK.Tests
             T result = default(T);
             Exception failure = null;
             context.Send(state => { try { result = function(); } catch (Exception e) { failure = e; } }, null);
-            if (failure != null || posted != null) throw new InvalidOperationException("on the UI thread", failure ?? posted);
+            failure = failure ?? Interlocked.Exchange(ref posted, null);
+            if (failure != null) throw new InvalidOperationException("on the UI thread", failure);
             return result;
         }
 
