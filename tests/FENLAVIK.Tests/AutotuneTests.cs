@@ -3,7 +3,6 @@ using System.Threading;
 using FENLAVIK.Models.Autotune;
 using FENLAVIK.Models.Data.DataLink;
 using FENLAVIK.UI.Component.Widgets;
-using FENLAVIK.UI.Dispatcher;
 using FENLAVIK.Util.Config;
 using FENLAVIK.Xml.Model.Layout.V2.Widgets;
 using FENLAVIK.Xml.Model.Layout.V2.Widgets.DataChannel;
@@ -18,13 +17,12 @@ namespace FENLAVIK.Tests
         {
             string path = Defaults.AUTOTUNE_PREFERENCES_FILE_PATH;
             string saved = File.Exists(path) ? File.ReadAllText(path) : null;
-            TaskDispatcherRegistry.INSTANCE.Init(new SynchronizationContext());
             try
             {
                 using (var link = new EcuLink())
                 {
                     // The Fuel map is open before the settings name it as the target.
-                    new WidgetControlFactory(link.Model).CreateWidget(new Table2DWidget { Table = new Table { Id = 4352 } }, null);
+                    Ui.Do(() => new WidgetControlFactory(link.Model).CreateWidget(new Table2DWidget { Table = new Table { Id = 4352 } }, null));
                     ushort rpm = link.Ecu.LinkByKey(DataLinkKey.RPM).Value, map = link.Ecu.LinkByKey(DataLinkKey.MAP).Value;
                     ushort tps = link.Ecu.LinkByKey(DataLinkKey.TPS).Value, afrErr = link.Ecu.LinkByKey(DataLinkKey.AFR_ERR).Value;
                     Directory.CreateDirectory(Path.GetDirectoryName(path));

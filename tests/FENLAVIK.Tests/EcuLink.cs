@@ -52,7 +52,7 @@ namespace FENLAVIK.Tests
 
         /// <summary>Makes the unit's own state hold a link's value (a throttle held open, an engine speed).</summary>
         public void Hold(ushort link, float value) =>
-            ((ConcurrentDictionary<ushort, float>)typeof(Ecu).GetField("stateValues", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Ecu))[link] = value;
+            Ecu.stateValues[link] = value;
 
         public void Dispose()
         {

@@ -70,27 +70,30 @@ namespace FENLAVIK.Tests
                 TableModel Table(TableKey key) => model.GetTableModelForSource(key);
                 Assert.True(link.Model.CanPerformOperation(UI.Model.Main.AppOperation.DBWAutoCalib).IsSuccessful);
 
-                using (var wizard = new DBWCalibrationWizard(link.Model,
+                var wizard = Ui.Get(() => new DBWCalibrationWizard(link.Model,
                     Link(DataLinkKey.PPS1_RAW), Link(DataLinkKey.PPS2_RAW), Link(DataLinkKey.TPPS1_RAW), Link(DataLinkKey.TPPS2_RAW),
                     Link(DataLinkKey.PPS1_VAL), Link(DataLinkKey.PPS2_VAL), Link(DataLinkKey.TPPS1_VAL), Link(DataLinkKey.TPPS2_VAL),
                     Link(DataLinkKey.DBW_PWM), Link(DataLinkKey.DBW_BATT_V_MULT),
                     Table(TableKey.PPS1_HRT), Table(TableKey.PPS2_HRT), Table(TableKey.TPPS1_HRT), Table(TableKey.TPPS2_HRT),
-                    Table(TableKey.DBW_FRICTION_COMP_TBL), Table(TableKey.DBW_SPRING_COMP_TBL)))
+                    Table(TableKey.DBW_FRICTION_COMP_TBL), Table(TableKey.DBW_SPRING_COMP_TBL)));
                 {
                     float before = ReadFromUnit(link, Table(TableKey.TPPS1_HRT)).Input0[0];
                     var stored = new ManualResetEventSlim();
                     // The controller stores TPPS1, TPPS2, PPS1 and PPS2 in that order.
                     Table(TableKey.PPS2_HRT).Persisted += (s, e) => stored.Set();
                     var pwm = Link(DataLinkKey.DBW_PWM);
-                    wizard.Show();
                     // Pedal released, Next; pedal pressed, Next: the throttle sweep starts.
-                    var pages = wizard.Controls.OfType<AdvancedWizard>().Single();
-                    pages.ClickNext();
-                    pages.ClickNext();
-                    Assert.True(Pump(() => stored.IsSet, 30000));
+                    Ui.Do(() =>
+                    {
+                        wizard.Show();
+                        var pages = wizard.Controls.OfType<AdvancedWizard>().Single();
+                        pages.ClickNext();
+                        pages.ClickNext();
+                    });
+                    Assert.True(SpinWait.SpinUntil(() => stored.IsSet, 30000));
                     // Closed once the friction/spring sweep has begun closing the throttle; closing stops it.
-                    Assert.True(Pump(() => pwm.Value == 0, 5000) && Pump(() => pwm.Value < 0, 5000));
-                    wizard.Close();
+                    Assert.True(SpinWait.SpinUntil(() => pwm.Value == 0, 5000) && SpinWait.SpinUntil(() => pwm.Value < 0, 5000));
+                    Ui.Do(wizard.Close);
 
                     // The sweep met the open and closed stops: TPPS1 rises with the throttle, TPPS2 falls.
                     var tpps1 = ReadFromUnit(link, Table(TableKey.TPPS1_HRT));
@@ -101,12 +104,6 @@ namespace FENLAVIK.Tests
                     Assert.Equal(new[] { 100f, 0f }, new[] { tpps2.Output[0], tpps2.Output[15] });
                 }
             }
-        }
-
-        /// <summary>Waits for the condition while the UI thread's messages are handled.</summary>
-        private static bool Pump(Func<bool> condition, int timeoutMs)
-        {
-            return SpinWait.SpinUntil(() => { Application.DoEvents(); return condition(); }, timeoutMs);
         }
 
         /// <summary>The table as the unit answers GetTable now.</summary>

@@ -1,3 +1,4 @@
+using System.Threading;
 using FENLAVIK.Models.Data.Table;
 using Xunit;
 
@@ -20,12 +21,17 @@ namespace FENLAVIK.Tests
                 fuel.Output[9] = before + fuel.IncrementValue;
                 fuel.Output.EventsEnabled = fuel.Input0.EventsEnabled = fuel.Input1.EventsEnabled = true;
                 fuel.Save();
+                var unit = link.EcuModel.GetTableModel(4352);
+                float edited = before + fuel.IncrementValue;
+                // Each step reaches the unit, whose echo of it is back before the next step.
+                bool Settled(float value) => SpinWait.SpinUntil(() => unit.Output[9] == value && fuel.Output[9] == value, 5000);
+                Assert.True(Settled(edited));
 
                 Assert.True(undo.CanUndo);
                 undo.Undo();
-                Assert.Equal(before, fuel.Output[9]);
+                Assert.True(Settled(before));
                 undo.Redo();
-                Assert.Equal(before + fuel.IncrementValue, fuel.Output[9]);
+                Assert.True(Settled(edited));
             }
         }
     }
