@@ -6,6 +6,8 @@ using System.IO;
 using System.Net;
 using System.Threading.Tasks;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("FENLAVIK.Tests")]
+
 namespace DownloadServer
 {
     static class Program
@@ -37,7 +39,16 @@ namespace DownloadServer
                 listener.Stop();
             };
             Console.WriteLine("DownloadServer: {0} on {1}. Ctrl+C stops.", root, PREFIX);
+            Run(listener, root);
+            return 0;
+        }
 
+        /// <summary>
+        /// Serves the files of root on a started listener until it stops (the tests run it in
+        /// their own process on a free port).
+        /// </summary>
+        internal static void Run(HttpListener listener, string root)
+        {
             while (listener.IsListening)
             {
                 HttpListenerContext context;
@@ -55,7 +66,6 @@ namespace DownloadServer
                 }
                 Task.Run(() => Serve(context, root));
             }
-            return 0;
         }
 
         /// <summary>
