@@ -27,7 +27,9 @@ namespace FENLAVIK.Tests
         internal Ecu Ecu { get; }
         public ApplicationModel Model { get; }
 
-        public EcuLink(string def = null)
+        /// <param name="model">The program's model to connect; a new one by default.</param>
+        /// <param name="known">Whether the program knows the unit's DEF beforehand.</param>
+        public EcuLink(string def = null, ApplicationModel model = null, bool known = true)
         {
             def = def ?? SampleDef;
             var toEcu = new Pipe();
@@ -36,8 +38,9 @@ namespace FENLAVIK.Tests
             var ecuThread = new Thread(() => Ecu.Run(new Line(toEcu, toProgram), stop.Token)) { IsBackground = true };
             ecuThread.Start();
 
-            Model = new ApplicationModel();
-            Model.DEFFileManager.AddDeviceDataModel(new FileSource(def));
+            Model = model ?? new ApplicationModel();
+            if (known)
+                Model.DEFFileManager.AddDeviceDataModel(new FileSource(def));
             var loaded = new ManualResetEventSlim();
             Model.ProtocolService.DataModelLoadEnded += (s, e) => loaded.Set();
             Model.ProtocolService.ConnectTo(new PipeChannel(toProgram, toEcu));

@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using FENLAVIK.ProcessCommunication;
+using FENLAVIK.Properties;
+using FENLAVIK.UI.Controllers;
+using FENLAVIK.UI.Forms.Help.Update;
+using FENLAVIK.UI.Model.Main;
+using FENLAVIK.UI.Views.Help.Resources;
+using FENLAVIK.UI.Views.Main;
+using FENLAVIK.Util.Config;
+using Xunit;
+
+namespace FENLAVIK.Tests
+{
+    /// <summary>
+    /// The download stand-in (stubs/DownloadServer) serving a folder of the test on a free
+    /// loopback port, with the program's RootUri and UpdateUri settings pointing at it.
+    /// </summary>
+    public class DownloadTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "fenlavik-www-" + Guid.NewGuid().ToString("N"));
+        private readonly HttpListener server = new HttpListener();
+        private readonly string rootUri = Settings.Default.RootUri, updateUri = Settings.Default.UpdateUri;
+        private readonly bool betas = Settings.Default.EnableBetaTest;
+
+        public DownloadTests()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            string prefix = "http://localhost:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
+            free.Stop();
+            server.Prefixes.Add(prefix);
+            server.Start();
+            new Thread(() => DownloadServer.Program.Run(server, root)) { IsBackground = true }.Start();
+            Settings.Default.RootUri = prefix;
+            Settings.Default.UpdateUri = prefix + "resources/Updates/updates.xml";
+        }
+
+        public void Dispose()
+        {
+            Settings.Default.RootUri = rootUri;
+            Settings.Default.UpdateUri = updateUri;
+            Settings.Default.EnableBetaTest = betas;
+            server.Stop();
+            Directory.Delete(root, true);
+        }
+
+        private string Write(string path, string text)
+        {
+            path = Path.Combine(root, path);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+            return path;
+        }
+
+        [Fact]
+        public void UnknownUnitGetsItsDefFromTheServerAndLoads()
+        {
+            // A DEF version no catalogue of this machine can know yet.
+            string version = "88-" + Guid.NewGuid().ToString("N").Substring(0, 8), name = "sim-" + version + ".medef";
+            string def = Write("resources/Defs/" + name, File.ReadAllText(EcuLink.SampleDef).Replace("<Version>88</Version>", "<Version>" + version + "</Version>"));
+            Write("resources/Defs/defs.xml", "<Folder><Path>Defs</Path><Name>Defs</Name><File><Path>Defs/" + name + "</Path><Name>" + name + "</Name><Version>1</Version>" +
+                "<DEFInfo><ProductName>SIM ECU</ProductName><ModelName>SIM-1</ModelName><Version>" + version + "</Version></DEFInfo></File></Folder>");
+            var model = new ApplicationModel();
+            var downloader = new FakeView<IDEFDownloaderView>();
+            var window = new FakeView<IApplicationView>((method, args) => method == "ShowDEFDownloader" ? downloader.View : null);
+            new ApplicationController(new ProcessCommunicationChannel(), null, window.View, model);
+            try
+            {
+                using (var link = new EcuLink(def, model, known: false))
+                {
+                    Assert.Equal(version, link.Model.DeviceDataModel.VersionInformation.Version);
+                    Assert.NotNull(link.Model.DeviceDataModel.GetTableModel(4352));
+                    Assert.Contains("ShowSuccessMessage Download Complete.", downloader.Calls);
+                    Assert.Equal(File.ReadAllText(def), File.ReadAllText(Path.Combine(Defaults.RESOURCES_DEFS_FOLDER_PATH, name)));
+                }
+            }
+            finally
+            {
+                model.ResourcesModel.LocalDefs.RemoveFile(name);
+                model.ResourcesModel.SaveLocalDefs();
+                File.Delete(Path.Combine(Defaults.RESOURCES_DEFS_FOLDER_PATH, name));
+            }
+        }
+
+        [Fact]
+        public void UpdateCheckListsTheReleasesOfTheUpdateListNewestFirstWithoutBetas()
+        {
+            Settings.Default.EnableBetaTest = false;
+            Write("resources/Updates/updates.xml", "<Updates>" +
+                "<Application><Name>FENLAVIK</Name><Version>1.0.0.0</Version><Uri>x</Uri><Type>Release</Type></Application>" +
+                "<Application><Name>FENLAVIK</Name><Version>1.2.0.0</Version><Uri>y</Uri><Type>Release</Type></Application>" +
+                "<BetaApplication><Name>FENLAVIK</Name><Version>1.3.0.0</Version><Uri>z</Uri><Type>Beta</Type></BetaApplication></Updates>");
+            using (var form = new UpdateForm())
+            {
+                var grid = form.Controls.Find("VersionsDataGridView", true).OfType<DataGridView>().Single();
+                Assert.True(SpinWait.SpinUntil(() => grid.Rows.Count == 2, 10000));
+                Assert.Equal(new[] { "1.2.0.0", "1.0.0.0" }, grid.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[2].Value));
+            }
+        }
+    }
+}
