@@ -224,6 +224,13 @@ namespace EcuSim
                 if (cmd == (byte)SysCommand.SetRTC && p.Length >= 6)
                 {
                     Log("SetRTC {0:00}.{1:00}.{2} {3:00}:{4:00}", p[0], p[1], BitConverter.ToUInt16(p, 2), p[4], p[5]);
+                    // The unit's clock holds the time set; its links report it from now on.
+                    DataLinkKey[] clock = { DataLinkKey.DAY, DataLinkKey.MONTH, DataLinkKey.YEAR, DataLinkKey.HOUR, DataLinkKey.MIN };
+                    float[] set = { p[0], p[1], BitConverter.ToUInt16(p, 2), p[4], p[5] };
+                    for (int k = 0; k < clock.Length; k++)
+                    {
+                        if (LinkByKey(clock[k]) is ushort id) stateValues[id] = set[k];
+                    }
                     return new SetRTCResponse(Status(MessageStatus.Success)).ToArray();
                 }
                 return AnswerSys(r);
