@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using FENLAVIK.UI;
+using FENLAVIK.UI.Forms.Logging.Pc;
+using FENLAVIK.UI.Menus;
+using FENLAVIK.Util.Config;
+using Xunit;
+
+namespace FENLAVIK.Tests
+{
+    public class PcLoggingChannelTests
+    {
+        [Fact]
+        public void PcLogHoldsTheChannelsChosenInTheConfiguration()
+        {
+            string preferences = Defaults.PC_LOGGING_PREFERENCES_FILE_PATH;
+            string before = File.Exists(preferences) ? File.ReadAllText(preferences) : null;
+            string folder = Path.Combine(Path.GetTempPath(), "fenlavik-log-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                using (var link = new EcuLink())
+                {
+                    var menu = new LoggingMenu(link.Model, new Form()).MenuItem.MenuItems.Cast<MenuItem>().ToList();
+                    menu.Single(item => item.Text == Strings.MainMenuPcLoggingConfigure).PerformClick();
+                    var config = Application.OpenForms.OfType<LoggingConfigForm>().Last();
+                    var channels = UserInput.All(config).OfType<CheckedListBox>().Single();
+                    for (int i = 0; i < channels.Items.Count; i++)
+                        channels.SetItemChecked(i, new[] { "RPM(1)", "MAP(6)" }.Contains(channels.Items[i].ToString()));
+                    UserInput.All(config).Single(c => c.Name == "folderPath").Text = folder;
+                    UserInput.Click(config, "OK");
+
+                    var start = menu.Single(item => item.Text == Strings.MainMenuStartPcLogging);
+                    start.PerformClick();
+                    // Some reports of the unit while the log runs.
+                    var reports = new CountdownEvent(5);
+                    link.Model.ProtocolService.MessageFrameReceived += (s, frame) => { if (!reports.IsSet) reports.Signal(); };
+                    Assert.True(reports.Wait(5000));
+                    start.PerformClick();
+                }
+
+                var lines = File.ReadAllLines(Directory.GetFiles(folder).Single());
+                Assert.Equal("Time,Marker,RPM,MAP", lines[0]);
+                Assert.True(lines.Length >= 3);
+                Assert.All(lines.Skip(1), line => Assert.InRange(float.Parse(line.Split(',')[2]), 0, 9000));
+            }
+            finally
+            {
+                if (before == null) File.Delete(preferences); else File.WriteAllText(preferences, before);
+                if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            }
+        }
+    }
+}
