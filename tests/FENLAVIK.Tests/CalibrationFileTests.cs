@@ -86,10 +86,13 @@ namespace FENLAVIK.Tests
             string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".mecal");
             using (var link = new EcuLink())
             {
-                var notes = new EditNotes(link.Model.DeviceDataModel.Notes);
-                notes.Show();
-                notes.Controls.OfType<TextBox>().Single().Text = "Idle raised to 950 rpm";
-                notes.Close();
+                Ui.Do(() =>
+                {
+                    var notes = new EditNotes(link.Model.DeviceDataModel.Notes);
+                    notes.Show();
+                    Ui.Find<TextBox>(notes).Text = "Idle raised to 950 rpm";
+                    notes.Close();
+                });
                 Assert.True(link.Model.DeviceDataModel.SaveToFile(saved));
             }
 

@@ -96,12 +96,11 @@ namespace FENLAVIK.Tests
                 "<Application><Name>FENLAVIK</Name><Version>1.0.0.0</Version><Uri>x</Uri><Type>Release</Type></Application>" +
                 "<Application><Name>FENLAVIK</Name><Version>1.2.0.0</Version><Uri>y</Uri><Type>Release</Type></Application>" +
                 "<BetaApplication><Name>FENLAVIK</Name><Version>1.3.0.0</Version><Uri>z</Uri><Type>Beta</Type></BetaApplication></Updates>");
-            using (var form = new UpdateForm())
-            {
-                var grid = form.Controls.Find("VersionsDataGridView", true).OfType<DataGridView>().Single();
-                Assert.True(SpinWait.SpinUntil(() => grid.Rows.Count == 2, 10000));
-                Assert.Equal(new[] { "1.2.0.0", "1.0.0.0" }, grid.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[2].Value));
-            }
+            var form = Ui.Get(() => new UpdateForm());
+            var grid = Ui.Get(() => Ui.Find<DataGridView>(form));
+            Ui.Until(() => grid.Rows.Count == 2, "the update list", 10000);
+            Assert.Equal(new[] { "1.2.0.0", "1.0.0.0" }, Ui.Get(() => grid.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[2].Value).ToArray()));
+            Ui.Do(form.Dispose);
         }
     }
 }

@@ -25,16 +25,19 @@ namespace FENLAVIK.Tests
         private readonly CancellationTokenSource stop = new CancellationTokenSource();
 
         internal Ecu Ecu { get; }
+        /// <summary>The stand-in's own model, which its tables and drivers live in and take the program's writes.</summary>
+        public DeviceDataModel EcuModel { get; }
         public ApplicationModel Model { get; }
 
-        /// <param name="model">The program's model to connect; a new one by default.</param>
+        /// <param name="model">The program's model to connect, e.g. a main window's; a new one by default.</param>
         /// <param name="known">Whether the program knows the unit's DEF beforehand.</param>
         public EcuLink(string def = null, ApplicationModel model = null, bool known = true)
         {
             def = def ?? SampleDef;
             var toEcu = new Pipe();
             var toProgram = new Pipe();
-            Ecu = new Ecu(new DeviceDataModel(null, new FileSource(def)), "SIM-TEST", true);
+            EcuModel = new DeviceDataModel(null, new FileSource(def));
+            Ecu = new Ecu(EcuModel, "SIM-TEST", true);
             var ecuThread = new Thread(() => Ecu.Run(new Line(toEcu, toProgram), stop.Token)) { IsBackground = true };
             ecuThread.Start();
 

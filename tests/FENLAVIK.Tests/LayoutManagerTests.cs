@@ -20,25 +20,26 @@ namespace FENLAVIK.Tests
             try
             {
                 using (var link = new EcuLink())
-                using (var manager = new LayoutManager(link.Model))
                 {
-                    manager.Show(); // the list selects only once it is shown
-                    UserInput.Answer(dialog =>
-                    {
-                        UserInput.All(dialog).OfType<TextBox>().Single().Text = name;
-                        UserInput.All(dialog).OfType<Button>().Single(b => b.Text == "OK").PerformClick();
-                    });
-                    UserInput.Click(manager, "New layout...");
-                    Assert.True(File.Exists(file));
+                    var manager = Ui.Get(() => new LayoutManager(link.Model));
+                    Ui.Do(manager.Show);
+                    void Click(string text) => Ui.Find<Button>(manager, b => b.Text == text).PerformClick();
+                    Ui.Post(() => Click("New layout..."));
+                    Ui.Answer("OK", dialog => Ui.Find<TextBox>(dialog).Text = name);
+                    Ui.Until(() => File.Exists(file), "the new layout's file");
 
-                    UserInput.All(manager).OfType<ListView>().Single().Items.Cast<ListViewItem>().Single(item => item.Text == name).Selected = true;
-                    UserInput.Click(manager, "Use layout");
+                    Ui.Do(() =>
+                    {
+                        Ui.Find<ListView>(manager).Items.Cast<ListViewItem>().Single(item => item.Text == name).Selected = true;
+                        Click("Use layout");
+                    });
                     Assert.Equal(name, UserSettings.Default.Layout);
                     Assert.Equal(file, link.Model.WidgetLayout.Path);
 
                     link.Model.WidgetLayout.Layout.Tabs.First().Name = "Renamed";
-                    UserInput.Click(manager, "Save current layout");
+                    Ui.Do(() => Click("Save current layout"));
                     Assert.Equal("Renamed", link.Model.LayoutManagerModel.GetCurrentLayout().Layout.Tabs.First().Name);
+                    Ui.Do(manager.Dispose);
                 }
             }
             finally

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -20,16 +21,20 @@ namespace FENLAVIK.Tests
             {
                 using (var link = new EcuLink())
                 {
-                    using (var editor = new LiveDashEditorForm(new LiveDashPanelModel(link.Model)))
+                    Ui.Do(() =>
                     {
-                        var links = UserInput.All(editor).OfType<ComboBox>().Single();
-                        links.SelectedItem = links.Items.Cast<DataLinkModel>().Single(l => l.Id == 20);
-                        UserInput.Click(editor, "Add card");
-                        var cards = UserInput.All(editor).OfType<ListBox>().Single();
-                        cards.SelectedIndex = cards.Items.Count - 1;
-                        UserInput.Click(editor, "Large card");
-                        UserInput.Click(editor, "Move up");
-                    }
+                        using (var editor = new LiveDashEditorForm(new LiveDashPanelModel(link.Model)))
+                        {
+                            void Click(string text) => Ui.Call(Ui.Find<Button>(editor, b => b.Text == text), "OnClick", EventArgs.Empty);
+                            var links = Ui.Find<ComboBox>(editor);
+                            links.SelectedItem = links.Items.Cast<DataLinkModel>().Single(l => l.Id == 20);
+                            Click("Add card");
+                            var cards = Ui.Find<ListBox>(editor);
+                            cards.SelectedIndex = cards.Items.Count - 1;
+                            Click("Large card");
+                            Click("Move up");
+                        }
+                    });
 
                     var saved = new LiveDashPanelModel(link.Model).Channels;
                     Assert.Equal(saved.Count - 2, saved.ToList().FindIndex(c => c.BackingDataLinkId == 20));

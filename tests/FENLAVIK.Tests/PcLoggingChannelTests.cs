@@ -23,22 +23,25 @@ namespace FENLAVIK.Tests
             {
                 using (var link = new EcuLink())
                 {
-                    var menu = new LoggingMenu(link.Model, new Form()).MenuItem.MenuItems.Cast<MenuItem>().ToList();
-                    menu.Single(item => item.Text == Strings.MainMenuPcLoggingConfigure).PerformClick();
-                    var config = Application.OpenForms.OfType<LoggingConfigForm>().Last();
-                    var channels = UserInput.All(config).OfType<CheckedListBox>().Single();
-                    for (int i = 0; i < channels.Items.Count; i++)
-                        channels.SetItemChecked(i, new[] { "RPM(1)", "MAP(6)" }.Contains(channels.Items[i].ToString()));
-                    UserInput.All(config).Single(c => c.Name == "folderPath").Text = folder;
-                    UserInput.Click(config, "OK");
+                    var menu = Ui.Get(() => new LoggingMenu(link.Model, new Form()).MenuItem.MenuItems.Cast<MenuItem>().ToList());
+                    Ui.Do(() =>
+                    {
+                        menu.Single(item => item.Text == Strings.MainMenuPcLoggingConfigure).PerformClick();
+                        var config = Application.OpenForms.OfType<LoggingConfigForm>().Last();
+                        var channels = Ui.Find<CheckedListBox>(config);
+                        for (int i = 0; i < channels.Items.Count; i++)
+                            channels.SetItemChecked(i, new[] { "RPM(1)", "MAP(6)" }.Contains(channels.Items[i].ToString()));
+                        Ui.Find<TextBox>(config, box => box.Name == "folderPath").Text = folder;
+                        Ui.Find<Button>(config, b => b.Text == "OK").PerformClick();
+                    });
 
                     var start = menu.Single(item => item.Text == Strings.MainMenuStartPcLogging);
-                    start.PerformClick();
+                    Ui.Do(start.PerformClick);
                     // Some reports of the unit while the log runs.
                     var reports = new CountdownEvent(5);
                     link.Model.ProtocolService.MessageFrameReceived += (s, frame) => { if (!reports.IsSet) reports.Signal(); };
                     Assert.True(reports.Wait(5000));
-                    start.PerformClick();
+                    Ui.Do(start.PerformClick);
                 }
 
                 var lines = File.ReadAllLines(Directory.GetFiles(folder).Single());

@@ -11,15 +11,16 @@ namespace FENLAVIK.Tests
         [Fact]
         public void ReleaseNotesWindowShowsTheEmbeddedSoftwareAndFirmwareNotes()
         {
-            using (var form = new ReleaseNotesForm())
+            var rows = Ui.Get(() =>
             {
-                var rows = form.Controls.OfType<TabControl>().Single().TabPages.Cast<TabPage>()
-                    .Select(tab => tab.Controls.OfType<DataGridView>().Single().Rows[0].Cells).ToArray();
+                using (var form = new ReleaseNotesForm())
+                    return Ui.Find<TabControl>(form).TabPages.Cast<TabPage>()
+                        .Select(tab => Ui.Find<DataGridView>(tab).Rows[0].Cells.Cast<DataGridViewCell>().Select(cell => cell.Value).ToArray()).ToArray();
+            });
 
-                Assert.Equal(new[] { "1.0.0", "1.0" }, rows.Select(cells => (string)cells[0].Value));
-                Assert.All(rows, cells => Assert.Equal("2024-01-01", cells[1].Value));
-                Assert.All(rows, cells => Assert.Equal("First release.", ((ReleaseNote[])cells[2].Value).Single().Text));
-            }
+            Assert.Equal(new[] { "1.0.0", "1.0" }, rows.Select(cells => (string)cells[0]));
+            Assert.All(rows, cells => Assert.Equal("2024-01-01", cells[1]));
+            Assert.All(rows, cells => Assert.Equal("First release.", ((ReleaseNote[])cells[2]).Single().Text));
         }
     }
 }

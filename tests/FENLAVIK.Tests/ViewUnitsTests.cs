@@ -28,8 +28,8 @@ namespace FENLAVIK.Tests
                     var map = link.Model.DeviceDataModel.GetDataLink(6);
                     Assert.True(SpinWait.SpinUntil(() => readout.Value.EndsWith(" kPa"), 5000), readout.Value);
 
-                    var units = new ViewMenu(link.Model, new Form()).MenuItem.MenuItems.Cast<MenuItem>().Single(item => item.Text == "Pressure Units");
-                    units.MenuItems.Cast<MenuItem>().Single(item => item.Text == "PSI").PerformClick();
+                    Ui.Do(() => new ViewMenu(link.Model, new Form()).MenuItem.MenuItems.Cast<MenuItem>().Single(item => item.Text == "Pressure Units")
+                        .MenuItems.Cast<MenuItem>().Single(item => item.Text == "PSI").PerformClick());
 
                     Assert.True(SpinWait.SpinUntil(() => readout.Value.EndsWith(" PSI"), 5000), readout.Value);
                     // Read when the value changes next, the readout is the link's kPa value in PSI.
