@@ -8,7 +8,11 @@ using System.Windows.Forms;
 using FENLAVIK.ProcessCommunication;
 using FENLAVIK.Properties;
 using FENLAVIK.UI.Controllers;
+using FENLAVIK.Models;
+using FENLAVIK.UI;
+using FENLAVIK.UI.Forms.Help.Resources;
 using FENLAVIK.UI.Forms.Help.Update;
+using FENLAVIK.UI.Menus;
 using FENLAVIK.UI.Model.Main;
 using FENLAVIK.UI.Views.Help.Resources;
 using FENLAVIK.UI.Views.Main;
@@ -58,14 +62,33 @@ namespace FENLAVIK.Tests
             return path;
         }
 
+        /// <summary>
+        /// Serves a DEF of a version no catalogue of this machine knows yet, listed in the server's
+        /// DEF catalogue; returns its path on the server's side. Forget drops it from this machine.
+        /// </summary>
+        private string ServeNewDef()
+        {
+            string def = Write("resources/Defs/" + defName, File.ReadAllText(EcuLink.SampleDef).Replace("<Version>88</Version>", "<Version>" + defVersion + "</Version>"));
+            Write("resources/Defs/defs.xml", "<Folder><Path>Defs</Path><Name>Defs</Name><File><Path>Defs/" + defName + "</Path><Name>" + defName + "</Name><Version>1</Version>" +
+                "<DEFInfo><ProductName>SIM ECU</ProductName><ModelName>SIM-1</ModelName><Version>" + defVersion + "</Version></DEFInfo></File></Folder>");
+            return def;
+        }
+
+        private readonly string defVersion = "88-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        private string defName => "sim-" + defVersion + ".medef";
+        private string Downloaded => Path.Combine(Defaults.RESOURCES_DEFS_FOLDER_PATH, defName);
+
+        private void Forget(ApplicationModel model)
+        {
+            model.ResourcesModel.LocalDefs.RemoveFile(defName);
+            model.ResourcesModel.SaveLocalDefs();
+            File.Delete(Downloaded);
+        }
+
         [Fact]
         public void UnknownUnitGetsItsDefFromTheServerAndLoads()
         {
-            // A DEF version no catalogue of this machine can know yet.
-            string version = "88-" + Guid.NewGuid().ToString("N").Substring(0, 8), name = "sim-" + version + ".medef";
-            string def = Write("resources/Defs/" + name, File.ReadAllText(EcuLink.SampleDef).Replace("<Version>88</Version>", "<Version>" + version + "</Version>"));
-            Write("resources/Defs/defs.xml", "<Folder><Path>Defs</Path><Name>Defs</Name><File><Path>Defs/" + name + "</Path><Name>" + name + "</Name><Version>1</Version>" +
-                "<DEFInfo><ProductName>SIM ECU</ProductName><ModelName>SIM-1</ModelName><Version>" + version + "</Version></DEFInfo></File></Folder>");
+            string def = ServeNewDef();
             var model = new ApplicationModel();
             var downloader = new FakeView<IDEFDownloaderView>();
             var window = new FakeView<IApplicationView>((method, args) => method == "ShowDEFDownloader" ? downloader.View : null);
@@ -74,17 +97,42 @@ namespace FENLAVIK.Tests
             {
                 using (var link = new EcuLink(def, model, known: false))
                 {
-                    Assert.Equal(version, link.Model.DeviceDataModel.VersionInformation.Version);
+                    Assert.Equal(defVersion, link.Model.DeviceDataModel.VersionInformation.Version);
                     Assert.NotNull(link.Model.DeviceDataModel.GetTableModel(4352));
                     Assert.Contains("ShowSuccessMessage Download Complete.", downloader.Calls);
-                    Assert.Equal(File.ReadAllText(def), File.ReadAllText(Path.Combine(Defaults.RESOURCES_DEFS_FOLDER_PATH, name)));
+                    Assert.Equal(File.ReadAllText(def), File.ReadAllText(Downloaded));
                 }
             }
             finally
             {
-                model.ResourcesModel.LocalDefs.RemoveFile(name);
-                model.ResourcesModel.SaveLocalDefs();
-                File.Delete(Path.Combine(Defaults.RESOURCES_DEFS_FOLDER_PATH, name));
+                Forget(model);
+            }
+        }
+
+        [Fact]
+        public void DefTickedInHelpDefResourcesIsDownloadedAndKnownFromThenOn()
+        {
+            string def = ServeNewDef();
+            var model = new ApplicationModel();
+            try
+            {
+                var help = Ui.Get(() => new HelpMenu(model, new Form()).MenuItem.MenuItems.Cast<MenuItem>().Single(item => item.Text == Strings.MainMenuUpdateDefResources));
+                Ui.Post(help.PerformClick);
+                TreeNode file = null;
+                Ui.Until(() => (file = Application.OpenForms.OfType<ResourcesForm>().Select(form => Ui.Find<TreeView>(form)).FirstOrDefault()?
+                    .Nodes.Cast<TreeNode>().SelectMany(node => node.Nodes.Cast<TreeNode>()).FirstOrDefault(node => node.Text == defName)) != null, "the server's DEF in the list");
+                Ui.Do(() => file.Checked = true);
+                Ui.Post(() => Ui.Find<Button>(file.TreeView.FindForm(), b => b.Text == "&Next").PerformClick());
+
+                Ui.Until(() => model.ResourcesModel.LocalDefs.GetFileByName(defName) != null, "the downloaded DEF in the local catalogue");
+                Assert.Equal(File.ReadAllText(def), File.ReadAllText(Downloaded));
+                Assert.NotNull(model.DEFFileManager.GetDeviceDataModel(new DeviceDataInformationModel { ProductName = "SIM ECU", ModelName = "SIM-1", Version = defVersion }));
+            }
+            finally
+            {
+                // The wizard and any message it shows are closed, as the user would.
+                Ui.Do(() => Application.OpenForms.Cast<Form>().Where(form => form.Modal).Reverse().ToList().ForEach(form => form.Close()));
+                Forget(model);
             }
         }
 

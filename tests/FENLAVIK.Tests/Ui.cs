@@ -33,6 +33,13 @@ namespace FENLAVIK.Tests
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             ready.Wait();
+            // The windows the tests left open are closed before the test domain unloads, not finalized after it.
+            AppDomain.CurrentDomain.DomainUnload += (sender, e) => started.Send(state =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    form.Dispose();
+                Application.ExitThread();
+            }, null);
             return started;
         }
 
