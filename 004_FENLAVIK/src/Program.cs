@@ -29,6 +29,9 @@ namespace FENLAVIK
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new MainForm(channel, fileName));
+            // Mono waits at exit for a pool thread that still invokes on the closed window (the
+            // unit's line reporting its close); .NET ends such threads with the process.
+            if (Type.GetType("Mono.Runtime") != null) Environment.Exit(0);
         }
     }
 }
