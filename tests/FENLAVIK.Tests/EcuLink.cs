@@ -30,7 +30,8 @@ namespace FENLAVIK.Tests
         public ApplicationModel Model { get; }
 
         /// <param name="model">The program's model to connect, e.g. a main window's; a new one by default.</param>
-        public EcuLink(string def = null, ApplicationModel model = null)
+        /// <param name="known">Whether the program knows the unit's DEF beforehand.</param>
+        public EcuLink(string def = null, ApplicationModel model = null, bool known = true)
         {
             def = def ?? SampleDef;
             var toEcu = new Pipe();
@@ -41,7 +42,8 @@ namespace FENLAVIK.Tests
             ecuThread.Start();
 
             Model = model ?? new ApplicationModel();
-            Model.DEFFileManager.AddDeviceDataModel(new FileSource(def));
+            if (known)
+                Model.DEFFileManager.AddDeviceDataModel(new FileSource(def));
             var loaded = new ManualResetEventSlim();
             Model.ProtocolService.DataModelLoadEnded += (s, e) => loaded.Set();
             Model.ProtocolService.ConnectTo(new PipeChannel(toProgram, toEcu));
