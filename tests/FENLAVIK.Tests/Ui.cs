@@ -49,7 +49,8 @@ namespace FENLAVIK.Tests
             T result = default(T);
             Exception failure = null;
             context.Send(state => { try { result = function(); } catch (Exception e) { failure = e; } }, null);
-            if (failure != null || posted != null) throw new InvalidOperationException("on the UI thread", failure ?? posted);
+            failure = failure ?? Interlocked.Exchange(ref posted, null);
+            if (failure != null) throw new InvalidOperationException("on the UI thread", failure);
             return result;
         }
 
@@ -77,13 +78,19 @@ namespace FENLAVIK.Tests
             target.GetType().GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(target, args);
 
+        /// <summary>A shown window, e.g. the parent of the program's menus.</summary>
+        public static Form Window() => Get(() =>
+        {
+            var window = new Form { Width = 1200, Height = 700 };
+            window.Show();
+            return window;
+        });
+
         /// <summary>A control placed in a shown window, as a tab shows a widget.</summary>
         public static T Show<T>(Func<T> create) where T : Control => Get(() =>
         {
             var control = create();
-            var host = new Form { Width = 1200, Height = 700 };
-            host.Controls.Add(control);
-            host.Show();
+            Window().Controls.Add(control);
             return control;
         });
 
