@@ -31,6 +31,8 @@ namespace FENLAVIK.Tests
         private ApplicationModel LoadedOffline()
         {
             var model = new ApplicationModel();
+            // As the program starts: offline once the offline channel is open, before a user loads.
+            Assert.True(SpinWait.SpinUntil(() => model.DeviceStatus == DeviceStatus.OFFLINE, 10000));
             model.DEFFileManager.AddDeviceDataModel(new FileSource(Write("test.medef", DataModelTests.Ecu("P1", 0))));
             var ended = new ManualResetEventSlim();
             model.ProtocolService.CalibrationLoadEnded += (s, e) => ended.Set();

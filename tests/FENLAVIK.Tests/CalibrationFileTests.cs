@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using FENLAVIK.Comms;
 using FENLAVIK.IO;
 using FENLAVIK.ProcessCommunication;
 using FENLAVIK.UI.Controllers;
@@ -45,6 +46,7 @@ namespace FENLAVIK.Tests
         {
             string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".mecal");
             var model = new ApplicationModel();
+            Assert.True(SpinWait.SpinUntil(() => model.DeviceStatus == DeviceStatus.OFFLINE, 10000));
             model.DEFFileManager.AddDeviceDataModel(new FileSource(EcuLink.SampleDef));
             var window = Window(model, saved);
             var ended = new ManualResetEventSlim();
