@@ -27,6 +27,7 @@ namespace FENLAVIK.Tests
         {
             var dialogs = new FakeView<IMessageBoxDialog>((name, args) => name == "ShowQuestion" ? (object)DialogResult.Yes : null);
             var window = new FakeView<IApplicationView>((name, args) => name == "get_DialogBuilder" ? dialogs.View : name == "GetSavePath" ? savePath : null);
+            Directory.CreateDirectory(Defaults.MELAYOUTS_FOLDER_PATH); // as Program.Main
             new ApplicationController(new ProcessCommunicationChannel(), null, window.View, model);
             return window;
         }

@@ -92,6 +92,7 @@ namespace FENLAVIK.Tests
             var model = new ApplicationModel();
             var downloader = new FakeView<IDEFDownloaderView>();
             var window = new FakeView<IApplicationView>((method, args) => method == "ShowDEFDownloader" ? downloader.View : null);
+            Directory.CreateDirectory(Defaults.MELAYOUTS_FOLDER_PATH); // as Program.Main
             new ApplicationController(new ProcessCommunicationChannel(), null, window.View, model);
             try
             {
