@@ -24,6 +24,10 @@ namespace FENLAVIK.Tests
 
         private readonly CancellationTokenSource stop = new CancellationTokenSource();
 
+        // The program sends and loads on pool threads and the channel's reads block one each; the
+        // links and windows of earlier tests in the process would otherwise starve the pool.
+        static EcuLink() => ThreadPool.SetMinThreads(64, 64);
+
         internal Ecu Ecu { get; }
         /// <summary>The stand-in's own model, which its tables and drivers live in and take the program's writes.</summary>
         public DeviceDataModel EcuModel { get; }
