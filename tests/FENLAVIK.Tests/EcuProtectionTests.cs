@@ -82,6 +82,9 @@ namespace FENLAVIK.Tests
                     // The controller stores TPPS1, TPPS2, PPS1 and PPS2 in that order.
                     Table(TableKey.PPS2_HRT).Persisted += (s, e) => stored.Set();
                     var pwm = Link(DataLinkKey.DBW_PWM);
+                    // The sweep starts from the throttle reading the wizard shows once the unit holds its opening duty of 0.
+                    var tpps1Raw = Link(DataLinkKey.TPPS1_RAW);
+                    Assert.True(SpinWait.SpinUntil(() => tpps1Raw.Value == link.Ecu.LiveValue(tpps1Raw.Id) && pwm.Value == 0, 5000));
                     // Pedal released, Next; pedal pressed, Next: the throttle sweep starts.
                     Ui.Do(() =>
                     {

@@ -61,7 +61,7 @@ namespace FENLAVIK.Tests
 
         /// <summary>Waits until the condition, checked on the UI thread, holds.</summary>
         public static void Until(Func<bool> condition, string what, int milliseconds = 30000) =>
-            Assert.True(SpinWait.SpinUntil(() => Get(condition), milliseconds), "timed out waiting for " + what);
+            Assert.True(SpinWait.SpinUntil(() => Get(condition), milliseconds), "timed out waiting for " + what + "; open: " + string.Join(", ", Get(() => Application.OpenForms.Cast<Form>().Select(f => f.Text).ToArray())));
 
         public static IEnumerable<Control> All(Control control) =>
             control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));

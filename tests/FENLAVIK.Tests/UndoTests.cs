@@ -25,11 +25,11 @@ namespace FENLAVIK.Tests
                 float edited = before + fuel.IncrementValue;
                 // Each step reaches the unit, whose echo of it is back before the next step.
                 bool Settled(float value) => SpinWait.SpinUntil(() => unit.Output[9] == value && fuel.Output[9] == value, 5000);
-                Assert.True(Settled(edited));
+                Assert.True(Settled(edited), "edit " + unit.Output[9] + " " + fuel.Output[9]);
 
                 Assert.True(undo.CanUndo);
                 undo.Undo();
-                Assert.True(Settled(before));
+                Assert.True(Settled(before), "undo " + unit.Output[9] + " " + fuel.Output[9] + " " + before);
                 undo.Redo();
                 Assert.True(Settled(edited));
             }

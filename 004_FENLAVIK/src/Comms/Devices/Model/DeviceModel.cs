@@ -100,6 +100,10 @@ namespace FENLAVIK.Comms.Devices.Model
         /// </summary>
         private const int readTimeoutForIdleMs = 100;
 
+        // Under Mono a read still waiting when the port closes goes on with the port's descriptor
+        // number, which the next file opened may already hold; Close stops the readers first.
+        private volatile bool stopping;
+
         private Thread bufferThread;
         private Thread readThread;
         private Thread eventThread;
@@ -141,7 +145,7 @@ namespace FENLAVIK.Comms.Devices.Model
                     Logger.LogError(string.Format("{0}:{1}:Failed to read from device [DecodingState = {2}]. Exception: {3} ", typeof(DeviceModel).Name, MethodInfo.GetCurrentMethod().Name,
                        decodingState, e.ToString()));
                 }
-            } while (Device.IsOpen);
+            } while (Device.IsOpen && !stopping);
 
             lock (_serialBufferLock)
             {
@@ -170,7 +174,7 @@ namespace FENLAVIK.Comms.Devices.Model
                        decodingState, e.ToString()));
                 }
 
-            } while (Device.IsOpen);
+            } while (Device.IsOpen && !stopping);
             DeviceModel.Logger.LogInfo("DeviceModel:ReadLoop: Stop.");
         }
 
@@ -594,6 +598,13 @@ namespace FENLAVIK.Comms.Devices.Model
             {
                 // Closing the device first makes every loop see IsOpen false. ReadLoop and
                 // BufferLoop end after their current read timeout.
+                if (Type.GetType("Mono.Runtime") != null)
+                {
+                    stopping = true;
+                    readThread?.Join();
+                    bufferThread?.Join();
+                    stopping = false;
+                }
                 Device.Close();
                 readThread?.Join();
                 bufferThread?.Join();
