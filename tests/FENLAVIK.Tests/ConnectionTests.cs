@@ -76,7 +76,7 @@ namespace FENLAVIK.Tests
         }
 
         /// <summary>The stand-in's end of the pty, read and written unbuffered, so its reply and report threads can share it.</summary>
-        private class PtyEnd : Stream
+        private class PtyEnd : EcuLink.UnitEnd
         {
             private readonly int fd;
             public PtyEnd(int fd) { this.fd = fd; }
@@ -92,19 +92,9 @@ namespace FENLAVIK.Tests
             }
             public override void Write(byte[] buffer, int offset, int count)
             {
-                var bytes = new byte[count];
-                Array.Copy(buffer, offset, bytes, 0, count);
                 for (int written = 0, n; written < count; written += n)
-                    if ((n = write(fd, bytes.Skip(written).ToArray(), (IntPtr)(count - written)).ToInt32()) <= 0) throw new IOException("write failed");
+                    if ((n = write(fd, buffer.Skip(offset + written).Take(count - written).ToArray(), (IntPtr)(count - written)).ToInt32()) <= 0) throw new IOException("write failed");
             }
-            public override bool CanRead => true;
-            public override bool CanSeek => false;
-            public override bool CanWrite => true;
-            public override long Length => throw new NotSupportedException();
-            public override long Position { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
-            public override void Flush() { }
-            public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
-            public override void SetLength(long value) => throw new NotSupportedException();
         }
 
         private const int O_RDWR = 2, O_NOCTTY = 0x100, EINTR = 4;

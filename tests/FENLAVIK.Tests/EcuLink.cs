@@ -86,12 +86,17 @@ namespace FENLAVIK.Tests
         }
 
         /// <summary>The stand-in's end, as a serial port's stream.</summary>
-        private class Line : Stream
+        private class Line : UnitEnd
         {
             private readonly Pipe input, output;
             public Line(Pipe input, Pipe output) { this.input = input; this.output = output; }
             public override int Read(byte[] buffer, int offset, int count) => input.Read(buffer, offset, count, CancellationToken.None);
             public override void Write(byte[] buffer, int offset, int count) => output.Write(buffer, offset, count);
+        }
+
+        /// <summary>The stand-in's end of a line: read and written, never sought.</summary>
+        internal abstract class UnitEnd : Stream
+        {
             public override bool CanRead => true;
             public override bool CanSeek => false;
             public override bool CanWrite => true;

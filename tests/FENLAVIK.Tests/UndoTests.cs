@@ -30,9 +30,8 @@ namespace FENLAVIK.Tests
                 Assert.True(undo.CanUndo);
                 undo.Undo();
                 Assert.True(Settled(before), "undo " + unit.Output[9] + " " + fuel.Output[9] + " " + before);
-                bool canRedo = undo.CanRedo;
                 undo.Redo();
-                Assert.True(Settled(edited), "redo " + canRedo + " " + unit.Output[9] + " " + fuel.Output[9] + " " + undo.CanUndo + " " + link.Model.DeviceStatus);
+                Assert.True(Settled(edited), "redo " + unit.Output[9] + " " + fuel.Output[9] + " " + undo.CanUndo + " " + link.Model.DeviceStatus);
             }
         }
     }
