@@ -18,7 +18,7 @@ namespace FENLAVIK.Tests
                 Ui.Until(() => link.Model.CurrentTab != null, "the layout's first tab");
                 Ui.Do(() => Ui.Find<TextBox>(tree).Text = "FUEL");
                 TreeNode[] shown = Ui.Get(() => tree.TreeView.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).ToArray());
-                Assert.Equal(new[] { "Coolant fuel trim", "Fuel map", "Coolant fuel trim" }, Ui.Get(() => shown.Select(n => n.Text).ToArray()));
+                Assert.Equal(new[] { "Coolant fuel trim", "Fuel map", "Fuel trim map", "Coolant fuel trim" }, Ui.Get(() => shown.Select(n => n.Text).ToArray()));
 
                 var widgets = link.Model.CurrentTab.Widgets;
                 Ui.Do(() => Ui.Call(tree.TreeView, "OnNodeMouseDoubleClick", new TreeNodeMouseClickEventArgs(shown[1], MouseButtons.Left, 2, 0, 0)));

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using FENLAVIK.ProcessCommunication;
@@ -22,34 +21,26 @@ using Xunit;
 namespace FENLAVIK.Tests
 {
     /// <summary>
-    /// The download stand-in (stubs/DownloadServer) serving a folder of the test on a free
-    /// loopback port, with the program's RootUri and UpdateUri settings pointing at it.
+    /// The download stand-in (stubs/DownloadServer) serving a folder of the test where the
+    /// program's RootUri and UpdateUri settings point (localhost:8765).
     /// </summary>
     public class DownloadTests : IDisposable
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "fenlavik-www-" + Guid.NewGuid().ToString("N"));
         private readonly HttpListener server = new HttpListener();
-        private readonly string rootUri = Settings.Default.RootUri, updateUri = Settings.Default.UpdateUri;
-        private readonly bool betas = Settings.Default.EnableBetaTest;
+        private readonly bool betas = Settings.Default.EnableBetaTest, chooser = Settings.Default.ResolutionWarningCheck;
 
         public DownloadTests()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            string prefix = "http://localhost:" + ((IPEndPoint)free.LocalEndpoint).Port + "/";
-            free.Stop();
-            server.Prefixes.Add(prefix);
+            server.Prefixes.Add(Settings.Default.RootUri);
             server.Start();
             new Thread(() => DownloadServer.Program.Run(server, root)) { IsBackground = true }.Start();
-            Settings.Default.RootUri = prefix;
-            Settings.Default.UpdateUri = prefix + "resources/Updates/updates.xml";
         }
 
         public void Dispose()
         {
-            Settings.Default.RootUri = rootUri;
-            Settings.Default.UpdateUri = updateUri;
             Settings.Default.EnableBetaTest = betas;
+            Settings.Default.ResolutionWarningCheck = chooser;
             server.Stop();
             Directory.Delete(root, true);
         }
@@ -138,18 +129,33 @@ namespace FENLAVIK.Tests
         }
 
         [Fact]
-        public void UpdateCheckListsTheReleasesOfTheUpdateListNewestFirstWithoutBetas()
+        public void UpdatePromptOfAFirstStartOpensTheUpdateWindowWithTheReleasesNewestFirstWithoutBetas()
         {
             Settings.Default.EnableBetaTest = false;
+            Settings.Default.ResolutionWarningCheck = true; // a first start: the layout choice opens
             Write("resources/Updates/updates.xml", "<Updates>" +
                 "<Application><Name>FENLAVIK</Name><Version>1.0.0.0</Version><Uri>x</Uri><Type>Release</Type></Application>" +
                 "<Application><Name>FENLAVIK</Name><Version>1.2.0.0</Version><Uri>y</Uri><Type>Release</Type></Application>" +
                 "<BetaApplication><Name>FENLAVIK</Name><Version>1.3.0.0</Version><Uri>z</Uri><Type>Beta</Type></BetaApplication></Updates>");
-            var form = Ui.Get(() => new UpdateForm());
-            var grid = Ui.Get(() => Ui.Find<DataGridView>(form));
-            Ui.Until(() => grid.Rows.Count == 2, "the update list", 10000);
-            Assert.Equal(new[] { "1.2.0.0", "1.0.0.0" }, Ui.Get(() => grid.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[2].Value).ToArray()));
-            Ui.Do(form.Dispose);
+            var window = MainWindow.Open(() =>
+            {
+                Assert.StartsWith(Strings.UpdateNewerVersionExistsTitle, Ui.Answer("Yes"));
+                UpdateForm form = null;
+                Ui.Until(() => (form = Application.OpenForms.OfType<UpdateForm>().FirstOrDefault()) != null, "the update window");
+                try
+                {
+                    var grid = Ui.Get(() => Ui.Find<DataGridView>(form));
+                    Ui.Until(() => grid.Rows.Count == 2, "the update list", 10000);
+                    Assert.Equal(new[] { "1.2.0.0", "1.0.0.0" }, Ui.Get(() => grid.Rows.Cast<DataGridViewRow>().Select(row => (string)row.Cells[2].Value).ToArray()));
+                    // The window's controls are the UI thread's, which paints them and takes their clicks.
+                    Assert.DoesNotContain(true, Ui.Get(() => Ui.All(form).Select(control => control.InvokeRequired).ToArray()));
+                }
+                finally
+                {
+                    Ui.Do(form.Close);
+                }
+            });
+            MainWindow.Close(window);
         }
     }
 }

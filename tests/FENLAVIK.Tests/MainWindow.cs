@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -14,7 +15,8 @@ namespace FENLAVIK.Tests
     /// <summary>The main window started as Program.Main starts it, on the tests' UI thread.</summary>
     internal static class MainWindow
     {
-        public static MainForm Open()
+        /// <param name="atStart">What the user does once the port scan is cancelled, e.g. answer the update prompt.</param>
+        public static MainForm Open(Action atStart = null)
         {
             Directory.CreateDirectory(Defaults.MELAYOUTS_FOLDER_PATH); // as Program.Main
             MainForm form = null;
@@ -23,6 +25,7 @@ namespace FENLAVIK.Tests
             // The start opens the port scan (no default port), then the layout choice if enabled;
             // a user cancels both.
             Ui.Answer("Cancel");
+            atStart?.Invoke();
             if (Properties.Settings.Default.ResolutionWarningCheck)
                 Ui.Answer("Cancel");
             Ui.Until(() => shown, "the main window");

@@ -12,7 +12,7 @@ namespace FENLAVIK.Update
 {
     class UpdateTasks
     {
-        public static string UPDATES_URI => Default.UpdateUri;
+        public static readonly string UPDATES_URI = Default.UpdateUri;
 
         #region Get updates
 

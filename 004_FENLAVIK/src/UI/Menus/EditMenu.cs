@@ -25,6 +25,9 @@ namespace FENLAVIK.UI.Menus
             MenuItem.MenuItems.Add(Undo);
             MenuItem.MenuItems.Add(Redo);
             MenuItem.Popup += MenuItem_Popup;
+            // Mono's shortcut handling raises no Popup and skips a disabled item, so there the
+            // items follow the undo service as it changes.
+            if (Type.GetType("Mono.Runtime") != null) applicationModel.UndoService.StacksChanged += MenuItem_Popup;
         }
 
         /// <summary>

@@ -100,8 +100,10 @@ namespace FENLAVIK.Comms.Devices.Model
         /// </summary>
         private const int readTimeoutForIdleMs = 100;
 
-        // Under Mono a read still waiting when the port closes goes on with the port's descriptor
-        // number, which the next file opened may already hold; Close stops the readers first.
+        /// <summary>
+        /// Set by Close under Mono, where a read still waiting when the port closes goes on with
+        /// the port's descriptor number, which the next file opened may already hold.
+        /// </summary>
         private volatile bool stopping;
 
         private Thread bufferThread;
@@ -596,8 +598,7 @@ namespace FENLAVIK.Comms.Devices.Model
         {
             lock (_controlLock)
             {
-                // Closing the device first makes every loop see IsOpen false. ReadLoop and
-                // BufferLoop end after their current read timeout.
+                // Under Mono the readers stop before the device closes.
                 if (Type.GetType("Mono.Runtime") != null)
                 {
                     stopping = true;
@@ -605,6 +606,8 @@ namespace FENLAVIK.Comms.Devices.Model
                     bufferThread?.Join();
                     stopping = false;
                 }
+                // Closing the device first makes every loop see IsOpen false. ReadLoop and
+                // BufferLoop end after their current read timeout.
                 Device.Close();
                 readThread?.Join();
                 bufferThread?.Join();

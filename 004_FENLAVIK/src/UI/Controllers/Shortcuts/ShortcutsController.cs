@@ -47,8 +47,8 @@ namespace FENLAVIK.UI.Controllers.Shortcuts
         }
         protected void OnViewKeyDown(object sender, KeyEventArgs e)
         {
-           // KeyCode is KeyValue without the modifier bits, which Mono's KeyValue keeps.
-           suppressKey =  Model.ProcessKey(e.Control, e.Alt, e.Shift, (int)e.KeyCode);
+           // Under Mono KeyValue keeps the modifier bits; KeyCode is the value without them.
+           suppressKey =  Model.ProcessKey(e.Control, e.Alt, e.Shift, Type.GetType("Mono.Runtime") != null ? (int)e.KeyCode : e.KeyValue);
             if (suppressKey)
             {
                 e.Handled = true;

@@ -219,9 +219,9 @@ namespace FENLAVIK.UI.Controllers.Tools
                 message = "Update failed.\n" + status;
                 Logger.LogError("{0}:{1}:{2}", nameof(FirmwareUpdateController), nameof(Finish), message);
                 View.UpdateProgress("Update failed.", 0, FWImageFile.FirmwareData.Size);
-                View.MessageBoxDialog.DisplayError(message, TITLE);
                 ApplicationModel.ProtocolService.SetReportingState(true);
                 ApplicationModel.ProtocolService.EnableDeviceChannelTimeout();
+                View.MessageBoxDialog.DisplayError(message, TITLE);
             }
         }
 

@@ -121,7 +121,6 @@ namespace FENLAVIK.UI.Controllers.TreeView
             {
                 ITreeNode<DataModel> node = AddItem(categoryNode, dataLink, dataImage);
                 node.AddContextMenu("DRO", (sender, e) => WidgetCreator.Create(dataLink, WidgetType.DigitalReadout));
-                node.AddContextMenu("Gauge", (sender, e) => WidgetCreator.Create(dataLink, WidgetType.Gauge));
                 node.AddContextMenu("DRO Histogram", (sender, e) => WidgetCreator.Create(dataLink, WidgetType.Histogram));
             }
 

@@ -62,6 +62,9 @@ namespace FENLAVIK.UI.Forms.MessageBoxes
         public ControlMessageBox(string title, MessageBoxButtons buttons, MessageBoxIcon icon, bool showCheckBox)
         {
             InitializeComponent();
+            // Mono's auto-sized form ignores its MinimumSize and shrinks below the text and the
+            // buttons.
+            if (Type.GetType("Mono.Runtime") != null) AutoSize = false;
 
             // The flag flips on every click instead of reading Checked. It matches the box only
             // while both start in the same state and neither is set from outside.

@@ -42,9 +42,6 @@ namespace FENLAVIK.UI.Forms.MessageBoxes
         public ControlMessageBoxResult<string> ShowDialog()
         {
             var dialog = ControlMessageBoxBuilder.ControlMessageBox();
-            // Mono's auto-sized form ignores its MinimumSize and shrinks below the text and the OK
-            // button.
-            if (System.Type.GetType("Mono.Runtime") != null) dialog.AutoSize = false;
             dialog.ApplyInputDialogTheme();
             // Focus is set on Shown because the input can take focus only once the form is
             // visible.

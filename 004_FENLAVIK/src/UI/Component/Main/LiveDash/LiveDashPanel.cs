@@ -297,17 +297,15 @@ namespace FENLAVIK.UI.Component.Main.LiveDash
             this.tilePanel.SuspendLayout();
             try
             {
-                // Clear removes the old tiles, which are then disposed so that their unit providers
-                // leave the settings. Each one was built with its own ContextMenuStrip.
-                List<LiveDashTile> oldTiles = this.tilePanel.Controls.OfType<LiveDashTile>().ToList();
+                // Clear removes the old tiles without disposing them. Each one was built with its
+                // own ContextMenuStrip.
                 this.tilePanel.Controls.Clear();
-                oldTiles.ForEach(tile => tile.Dispose());
 
                 if (this.model != null)
                 {
                     foreach (LiveDashChannel channel in this.model.Channels)
                     {
-                        LiveDashTile tile = new LiveDashTile(channel, this.model.ApplicationModel)
+                        LiveDashTile tile = new LiveDashTile(channel)
                         {
                             IsLiveConnected = this.model.IsLiveConnected
                         };

@@ -2602,12 +2602,13 @@ namespace FENLAVIK.UI.Component.Widgets.Table
         {
             // The wizard receives both table lists, each built separately from the tables of the
             // same type as this one.
-            if ((Operations)((MenuItem)sender).Tag == Operations.Table_ApplyTrim_Mult)
+            Operations operation = (Operations)((MenuItem)sender).Tag;
+            if (operation == Operations.Table_ApplyTrim_Mult || operation == Operations.Table_ApplyTrim_Add)
             {
                 List<TableModel> tableModels = this.ApplicationModel.DeviceDataModel.GetTablesOfType(this.DataModel.Type);
                 List<TableModel> tableModels2 = this.ApplicationModel.DeviceDataModel.GetTablesOfType(this.DataModel.Type);
 
-                TableTrimWizard trimWizard = new TableTrimWizard(this.ApplicationModel, Operations.Table_ApplyTrim_Mult, this.DataModel,
+                TableTrimWizard trimWizard = new TableTrimWizard(this.ApplicationModel, operation, this.DataModel,
                     tableModels, tableModels2);
                 trimWizard.Show();
             }

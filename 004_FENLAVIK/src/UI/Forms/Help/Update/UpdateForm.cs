@@ -60,6 +60,9 @@ namespace FENLAVIK.UI.Forms.Help.Update
 
             progressBar.Maximum = 100;
 
+            // Mono's InvokeRequired is false until the handle exists, so an early answer would
+            // build the list's controls on the download thread, where they never paint.
+            if (Type.GetType("Mono.Runtime") != null) CreateHandle();
             // Created last, so every control the view methods touch is already configured.
             UpdateController = new UpdateController(this);
         }

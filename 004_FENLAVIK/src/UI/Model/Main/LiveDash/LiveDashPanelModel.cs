@@ -28,7 +28,7 @@ namespace FENLAVIK.UI.Model.Main.LiveDash
             ResolveChannels();
         }
 
-        public IApplicationModel ApplicationModel { get; private set; }
+        private IApplicationModel ApplicationModel { get; set; }
 
         public IReadOnlyList<LiveDashChannel> Channels
         {

@@ -368,6 +368,7 @@ namespace FENLAVIK.UI.Wizards.Calibrations.DBW
 
         internal void OnWizardHelp(object sender, EventArgs e)
         {
+            View.ShowNotification(false, Strings.CalibrationWizardHelp, "Help");
         }
 
         /// <summary>
