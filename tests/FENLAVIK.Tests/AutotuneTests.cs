@@ -40,6 +40,7 @@ namespace FENLAVIK.Tests
                     state[map] = 60;
                     state[tps] = 50;
                     state[afrErr] = -1;
+                    link.Hold(18, 12); // the battery too, whose low-voltage stall would stop the engine
                     var fuel = link.Model.DeviceDataModel.GetTableModel(4352);
                     Assert.Equal(58f, fuel.Output[18]);
                     link.Model.AutotuneModel.Start();

@@ -69,17 +69,26 @@ namespace FENLAVIK.Tests
         [Fact]
         public void ClosingWhileConnectedWritesTheBackupCalibration()
         {
-            using (var link = new EcuLink())
+            string backup = Defaults.BACKUP_CALIBRATION_FILE_PATH;
+            byte[] machines = File.Exists(backup) ? File.ReadAllBytes(backup) : null;
+            try
             {
-                var window = Window(link.Model, null);
-                DateTime before = DateTime.UtcNow.AddSeconds(-1);
-                link.Model.DeviceDataModel.GetTableModel(4352).Output[9] = 66.5f;
+                using (var link = new EcuLink())
+                {
+                    var window = Window(link.Model, null);
+                    DateTime before = DateTime.UtcNow.AddSeconds(-1);
+                    link.Model.DeviceDataModel.GetTableModel(4352).Output[9] = 66.5f;
 
-                window.Raise("Closing", new CancelEventArgs());
-                window.Raise("Disposed", EventArgs.Empty);
+                    window.Raise("Closing", new CancelEventArgs());
+                    window.Raise("Disposed", EventArgs.Empty);
 
-                Assert.True(File.GetLastWriteTimeUtc(Defaults.BACKUP_CALIBRATION_FILE_PATH) >= before);
-                Assert.Equal(66.5f, Reread(Defaults.BACKUP_CALIBRATION_FILE_PATH).ImportSourceModel.GetTableModel(4352).Output[9]);
+                    Assert.True(File.GetLastWriteTimeUtc(backup) >= before);
+                    Assert.Equal(66.5f, Reread(backup).ImportSourceModel.GetTableModel(4352).Output[9]);
+                }
+            }
+            finally
+            {
+                if (machines != null) File.WriteAllBytes(backup, machines); else File.Delete(backup);
             }
         }
 

@@ -2,10 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using DbcParserLib;
+using System.Windows.Forms;
 using FENLAVIK.Comms.Messages.Drivers;
 using FENLAVIK.Models.Data.CustomCan;
+using FENLAVIK.UI;
 using FENLAVIK.UI.Forms.Tools.CustomCan;
+using FENLAVIK.UI.Menus;
 using Xunit;
 
 namespace FENLAVIK.Tests
@@ -17,46 +19,62 @@ namespace FENLAVIK.Tests
             "BO_ 256 ENGINE: 8 Vector__XXX\n SG_ Speed : 0|16@1+ (0.1,0) [0|6553.5] \"km/h\" ECU\n SG_ Gear : 16|8@1+ (1,0) [0|8] \"\" ECU\n\n" +
             "BO_ 513 BODY: 8 Vector__XXX\n SG_ Door : 0|1@1+ (1,0) [0|1] \"\" ECU\n";
 
+        /// <summary>ECU > CAN input messages, as a user opens it; the window is modal.</summary>
+        private static CustomCanInputForm Open(EcuLink link, bool fresh = false)
+        {
+            var item = Ui.Get(() => new ECUMenu(link.Model, Ui.Window()).MenuItem.MenuItems.Cast<MenuItem>().Single(m => m.Text == Strings.MainMenuCanInputMessages));
+            Ui.Post(item.PerformClick);
+            if (fresh)
+                Assert.StartsWith("Custom CAN", Ui.Answer("OK")); // no configuration in the unit yet
+            CustomCanInputForm form = null;
+            Ui.Until(() => (form = Application.OpenForms.OfType<CustomCanInputForm>().SingleOrDefault(f => f.Visible)) != null, "the CAN inputs window");
+            return form;
+        }
+
+        private static void Menu(Form form, string item) =>
+            Ui.Post(() => Ui.Find<MenuStrip>(form).Items.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick());
+
         [Fact]
-        public void DbcMessagesImportedIntoTheSessionAreStoredInTheUnitReadBackAndExported()
+        public void DbcMessagesImportedInTheInputWindowAreStoredInTheUnitReadBackAndExported()
         {
             string dbcPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".dbc");
+            string exported = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".dbc");
             File.WriteAllText(dbcPath, TwoMessages);
             try
             {
                 using (var link = new EcuLink())
                 {
-                    var session = new CustomCanEditSession(link.Model);
-                    Assert.True(session.WasReset);
-
-                    // The import, as the input window makes it: each DBC message into a free slot.
-                    foreach (var message in Parser.ParseFromPath(dbcPath).Messages)
-                    {
-                        var slot = session.Config.RxMessages.First(m => !m.Enabled);
-                        slot.Enabled = true;
-                        slot.CanId = message.ID;
-                        for (int i = 0; i < message.Signals.Count; i++)
-                            slot.Signals[i] = new CustomCanRxSignal { Enabled = true, StartBit = (byte)message.Signals[i].StartBit, BitLength = (byte)message.Signals[i].Length, Mult = (float)message.Signals[i].Factor };
-                    }
-                    session.SaveAndStore();
+                    var form = Open(link, fresh: true);
+                    Menu(form, "&Import DBC File");
+                    Ui.Answer("Open", dialog => Ui.FileName(dialog, dbcPath));
+                    Ui.Answer("Import", pick => Ui.Find<Button>(pick, b => b.Text == "Select All").PerformClick());
+                    Ui.Answer("OK"); // the import summary
+                    Ui.Answer("Save + Close");
+                    Ui.Until(() => form.IsDisposed, "the window stored and closed");
 
                     // Read back from the unit, as a start reads its drivers: the program's copy is
                     // blanked first, so the messages can only come from the unit.
-                    session.Driver.SetPrivateData(new byte[CustomCanConfig.BlobSize]);
-                    link.Model.ProtocolService.SendMessageFrame(new GetDriverRequest(session.Driver));
-                    Assert.True(SpinWait.SpinUntil(() => !CustomCanConfig.Decode(session.Driver.GetPrivateData()).WasReset, 10000));
-                    var readBack = new CustomCanEditSession(link.Model);
-                    Assert.Equal(new uint[] { 256, 513 }, readBack.Config.RxMessages.Where(m => m.Enabled).Select(m => m.CanId));
+                    var driver = new CustomCanEditSession(link.Model).Driver;
+                    driver.SetPrivateData(new byte[CustomCanConfig.BlobSize]);
+                    link.Model.ProtocolService.SendMessageFrame(new GetDriverRequest(driver));
+                    Assert.True(SpinWait.SpinUntil(() => !CustomCanConfig.Decode(driver.GetPrivateData()).WasReset, 10000), "the unit's messages");
 
-                    string exported = DbcExporter.ExportRx(readBack.Config.RxMessages, id => link.Model.DeviceDataModel.GetDataLink(id)?.Name);
-                    Assert.Contains("BO_ 256 MSG_100: 8", exported);
-                    Assert.Contains("BO_ 513 MSG_201: 8", exported);
-                    Assert.Contains(" SG_ SIG16 : 16|8@1+ (1,0)", exported);
+                    form = Open(link);
+                    Assert.Equal(2, Ui.Get(() => Ui.Find<ListBox>(form).Items.Count));
+                    Menu(form, "&Export DBC File");
+                    Ui.Answer("Save", dialog => Ui.FileName(dialog, exported));
+                    Ui.Until(() => File.Exists(exported), "the exported DBC");
+                    Ui.Answer("Cancel");
+                    string dbc = File.ReadAllText(exported);
+                    Assert.Contains("BO_ 256 MSG_100: 8", dbc);
+                    Assert.Contains("BO_ 513 MSG_201: 8", dbc);
+                    Assert.Contains(" SG_ SIG16 : 16|8@1+ (1,0)", dbc);
                 }
             }
             finally
             {
                 File.Delete(dbcPath);
+                File.Delete(exported);
             }
         }
     }

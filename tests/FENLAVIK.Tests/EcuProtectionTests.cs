@@ -4,12 +4,13 @@ using System.Threading;
 using System.Windows.Forms;
 using AdvancedWizardControl.Wizard;
 using FENLAVIK.Comms.Messages.Enumerations.Status;
-using FENLAVIK.Comms.Messages.Sys;
 using FENLAVIK.Comms.Messages.Tables;
 using FENLAVIK.IO;
 using FENLAVIK.Models;
 using FENLAVIK.Models.Data.DataLink;
 using FENLAVIK.Models.Data.Table;
+using FENLAVIK.UI;
+using FENLAVIK.UI.Menus;
 using FENLAVIK.UI.Wizards.Calibrations.DBW;
 using Xunit;
 
@@ -53,15 +54,18 @@ namespace FENLAVIK.Tests
                 table.Store();
                 Assert.Equal(factory + 10, ReadFromUnit(link, table).Output[0]);
 
-                var response = link.Model.ProtocolService.SendMessageFrame(new FactoryResetRequest()).AwaitResponse() as FactoryResetResponse;
-                Assert.True(response.Status.IsSuccessful());
+                // ECU > Factory reset, Reset.
+                var menu = Ui.Get(() => new ECUMenu(link.Model, Ui.Window()).MenuItem);
+                Ui.Do(() => menu.MenuItems.Cast<MenuItem>().First(m => m.Text == Strings.MainMenuFactoryReset).PerformClick());
+                Ui.Answer("Reset");
+                Assert.StartsWith(Strings.MainMenuFactoryReset.TrimEnd('.'), Ui.Answer("OK"));
                 // The unit restarts; the program reconnects and reads the changed table afresh.
                 Assert.True(SpinWait.SpinUntil(() => table.Output[0] == factory, 30000));
             }
         }
 
         [Fact]
-        public void DbwWizardMinMaxStepWritesThePositionTables()
+        public void DbwWizardShowsItsHelpAndItsMinMaxStepWritesThePositionTables()
         {
             using (var link = new EcuLink())
             {
@@ -77,6 +81,9 @@ namespace FENLAVIK.Tests
                     Table(TableKey.PPS1_HRT), Table(TableKey.PPS2_HRT), Table(TableKey.TPPS1_HRT), Table(TableKey.TPPS2_HRT),
                     Table(TableKey.DBW_FRICTION_COMP_TBL), Table(TableKey.DBW_SPRING_COMP_TBL)));
                 {
+                    Ui.Do(wizard.Show);
+                    Ui.Post(() => Ui.Find<Button>(wizard, b => b.Text == "&Help").PerformClick());
+                    Assert.StartsWith("Help", Ui.Answer("OK"));
                     float before = ReadFromUnit(link, Table(TableKey.TPPS1_HRT)).Input0[0];
                     var stored = new ManualResetEventSlim();
                     // The controller stores TPPS1, TPPS2, PPS1 and PPS2 in that order.
@@ -88,7 +95,6 @@ namespace FENLAVIK.Tests
                     // Pedal released, Next; pedal pressed, Next: the throttle sweep starts.
                     Ui.Do(() =>
                     {
-                        wizard.Show();
                         var pages = wizard.Controls.OfType<AdvancedWizard>().Single();
                         pages.ClickNext();
                         pages.ClickNext();

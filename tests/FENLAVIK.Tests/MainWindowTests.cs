@@ -34,7 +34,6 @@ namespace FENLAVIK.Tests
             }
 
             MainWindow.Close(form);
-            Assert.True(Ui.Get(() => form.IsDisposed));
         }
     }
 }

@@ -4,6 +4,10 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
+using FENLAVIK.UI;
+using FENLAVIK.UI.Forms.Logging.OnBoard;
+using FENLAVIK.UI.Menus;
 using FENLAVIK.UI.Model.Logging.OnBoard;
 using Xunit;
 
@@ -11,6 +15,21 @@ namespace FENLAVIK.Tests
 {
     public class OnBoardLoggingTests
     {
+        [Fact]
+        public void OnBoardLoggingWindowShowsTheUnitsFrequencyOnceItsFrequenciesArrive()
+        {
+            using (var link = new EcuLink())
+            {
+                var menu = Ui.Get(() => new LoggingMenu(link.Model, Ui.Window()).MenuItem);
+                Ui.Do(() => menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == Strings.MainMenuOnboardLogging).PerformClick());
+                var form = Ui.Get(() => Application.OpenForms.OfType<OnBoardDataLoggingForm>().Single());
+                var frequencies = Ui.Get(() => Ui.Find<ComboBox>(form, box => box.Name == "frequencies"));
+                Ui.Until(() => frequencies.SelectedItem != null, "the unit's frequency selected in its list", 10000);
+                Assert.Equal(10, Convert.ToInt32(Ui.Get(() => frequencies.SelectedItem)));
+                Ui.Do(form.Close);
+            }
+        }
+
         [Fact]
         public void ConfiguredLogIsRecordedListedAndDownloadedAsCsv()
         {

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using FENLAVIK.UI;
 using FENLAVIK.UI.Forms.Logging.Pc;
 using FENLAVIK.UI.Menus;
+using FENLAVIK.UI.Views.Logging.Pc;
 using FENLAVIK.Util.Config;
 using Xunit;
 
@@ -14,7 +15,7 @@ namespace FENLAVIK.Tests
     public class PcLoggingChannelTests
     {
         [Fact]
-        public void PcLogHoldsTheChannelsChosenInTheConfiguration()
+        public void PcLogHoldsTheChannelsAndDelimiterChosenInTheConfigurationWhichIsKept()
         {
             string preferences = Defaults.PC_LOGGING_PREFERENCES_FILE_PATH;
             string before = File.Exists(preferences) ? File.ReadAllText(preferences) : null;
@@ -32,6 +33,7 @@ namespace FENLAVIK.Tests
                         for (int i = 0; i < channels.Items.Count; i++)
                             channels.SetItemChecked(i, new[] { "RPM(1)", "MAP(6)" }.Contains(channels.Items[i].ToString()));
                         Ui.Find<TextBox>(config, box => box.Name == "folderPath").Text = folder;
+                        Ui.Find<ComboBox>(config, box => box.Name == "delimitersCB").SelectedItem = Delimiters.Tab;
                         Ui.Find<Button>(config, b => b.Text == "OK").PerformClick();
                     });
 
@@ -45,9 +47,18 @@ namespace FENLAVIK.Tests
                 }
 
                 var lines = File.ReadAllLines(Directory.GetFiles(folder).Single());
-                Assert.Equal("Time,Marker,RPM,MAP", lines[0]);
+                Assert.Equal("Time\tMarker\tRPM\tMAP", lines[0]);
                 Assert.True(lines.Length >= 3);
-                Assert.All(lines.Skip(1), line => Assert.InRange(float.Parse(line.Split(',')[2]), 0, 9000));
+                Assert.All(lines.Skip(1), line => Assert.InRange(float.Parse(line.Split('\t')[2]), 0, 9000));
+
+                // The saved configuration: a later start's form shows the chosen delimiter again.
+                using (var later = new EcuLink())
+                    Assert.Equal(Delimiters.Tab, Ui.Get(() =>
+                    {
+                        new LoggingMenu(later.Model, new Form()).MenuItem.MenuItems.Cast<MenuItem>().Single(item => item.Text == Strings.MainMenuPcLoggingConfigure).PerformClick();
+                        using (var config = Application.OpenForms.OfType<LoggingConfigForm>().Last())
+                            return Ui.Find<ComboBox>(config, box => box.Name == "delimitersCB").SelectedItem;
+                    }));
             }
             finally
             {

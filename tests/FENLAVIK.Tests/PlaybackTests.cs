@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
+using FENLAVIK.UI.Forms.MessageBoxes;
 using Xunit;
 
 namespace FENLAVIK.Tests
@@ -9,12 +11,13 @@ namespace FENLAVIK.Tests
     public class PlaybackTests
     {
         [Fact]
-        public void LoadedLogReplacesTheLiveValuesAndSeeksBackAndForthFromItsEnd()
+        public void LoadedLogReplacesTheLiveValuesSeeksFromItsEndAndTheLivePromptReturnsToTheUnit()
         {
             // A PC log as the program writes it: seconds, then one column per link by name.
             string log = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
-            File.WriteAllLines(log, new[] { "Time,RPM,MAP" }.Concat(Enumerable.Range(0, 10).Select(i => i + "," + (1000 + 100 * i) + "," + (50 + i))));
-            using (var link = new EcuLink())
+            File.WriteAllLines(log, new[] { "Time;RPM;MAP" }.Concat(Enumerable.Range(0, 10).Select(i => i + ";" + (1000 + 100 * i) + ";" + (50 + i))));
+            var form = MainWindow.Open();
+            using (var link = new EcuLink(model: MainWindow.Model(form)))
             {
                 var playback = link.Model.PlaybackStripModel;
                 var rpm = link.Model.DeviceDataModel.GetDataLink(1);
@@ -34,7 +37,19 @@ namespace FENLAVIK.Tests
                 playback.SeekFromTail(1);
                 Assert.Equal(new[] { 1800f, 58f }, new[] { rpm.Value, map.Value });
                 Assert.False(playback.LiveStatus);
+
+                // 5 s after the log took over, the prompt offers live mode; its buttons and check box lie within it.
+                ControlMessageBox prompt = null;
+                Ui.Until(() => (prompt = Application.OpenForms.OfType<ControlMessageBox>().FirstOrDefault(f => f.Text == "Live Mode")) != null, "the live prompt", 10000);
+                Ui.Until(() => prompt.Visible, "the live prompt shown");
+                var outside = Ui.Get(() => Ui.All(prompt).Where(c => c.Visible && (c is Button || c is CheckBox))
+                    .Where(c => !prompt.ClientRectangle.Contains(prompt.RectangleToClient(c.Parent.RectangleToScreen(c.Bounds)))).Select(c => c.Text).ToArray());
+                Assert.Empty(outside);
+                Ui.Answer("Yes");
+                Ui.Until(() => playback.LiveStatus, "live mode");
+                Assert.True(SpinWait.SpinUntil(() => rpm.Value != 1800f, 5000), "the unit's values again");
             }
+            MainWindow.Close(form);
             File.Delete(log);
         }
     }

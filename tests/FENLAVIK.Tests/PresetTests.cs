@@ -26,6 +26,24 @@ namespace FENLAVIK.Tests
             Ui.Post(() => table.ContextMenu.MenuItems.Cast<MenuItem>().First(m => m.Text == item).PerformClick());
 
         [Fact]
+        public void BuiltInPresetIsListedAndLoadedIntoTheUnit()
+        {
+            using (var link = new EcuLink())
+            {
+                Menu(FuelMap(link), Strings.ImportFromBuiltInLibrary);
+                Ui.Answer(Strings.Load, presets =>
+                {
+                    var list = Ui.Find<ListView>(presets);
+                    Assert.Equal(new[] { "Presets.sample Fuel map" }, list.Items.Cast<ListViewItem>().Select(i => i.Text + " " + i.SubItems[1].Text));
+                    list.Items[0].Selected = true;
+                });
+                Ui.Answer("Yes");
+                // The preset holds the sample calibration's fuel map.
+                Assert.True(SpinWait.SpinUntil(() => link.EcuModel.GetTableModel(4352).Output[2] == 50.5f, 10000), "the unit to take the preset");
+            }
+        }
+
+        [Fact]
         public void TablePresetSavedToTheLibraryIsLoadedIntoTheUnitInALaterSession()
         {
             string name = "test-" + Guid.NewGuid().ToString("N");

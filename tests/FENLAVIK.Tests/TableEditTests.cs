@@ -61,6 +61,21 @@ namespace FENLAVIK.Tests
         }
 
         [Fact]
+        public void TrimTableAddedToTheWholeTableReachesTheUnit()
+        {
+            using (var link = new EcuLink())
+            {
+                float[] fuel = link.Model.DeviceDataModel.GetTableModel(4352).Output.ToArray();
+                float[] trim = link.Model.DeviceDataModel.GetTableModel(6656).Output.ToArray();
+                var control = Widget(link, new Table2DWidget { Table = new Table { Id = 4352 } });
+                Ui.Until(() => control.ContextMenu?.MenuItems.Count > 0, "the table's menu");
+                Ui.Do(() => control.ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Apply Trim To Entire Table").MenuItems.Cast<MenuItem>().Single(m => m.Text == "Add").PerformClick());
+                Ui.Answer("Apply"); // the wizard offers the percent trim table for this one
+                Assert.True(SpinWait.SpinUntil(() => link.EcuModel.GetTableModel(4352).Output.ToArray().SequenceEqual(fuel.Zip(trim, (f, t) => f + t)), 10000), "the unit's fuel map plus the trim");
+            }
+        }
+
+        [Fact]
         public void StepOnA1DTableCellReachesTheUnit()
         {
             using (var link = new EcuLink())

@@ -221,7 +221,9 @@ namespace FENLAVIK.UI.Controllers.Tools
                 View.UpdateProgress("Update failed.", 0, FWImageFile.FirmwareData.Size);
                 ApplicationModel.ProtocolService.SetReportingState(true);
                 ApplicationModel.ProtocolService.EnableDeviceChannelTimeout();
-                View.MessageBoxDialog.DisplayError(message, TITLE);
+                // The box waits for the user, and this thread delivers the unit's frames, so the
+                // live values go on while it is open.
+                System.Threading.Tasks.Task.Run(() => View.MessageBoxDialog.DisplayError(message, TITLE));
             }
         }
 
