@@ -336,7 +336,7 @@ namespace FENLAVIK.UI.Component.Widgets.Histograms
                 this.AxisY = new LinearAxis
                 {
                     Key = "AxisY" + index.ToString(),
-                    Position = AxisPosition.Top,
+                    Position = AxisPosition.Left,
                     IsAxisVisible = false,
                     IsPanEnabled = false,
                     IsZoomEnabled = false,

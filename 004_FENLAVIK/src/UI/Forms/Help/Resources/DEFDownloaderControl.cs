@@ -65,6 +65,7 @@ namespace FENLAVIK.UI.Forms.Help.Resources
         public void CloseForm() => this.InvokeIfRequired(() =>
         {
             ParentForm?.Close();
+            if (Type.GetType("Mono.Runtime") != null) ParentForm?.Dispose(); // Mono's Close passes over a disabled form, or one behind another modal form
         });
 
         public void ShowWaitingPage() => this.InvokeIfRequired(() => ShowPage(waitingPage));
