@@ -1,5 +1,6 @@
 using FENLAVIK.Properties;
 using FENLAVIK.UI.Controllers.Menus;
+using FENLAVIK.UI.Dispatcher;
 using FENLAVIK.UI.Forms.MessageBoxes;
 using FENLAVIK.UI.Model.Main.PlaybackStrip;
 using FENLAVIK.UI.Model.Settings.KeyboardShortcuts;
@@ -99,13 +100,15 @@ namespace FENLAVIK.UI.Controllers.Main.PlaybackStrip
             // stays open.
             warningTimer.Change(-1, 0);
 
-            var result = new ControlMessageBoxBuilder<object>()
+            Func<ControlMessageBoxResult<object>> prompt = () => new ControlMessageBoxBuilder<object>()
                 .SetText("Go to live mode?")
                 .SetTitle("Live Mode")
                 .SetIcon(MessageBoxIcon.Question)
                 .SetButtons(MessageBoxButtons.YesNo)
                 .SetShowCheckBox(true)
                 .ShowDialog();
+            // Under Mono the prompt is shown on the UI thread: a dialog on a second thread pumps the one X connection beside it.
+            var result = Type.GetType("Mono.Runtime") != null ? TaskDispatcherRegistry.INSTANCE.GetLowSpeedDispatcher().ExecuteAction(prompt) : prompt();
 
             // Ticking the check box turns the prompt off for later live-status changes too,
             // whether the answer is Yes or No.
