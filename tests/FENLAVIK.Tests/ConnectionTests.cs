@@ -51,6 +51,14 @@ namespace FENLAVIK.Tests
             new Thread(() => ecu.Run(new PtyEnd(master), stop.Token)) { IsBackground = true }.Start();
             var model = new ApplicationModel();
             model.DEFFileManager.AddDeviceDataModel(new FileSource(EcuLink.SampleDef));
+            // A silent port, scanned before the unit's while collections run (each one a signal to
+            // a reader waiting on the port): the scan goes past it.
+            const string silent = "/dev/ttyUSB-FENLAVIK-silent";
+            int quiet = posix_openpt(O_RDWR | O_NOCTTY);
+            Assert.Equal(0, grantpt(quiet) | unlockpt(quiet));
+            File.Delete(silent);
+            Assert.Equal(0, symlink(Marshal.PtrToStringAnsi(ptsname(quiet)), silent));
+            var collections = new System.Threading.Timer(state => GC.Collect(), null, 0, 100);
             try
             {
                 Ui.Post(() => new PortScanController(new PortScanForm(), model.PortScanModel));
@@ -72,6 +80,9 @@ namespace FENLAVIK.Tests
                 stop.Cancel();
                 close(held);
                 File.Delete(port);
+                collections.Dispose();
+                close(quiet);
+                File.Delete(silent);
             }
         }
 

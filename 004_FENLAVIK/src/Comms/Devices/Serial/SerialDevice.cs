@@ -102,6 +102,14 @@ namespace FENLAVIK.Comms.Devices.Serial
             {
                 // May return fewer bytes than requested. The result is the number actually read. A
                 // read with no data within ReadTimeout throws TimeoutException.
+                // Mono starts its wait again with the whole timeout after each signal, and every
+                // collection sends one, so there the bytes are waited for here.
+                var waited = System.Diagnostics.Stopwatch.StartNew();
+                while (Type.GetType("Mono.Runtime") != null && SerialPort.BytesToRead == 0)
+                {
+                    if (SerialPort.ReadTimeout >= 0 && waited.ElapsedMilliseconds >= SerialPort.ReadTimeout) throw new TimeoutException();
+                    Thread.Sleep(10);
+                }
                 return SerialPort.BaseStream.Read(buffer, offset, count);
             }
             catch (TimeoutException)
