@@ -52,6 +52,8 @@ namespace FENLAVIK.Tests
                 float doubled = table.Output[16] * 2;
                 Key(surface, Keys.Oemplus, "*2");
                 UnitHolds(link, 4352, 16, doubled);
+                // The unit takes the row's values one by one.
+                SpinWait.SpinUntil(() => table.Output.SequenceEqual(link.EcuModel.GetTableModel(4352).Output), 10000);
                 Assert.Equal(table.Output.ToArray(), link.EcuModel.GetTableModel(4352).Output.ToArray());
 
                 Ui.Until(() => table.NonVolatileMemoryDirty, "the unsaved change");
