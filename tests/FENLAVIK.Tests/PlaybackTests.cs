@@ -45,7 +45,9 @@ namespace FENLAVIK.Tests
                 var outside = Ui.Get(() => Ui.All(prompt).Where(c => c.Visible && (c is Button || c is CheckBox))
                     .Where(c => !prompt.ClientRectangle.Contains(prompt.RectangleToClient(c.Parent.RectangleToScreen(c.Bounds)))).Select(c => c.Text).ToArray());
                 Assert.Empty(outside);
+                bool onUiThread = Ui.Get(() => !prompt.InvokeRequired);
                 Ui.Answer("Yes");
+                Assert.True(onUiThread, "the prompt is made on the UI thread, where a second X pump cannot race it");
                 Ui.Until(() => playback.LiveStatus, "live mode");
                 Assert.True(SpinWait.SpinUntil(() => rpm.Value != 1800f, 5000), "the unit's values again");
             }
