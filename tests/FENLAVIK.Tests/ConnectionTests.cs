@@ -81,6 +81,7 @@ namespace FENLAVIK.Tests
                 close(held);
                 File.Delete(port);
                 collections.Dispose();
+                Ui.Do(() => Application.OpenForms.OfType<PortScanForm>().ToList().ForEach(f => f.Close())); // a failed scan leaves its window open
                 close(quiet);
                 File.Delete(silent);
             }

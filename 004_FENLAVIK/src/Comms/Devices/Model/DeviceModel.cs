@@ -168,7 +168,9 @@ namespace FENLAVIK.Comms.Devices.Model
                 }
                 catch (TimeoutException)
                 {
-                    // Do nothing
+                    // Nothing came: _readLock is left free a while, since this loop would otherwise
+                    // take it again at once and a WriteMessage waiting for it could wait for good.
+                    Thread.Sleep(readTimeoutForIdleMs);
                 }
                 catch (Exception e)
                 {
