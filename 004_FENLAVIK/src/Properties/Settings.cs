@@ -13,15 +13,19 @@ namespace FENLAVIK.Properties
 
         /// <summary>
         /// Sets every setting to its own value first: Mono's settings store writes a setting that was not set
-        /// as an empty value, which would replace its default at the next start.
+        /// as an empty value, which would replace its default at the next start. Saves run one at a time:
+        /// the store opens the file for writing alone, so a second save at once fails.
         /// </summary>
         public override void Save()
         {
-            foreach (SettingsProperty property in Properties)
+            lock (this)
             {
-                this[property.Name] = this[property.Name];
+                foreach (SettingsProperty property in Properties)
+                {
+                    this[property.Name] = this[property.Name];
+                }
+                base.Save();
             }
-            base.Save();
         }
 
         [UserScopedSetting]

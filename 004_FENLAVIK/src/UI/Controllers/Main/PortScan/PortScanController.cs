@@ -81,6 +81,9 @@ namespace FENLAVIK.UI.Controllers.Main.PortScan
 
                 DeviceController deviceController = new DeviceController(new DeviceModel(serialDevice));
                 Comms.Devices.Controller.DeviceInfo info = deviceController.Connect();
+                // Disconnects before the retry so that the second controller can open the port.
+                // It comes before the device is listed too, so that a Connect chosen at once finds the port free.
+                deviceController.Disconnect();
                 if (info != null)
                 {
                     found = true;
@@ -88,14 +91,13 @@ namespace FENLAVIK.UI.Controllers.Main.PortScan
                     View.AddDevice(device);
                     Devices.Add(device);
                 }
-                // Disconnects before the retry so that the second controller can open the port.
-                deviceController.Disconnect();
 
                 if (!found)
                 {
                     serialDevice.SetBaudRate(115200);
                     var ddd = new DeviceController(new DeviceModel(serialDevice));
                     info = ddd.Connect();
+                    ddd.Disconnect();
                     if (info != null)
                     {
                         found = true;
@@ -103,7 +105,6 @@ namespace FENLAVIK.UI.Controllers.Main.PortScan
                         View.AddDevice(device);
                         Devices.Add(device);
                     }
-                    ddd.Disconnect();
                 }
             }
             finally
