@@ -18,15 +18,17 @@ namespace FENLAVIK.Properties
         /// </summary>
         public override void Save()
         {
-            lock (this)
+            foreach (SettingsProperty property in Properties)
             {
-                foreach (SettingsProperty property in Properties)
-                {
-                    this[property.Name] = this[property.Name];
-                }
+                this[property.Name] = this[property.Name];
+            }
+            lock (saving)
+            {
                 base.Save();
             }
         }
+
+        private static readonly object saving = new object();
 
         [UserScopedSetting]
         [DefaultSettingValue("Volt")]
