@@ -41,7 +41,10 @@ namespace FENLAVIK.Tests
 
         /// <summary>
         /// Closes the window; MainForm disposes the UI dispatcher as the program ends, so the
-        /// registry is given a new one for the tests that follow in this process.
+        /// registry is given a new one for the tests that follow in this process. The faults tab,
+        /// outside the window's controls unless chosen, is disposed as the program's end would:
+        /// else its model's status changes, raised as the runner unloads the tests, wait on the UI
+        /// thread that the unload has stopped.
         /// </summary>
         public static void Close(MainForm form, params string[] answers)
         {
@@ -51,6 +54,7 @@ namespace FENLAVIK.Tests
             Ui.Until(() => form.IsDisposed, "the window to close");
             Ui.Do(() =>
             {
+                ((Control)typeof(MainForm).GetProperty("FaultsTab", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).Dispose();
                 typeof(TaskDispatcherRegistry).GetProperty("UIHighSpeedDispatcher", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(TaskDispatcherRegistry.INSTANCE, null);
                 TaskDispatcherRegistry.INSTANCE.Init(System.Threading.SynchronizationContext.Current);
             });
