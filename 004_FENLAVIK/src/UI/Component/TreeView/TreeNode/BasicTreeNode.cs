@@ -106,6 +106,13 @@ namespace FENLAVIK.UI.Component.TreeView.TreeNode
         /// </summary>
         public void AddContextMenu(string text, EventHandler callback)
         {
+            // Under Mono the item is made on the UI thread, as AddNode makes the node: its font comes
+            // from libgdiplus, whose font cache two threads at once corrupt.
+            if (Type.GetType("Mono.Runtime") != null && TreeView.InvokeRequired)
+            {
+                TaskDispatcher.ExecuteAction(() => AddContextMenu(text, callback));
+                return;
+            }
             var contextMenu = new ToolStripMenuItem();
             contextMenu.Name = text;
             contextMenu.Text = text;

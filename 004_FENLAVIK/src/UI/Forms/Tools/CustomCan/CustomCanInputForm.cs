@@ -190,6 +190,9 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
 
             // The reserved-ID request is sent after the handler is registered, so a reply cannot
             // arrive before the form is listening.
+            // The handle is made first, so a reply that comes while the window is still being built
+            // is marshalled to this thread and not applied on the reply's own.
+            CreateHandle();
             session.RequestReservedIds();
 
             statusTimer = new Timer { Interval = 500 };

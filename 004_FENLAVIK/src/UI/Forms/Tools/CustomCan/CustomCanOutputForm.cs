@@ -269,6 +269,9 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             };
             // The reserved-ID request goes out only after the event handler is registered, so that
             // a quick reply is not missed.
+            // The handle is made first, so a reply that comes while the window is still being built
+            // is marshalled to this thread and not applied on the reply's own.
+            CreateHandle();
             _session.RequestReservedIds();
 
             _statusTimer = new Timer { Interval = 500 };
