@@ -153,8 +153,6 @@ namespace FENLAVIK.Comms
             DeviceChannel.DeviceStatusChanged += OnDeviceStatusChanged;
             DeviceChannel.MessageFrameReceived += MessageFrameReceivedForward;
             DeviceChannel.MessageFrameSent += MessageFrameSentForward;
-
-            DeviceChannel.Connect();
         }
 
         //Device Data Model Event Forwarding

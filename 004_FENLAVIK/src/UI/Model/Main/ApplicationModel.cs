@@ -191,6 +191,9 @@ namespace FENLAVIK.UI.Model.Main
             ProtocolService.DataModelLoadEnded += ProtocolService_DataModelLoadEnded;
             ProtocolService.CalibrationLoadEnded += ProtocolService_CalibrationLoadEnded;
             ProtocolService.DeviceStatusChanged += ProtocolService_DeviceStatusChanged;
+            // The offline channel starts once this model listens: started by the service's
+            // constructor, its first status could come before the line above and be lost.
+            ProtocolService.Connect();
             SettingsModel = new SettingsModel(this);
             ShortcutsModel = new ShortcutsModel(this);
             AutotuneModel = new AutotuneModel(this);
