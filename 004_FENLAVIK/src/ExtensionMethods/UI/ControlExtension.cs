@@ -13,7 +13,7 @@ namespace FENLAVIK.ExtensionMethods.UI
         /// </summary>
         public static void InvokeIfRequired(this Control control, Action action)
         {
-            if (control.InvokeRequired)
+            if (InvokeRequired(ref control))
             {
                 control.Invoke(action);
             }
@@ -25,7 +25,26 @@ namespace FENLAVIK.ExtensionMethods.UI
 
         public static T InvokeIfRequired<T>(this Control control, Func<T> function)
         {
-            return control.InvokeRequired ? (T)control.Invoke(function) : function();
+            return InvokeRequired(ref control) ? (T)control.Invoke(function) : function();
+        }
+
+        /// <summary>
+        /// Under Mono a control without a handle never requires Invoke, so its text and layout were
+        /// measured off the UI thread through Mono's one shared measuring context while the UI thread
+        /// painted, which corrupts libgdiplus. .NET asks the nearest parent with a handle, as this
+        /// does; a control with none goes through an open window, made on the UI thread.
+        /// </summary>
+        private static bool InvokeRequired(ref Control control)
+        {
+            while (Type.GetType("Mono.Runtime") != null && !control.IsHandleCreated && control.Parent != null)
+            {
+                control = control.Parent;
+            }
+            if (Type.GetType("Mono.Runtime") != null && !control.IsHandleCreated && Application.OpenForms.Count > 0)
+            {
+                control = Application.OpenForms[0];
+            }
+            return control.InvokeRequired;
         }
 
         /// <summary>
