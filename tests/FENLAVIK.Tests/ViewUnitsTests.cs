@@ -37,7 +37,7 @@ namespace FENLAVIK.Tests
                     float kpa = 0, psi = 0;
                     readout.ValueChanged += (s, text) => { if (!shown.IsSet) { kpa = map.Value; psi = float.Parse(text.Split(' ')[0]); shown.Set(); } };
                     Assert.True(shown.Wait(5000));
-                    Assert.Equal(kpa * 0.145038f, psi, 1);
+                    Assert.Equal(kpa * 0.145038, psi, 0.01); // the readout rounds to its 2 places
                 }
             }
             finally

@@ -36,13 +36,16 @@ namespace FENLAVIK.ExtensionMethods.UI
         /// </summary>
         private static bool InvokeRequired(ref Control control)
         {
-            while (Type.GetType("Mono.Runtime") != null && !control.IsHandleCreated && control.Parent != null)
+            if (Type.GetType("Mono.Runtime") != null)
             {
-                control = control.Parent;
-            }
-            if (Type.GetType("Mono.Runtime") != null && !control.IsHandleCreated && Application.OpenForms.Count > 0)
-            {
-                control = Application.OpenForms[0];
+                while (!control.IsHandleCreated && control.Parent != null)
+                {
+                    control = control.Parent;
+                }
+                if (!control.IsHandleCreated && Application.OpenForms.Count > 0)
+                {
+                    control = Application.OpenForms[0];
+                }
             }
             return control.InvokeRequired;
         }
