@@ -145,9 +145,10 @@ namespace DradaZa
         /// </summary>
         public static byte[] GetEmbeddedResourceAsBytes(Assembly assembly, string resourceName)
         {
-            // This method does not format the name, so it needs the full manifest name. An unknown
-            // name leaves stream null, and reading Length then throws.
-            using (Stream stream = assembly.GetManifestResourceStream(resourceName))
+            // The name is formatted first, and the full manifest name is tried as given if that
+            // finds nothing. An unknown name leaves stream null, and reading Length then throws.
+            using (Stream stream = assembly.GetManifestResourceStream(FormatResourceName(assembly, resourceName))
+                                   ?? assembly.GetManifestResourceStream(resourceName))
             {
                 var byteArray = new byte[stream.Length];
                 // A single Read call is assumed to fill the whole buffer.
