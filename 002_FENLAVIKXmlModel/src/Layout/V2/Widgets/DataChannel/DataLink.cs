@@ -62,6 +62,8 @@ namespace FENLAVIK.Xml.Model.Layout.V2.Widgets.DataChannel
             Color = obj.Color;
             MinWarning = obj.MinWarning;
             MaxWarning = obj.MaxWarning;
+            Minimum = obj.Minimum;
+            Maximum = obj.Maximum;
         }
 
         public override object Clone()
