@@ -161,8 +161,8 @@ namespace FENLAVIK.Xml.Model.Net.Resources
 
 		/// <summary>
 		/// The path's first segment must be this folder's own name; "root/a/b" walks to a and then
-		/// b. The last segment is checked against this.Name and not against the folder passed in,
-		/// and an empty path gives null.
+		/// b. Each segment is checked against the name of the folder reached by the walk, and an
+		/// empty path gives null.
 		/// </summary>
 		protected FolderInfo<T> FindFolder(FolderInfo<T> folder, IEnumerable<string> paths)
 		{
@@ -172,16 +172,16 @@ namespace FENLAVIK.Xml.Model.Net.Resources
 			}
 			else if (paths.Count() == 1)
 			{
-				if (this.Name.Equals(paths.First()))
+				if (folder.Name.Equals(paths.First()))
 				{
-					return this;
+					return folder;
 				}
 				else
 					return null;
 			}
 			else
 			{
-				FolderInfo<T> subfolder = FindFolderByName(paths.First());
+				FolderInfo<T> subfolder = folder.Name.Equals(paths.First()) ? folder.FindFolderByName(paths.ElementAt(1)) : null;
 				if (subfolder != null)
 				{
 					return FindFolder(subfolder, paths.Skip(1));
@@ -260,9 +260,9 @@ namespace FENLAVIK.Xml.Model.Net.Resources
 
 		protected void AddFile(T file)
 		{
-			// The file's absolute path must begin with this folder's path. Beyond this prefix
-			// check, the Name test below is what rejects a mismatched path.
-			if (!file.AbsolutePath.StartsWith(AbsolutePath))
+			// The file's absolute path must begin with this folder's path and a separator. Beyond
+			// this prefix check, the Name test below is what rejects a mismatched path.
+			if (!file.AbsolutePath.StartsWith(AbsolutePath) || (file.AbsolutePath.Length > AbsolutePath.Length && file.AbsolutePath[AbsolutePath.Length] != PathSeparatorChar))
 				throw new ArgumentException("File is not from this folder");
 			string file_folder_rel_path = "";
 			// The +1 skips the separator; "/r" with "/r/a/f" gives "a/f". A path equal to the
@@ -284,7 +284,10 @@ namespace FENLAVIK.Xml.Model.Net.Resources
 			else
 			{
 				FolderInfo<T> subfolder = FindOrCreateSubFolder(folderPaths);
-				subfolder.AddFile(file);
+				if (subfolder == this)
+					files[file.Name] = file;
+				else
+					subfolder.AddFile(file);
 			}
 		}
 		public virtual T CreateFile(T file)
