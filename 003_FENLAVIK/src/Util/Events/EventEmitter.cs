@@ -97,24 +97,26 @@ namespace FENLAVIK.Util.Events
             {
                 if (Events.TryGetValue(ev, out List<Action<object, object>> eventList))
                 {
+                    Action<object, object>[] handlers;
                     lock (eventList)
                     {
                         Monitor.Exit(Events);
                         eventsLocked = false;
-                        // Handlers run on the caller's thread while the list lock is held, so a
-                        // handler that calls On or Remove for the same event from another thread
-                        // will block until the loop ends. A handler's exception is written to the
-                        // console and does not stop the remaining handlers.
-                        foreach (Action<object, object> action in eventList)
+                        handlers = eventList.ToArray();
+                    }
+                    // Handlers run on the caller's thread over a copy of the list taken under the
+                    // list lock, so On or Remove calls made meanwhile do not affect this loop.
+                    // A handler's exception is written to the console and does not stop the
+                    // remaining handlers.
+                    foreach (Action<object, object> action in handlers)
+                    {
+                        try
                         {
-                            try
-                            {
-                                action(sender, data);
-                            }
-                            catch (Exception e)
-                            {
-                                Console.WriteLine(e);
-                            }
+                            action(sender, data);
+                        }
+                        catch (Exception e)
+                        {
+                            Console.WriteLine(e);
                         }
                     }
                 }
@@ -138,12 +140,13 @@ namespace FENLAVIK.Util.Events
                     {
                         Monitor.Exit(Events);
                         eventsLocked = false;
-                        // The list is read on a pool thread after the lock here has been released,
-                        // so handlers added or removed in the meantime may make the loop throw;
-                        // any such exception, like a handler's, is dropped.
+                        // A copy of the list is taken while the lock is held and read on a pool
+                        // thread, so handlers added or removed in the meantime do not affect the
+                        // loop; a handler's exception is dropped.
+                        Action<object, object>[] handlers = eventList.ToArray();
                         Task.Run(() =>
                         {
-                            foreach (Action<object, object> action in eventList)
+                            foreach (Action<object, object> action in handlers)
                             {
                                 try
                                 {
