@@ -191,6 +191,18 @@ namespace FENLAVIK.Util.IO
 
         public abstract void OnFileStream(System.IO.Stream stream, CancellationToken cancellationToken);
 
+        private static string GetLengthText(string path)
+        {
+            try
+            {
+                return new FileInfo(path).Length.ToString();
+            }
+            catch (IOException)
+            {
+                return "?";
+            }
+        }
+
         protected virtual void OnDeleted(object source, FileSystemEventArgs e)
         {
             Logger.LogVerbose($"File Deleted: {e.FullPath} {e.ChangeType}");
@@ -198,7 +210,7 @@ namespace FENLAVIK.Util.IO
 
         protected virtual void OnChanged(object source, FileSystemEventArgs e)
         {
-            Logger.LogVerbose($"File Changed: {e.FullPath} {e.ChangeType}  {new FileInfo(e.FullPath).Length}");
+            Logger.LogVerbose($"File Changed: {e.FullPath} {e.ChangeType}  {GetLengthText(e.FullPath)}");
 
             // The name comparison ignores case.
             if (Path.GetFileName(e.FullPath).Equals(FileName, StringComparison.CurrentCultureIgnoreCase))
@@ -209,7 +221,7 @@ namespace FENLAVIK.Util.IO
 
         protected void OnCreated(object source, FileSystemEventArgs e)
         {
-            Logger.LogVerbose($"File Created: {e.FullPath} {e.ChangeType} {new FileInfo(e.FullPath).Length}");
+            Logger.LogVerbose($"File Created: {e.FullPath} {e.ChangeType} {GetLengthText(e.FullPath)}");
 
             if (Path.GetFileName(e.FullPath).Equals(FileName, StringComparison.CurrentCultureIgnoreCase))
             {
