@@ -540,7 +540,16 @@ namespace FENLAVIK.Comms.Channels
             if (size > 0)
             {
                 byte[] buffer = new byte[size];
-                await ReadAsync(buffer, 0, size, cancellationToken).ConfigureAwait(false);
+                int read = 0;
+                while (read < size)
+                {
+                    int n = await ReadAsync(buffer, read, size - read, cancellationToken).ConfigureAwait(false);
+                    if (n <= 0)
+                    {
+                        throw new InvalidOperationException("Stream ended while reading message data.");
+                    }
+                    read += n;
+                }
                 bytes.AddRange(buffer);
             }
 
