@@ -140,7 +140,7 @@ namespace FENLAVIK.Comms.Channels
             // and the rest still run.
             lock (EventList)
             {
-                foreach (EventHandler<T> handler in EventList)
+                foreach (EventHandler<T> handler in EventList.ToArray())
                 {
                     try
                     {
