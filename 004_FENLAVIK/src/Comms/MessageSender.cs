@@ -68,9 +68,9 @@ namespace FENLAVIK.Comms
                                     }
                                 }
 
-                                // Only the first event of a matching type is examined; a later
-                                // event in the same batch with the right id is ignored.
-                                return;
+                                // Every event of a matching type is examined; a later
+                                // event in the same batch may carry the right id.
+                                continue;
                             }
                         }
                     };
