@@ -49,7 +49,7 @@ namespace FENLAVIK.Comms.Messages.Reporting
         public SetSpecialCfgRequest(byte[] payload) : base(
             Enumerations.Type.MessageType.REQ,
             Enumerations.Class.MessageClass.Reporting,
-            Enumerations.Commands.ReportingCommand.SetState)
+            Enumerations.Commands.ReportingCommand.SetSpecialCfg)
         {
         }
 
