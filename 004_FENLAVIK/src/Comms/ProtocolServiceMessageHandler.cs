@@ -324,6 +324,7 @@ namespace FENLAVIK.Comms
         {
             try
             {
+                ProtocolService.SetReportingState(true);
                 DataModelLoadError?.Invoke(this, new Tuple<MessageFrame, DeviceDataModel>(request, dataModel));
             }
             catch (Exception ex)
