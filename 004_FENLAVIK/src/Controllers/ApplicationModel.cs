@@ -276,6 +276,10 @@ namespace FENLAVIK.Controllers
       /// </summary>
       private void ECUDisconnectedCallback(object sender, EventArgs e)
       {
+        if (ECUDataModel == null)
+        {
+          return;
+        }
         string fullFilename = CalibrationFileDefaultPath + ECUDataModel.GetBackupCalibrationFileName();
         if (ECUDataModel.SaveToFile(fullFilename))
         {
@@ -435,6 +439,7 @@ namespace FENLAVIK.Controllers
           SetStateRequest srfrmae = new SetStateRequest(false);
           ProtocolService.SendMessage(srfrmae);
 
+          ProtocolService.DataModelECUUpdateEvent -= LoadCalibrationFileToECUHandler;
           ProtocolService.DataModelECUUpdateEvent += LoadCalibrationFileToECUHandler;
 
           loadCalibrationFileRequests.Clear();
@@ -561,9 +566,9 @@ namespace FENLAVIK.Controllers
         DeviceDataModel DEFFile = DEFFileManager.GetDEFFile(remoteDeviceInformationModel);
         if (DEFFile == null)
         {
-          // Execution continues after this error, so a null DEF file then reaches the else branch
-          // below.
+          // Without a DEF file no model can be built, so handling stops after this error.
           ViewController.DisplayCriticalError("Can't find DEF file for \n" + remoteDeviceInformationModel.ToString() + "\n\nPlease download the latest FENLAVIK version from our website\n");
+          return;
         }
         if ((ECUDataModel != null && ECUDataModel.IsCompatibleWithCalibration(DEFFile, ref unusedFeedback)) && validHash)
         {
@@ -571,6 +576,10 @@ namespace FENLAVIK.Controllers
           {
             //It is necessary to obtain the individual hashes
             ProtocolService.SendMessage(new GetHashRequest(HashReqMode.INDIVIDUAL));
+          }
+          else
+          {
+            StopLoadingDataFromECU();
           }
         }
         else
