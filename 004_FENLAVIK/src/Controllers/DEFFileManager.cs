@@ -63,7 +63,7 @@ namespace FENLAVIK.Controllers
     {
       foreach(KeyValuePair<string,DeviceDataInformationModel> item in DeviceDataInformationModels)
       {
-        if(item.Value.IsCompatibleWithECU(DEFFileInfo))
+        if(item.Value != null && item.Value.IsCompatibleWithECU(DEFFileInfo))
         {
           return new DeviceDataModel(item.Key);
         }
@@ -81,7 +81,7 @@ namespace FENLAVIK.Controllers
       string fullPath;
       foreach (KeyValuePair<string, DeviceDataInformationModel> item in DeviceDataInformationModels)
       {
-        if (item.Value.IsCompatibleWithECU(DeviceDataModel.VersionInformation))
+        if (item.Value != null && item.Value.IsCompatibleWithECU(DeviceDataModel.VersionInformation))
         {
           return;
         }
