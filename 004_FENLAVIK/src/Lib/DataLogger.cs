@@ -145,6 +145,15 @@ namespace FENLAVIK.Lib {
             // Columns are Time, Marker, then one per selected channel, each followed by the
             // delimiter, so every line ends with a trailing delimiter.
             String line = "Time" + ((char)Delimiter).ToString() + "Marker" + ((char)Delimiter).ToString();
+            foreach (UInt16 id in SelectedChannels.Keys.ToList<UInt16>()) {
+                // Swaps in the live model objects by id, so saved ids or stale models read current
+                // values; an id missing from AllDataLinks is dropped.
+                DataLinkModel link;
+                if (ApplicationModel.GetInst().ECUDataModel.AllDataLinks.TryGetValue(id, out link))
+                    SelectedChannels[id] = link; //we need to aquire the actual datalink object for each channel
+                else
+                    SelectedChannels.Remove(id);
+            }
             var x = SelectedChannels.Values.ToList<DataLinkModel>();
             foreach (DataLinkModel dataLinke in x)
             {
@@ -153,11 +162,6 @@ namespace FENLAVIK.Lib {
             CurrLogFileStream.WriteLine(line);
             CurrLogFileStream.Flush();
 
-            foreach (UInt16 id in SelectedChannels.Keys.ToList<UInt16>()) {
-                // Swaps in the live model objects by id, so saved ids or stale models read current
-                // values. An id missing from AllDataLinks throws here, outside the try.
-                SelectedChannels[id] = ApplicationModel.GetInst().ECUDataModel.AllDataLinks[id]; //we need to aquire the actual datalink object for each channel
-            }
             // The interval is in milliseconds: 10 samples per second gives 100 ms.
             logTimer = new System.Timers.Timer(1000 / Frequency); // Ms
             logTimer.Elapsed += new ElapsedEventHandler(AddLogEntry);
@@ -180,6 +184,7 @@ namespace FENLAVIK.Lib {
 
         public bool StopLogging() {
             sw.Stop();
+            sw.Reset();
             logTimer.Stop();
             CurrLogFileStream.Close();
             LoggingOn = false;
