@@ -180,6 +180,11 @@ namespace FENLAVIK.Managers
             timerFired = true;
             // The period comes from the step rate. For example, 4 steps per second gives 250 ms. A
             // rate of 0 gives an infinite double, and its int cast is not a usable timeout.
+            if (!(DataModel.Steps_Per_Second > 0))
+            {
+                Enabled = false;
+                return;
+            }
             int timeoutMS = (int)(1000.0 / DataModel.Steps_Per_Second);
             periodicTimer.Change(timeoutMS, -1);
         }
@@ -315,6 +320,12 @@ namespace FENLAVIK.Managers
             if (!ApplicationModel.GetInst().CanPerformOperation(ApplicationModel.AppOperation.StartAutotune, ref out_err))
             {
                 err = out_err;
+                return;
+            }
+
+            if (!(DataModel.Steps_Per_Second > 0))
+            {
+                err = "Invalid steps per second " + DataModel.Steps_Per_Second + ".";
                 return;
             }
 
