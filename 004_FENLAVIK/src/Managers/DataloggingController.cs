@@ -240,7 +240,7 @@ namespace FENLAVIK.Managers
 
             // Reporting is switched off and the channel timeout disabled for the whole download,
             // so region replies are not mixed with report traffic and a long transfer does not
-            // trip the timeout. Both are restored only when the last region arrives.
+            // trip the timeout. Both are restored when the last region arrives or a region reply fails.
             Comms.Messages.Reporting.SetStateRequest cmd = new Comms.Messages.Reporting.SetStateRequest(false);
             this.ApplicationModel.ProtocolService.SendMessage(cmd);
             this.ApplicationModel.ProtocolService.DisableDeviceChannelTimeout();
@@ -329,7 +329,7 @@ namespace FENLAVIK.Managers
                     {
                         // The pending parameters become the active config only once the ECU
                         // accepts them. If the ECU rejects them, Config stays as it was.
-                        Config = pendingCfg;
+                        Config.Set(pendingCfg.Frequency, pendingCfg.SwitchActiveState, pendingCfg.LoggedChannels);
                         success = true;
                     }
 
@@ -366,7 +366,7 @@ namespace FENLAVIK.Managers
                     else
                     {
                         // Logs is null until a successful summary has arrived.
-                        Logs.Clear();
+                        Logs?.Clear();
                     }
 
                     LogSummariesRcvdEv?.Invoke();
@@ -392,6 +392,11 @@ namespace FENLAVIK.Managers
                     {
                         LogModel log = GetLogModel(regCb.Idx);
                         LogRegionReceived(log, regCb.StartEntry, regCb.Entries);
+                    }
+                    else
+                    {
+                        this.ApplicationModel.ProtocolService.SendMessage(new Comms.Messages.Reporting.SetStateRequest(true));
+                        this.ApplicationModel.ProtocolService.EnableDeviceChannelTimeout();
                     }
 
                     bool succes = (regCb.status == 0x00) ? true : false;
