@@ -163,13 +163,12 @@ namespace FENLAVIK.Mathematics {
                         intersectedRectangles.Add(freeRect);
                     }
                 }
-                // When any free rectangle is fully covered, it is removed and this child is done:
-                // the edge reductions are skipped for every other free rectangle as well.
+                // When any free rectangle is fully covered, it is removed before the edge
+                // reductions, which still apply to every other free rectangle.
                 if (deletedRectangles.Count > 0)
                 {
                     res.ExceptWith(deletedRectangles);
-
-                    continue; // Go to next child rectangle
+                    intersectedRectangles.ExceptWith(deletedRectangles);
                 }
 
                 // check with right side

@@ -150,8 +150,8 @@ namespace FENLAVIK.Util.Mathematics
                 if (currentOld.Count > 0)
                 {
                     set.ExceptWith(currentOld);
+                    currentModified.ExceptWith(currentOld);
                 }
-                else
                 {
                     foreach (Rectangle setRectangle in currentModified)
                     {
