@@ -155,6 +155,7 @@ namespace FENLAVIK.Models.Data.Driver
             Min              = obj.Min;
             Max              = obj.Max;
 			CheckRange       = obj.CheckRange;
+			MeasurementUnits = obj.MeasurementUnits.ToArray();
 			// ViewConstraint and its AcceptedValues array are cloned, so editing a copy's
 			// constraint never changes the source.
 			ViewConstraint   = (DriverModelParamViewConstraint)obj.ViewConstraint?.Clone();
