@@ -159,7 +159,7 @@ namespace FENLAVIK.Models.Data.Table
             private set {
                 // The handler is unhooked before the swap so an old link never keeps moving the
                 // operating point of this table.
-                if(input0DataLink != null) input0DataLink.PropertyChanged -= DataLink_PropertyChanged;
+                if(input0DataLink != null && input0DataLink != value) input0DataLink.PropertyChanged -= DataLink_PropertyChanged;
 
                 if(SetProperty(ref input0DataLink, value)) {
                     if(input0DataLink != null) input0DataLink.PropertyChanged += new PropertyValueChangedEventHandler(DataLink_PropertyChanged);
@@ -173,7 +173,7 @@ namespace FENLAVIK.Models.Data.Table
             get { return input1DataLink; }
             set
             {
-                if (input1DataLink != null) input1DataLink.PropertyChanged -= DataLink_PropertyChanged;
+                if (input1DataLink != null && input1DataLink != value) input1DataLink.PropertyChanged -= DataLink_PropertyChanged;
 
                 if (SetProperty(ref input1DataLink, value))
                 {
@@ -188,7 +188,7 @@ namespace FENLAVIK.Models.Data.Table
             get { return outputDataLink; }
             set
             {
-                if (outputDataLink != null) outputDataLink.PropertyChanged -= DataLink_PropertyChanged;
+                if (outputDataLink != null && outputDataLink != value) outputDataLink.PropertyChanged -= DataLink_PropertyChanged;
 
                 if (SetProperty(ref outputDataLink, value))
                 {
