@@ -45,7 +45,7 @@ namespace FENLAVIK.Models
         public string Category
         {
             get {
-                return _category.Name;
+                return _category?.Name;
             }
             set {
                 _category = new Models.Data.CategoryB(value);
