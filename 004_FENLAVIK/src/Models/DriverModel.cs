@@ -86,9 +86,9 @@ namespace FENLAVIK.Models
             
             if(EditableOutputs)
             {
-                // An existing outputLinks array is reused even if its length no longer matches
+                // An existing outputLinks array is reused only while its length matches
                 // NumberOfOutputs.
-                if (outputLinks == null)
+                if (outputLinks == null || outputLinks.Length != NumberOfOutputs)
                 {
                     outputLinks = new DataLinkModel[NumberOfOutputs];
                 }
@@ -118,7 +118,7 @@ namespace FENLAVIK.Models
             }
             if(EditableInputs)
             {
-                if(inputLinks == null)
+                if(inputLinks == null || inputLinks.Length != NumberOfInputs)
                 {
                     inputLinks = new DataLinkModel[NumberOfInputs];
                 }
