@@ -67,7 +67,7 @@ namespace FENLAVIK.Models.Firmware
         public FWImage(string HexFilename)
         {
             int lineNumber = 0;
-            StreamReader srIn = new StreamReader(new FileStream(HexFilename, FileMode.Open));
+            using StreamReader srIn = new StreamReader(new FileStream(HexFilename, FileMode.Open, FileAccess.Read));
 
             this.Regions = new List<FWImageRegion>();
 
@@ -163,6 +163,8 @@ namespace FENLAVIK.Models.Firmware
                     i--;
                 }
             }
+
+            Size = Regions.Sum(r => r.data.Length);
 
             // Checked after merging, so a file that has records but no data record still throws.
             if (Regions.Count() <= 0)
