@@ -40,7 +40,7 @@ namespace FENLAVIK.Models.Firmware
                 // later rejected.
                 AssociatedDEFSource = new FirmwareImageSource(filename);
 
-                using (var fileStream = new FileStream(filename, FileMode.Open))
+                using (var fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read))
                 {
                     using (BinaryReader fileReader = new BinaryReader(fileStream))
                     {
@@ -104,7 +104,7 @@ namespace FENLAVIK.Models.Firmware
             BinaryWriter fileWriter;
             FWImage image;
             file = new FileStream(OutFilename, FileMode.Create);
-            defFile = new FileStream(DEFFilename, FileMode.Open);
+            defFile = new FileStream(DEFFilename, FileMode.Open, FileAccess.Read);
             fileWriter = new BinaryWriter(file);
             image = new FWImage(HexFilename);
 
