@@ -297,9 +297,16 @@ namespace FENLAVIK.UI.Component.Main.LiveDash
             this.tilePanel.SuspendLayout();
             try
             {
-                // Clear removes the old tiles without disposing them. Each one was built with its
-                // own ContextMenuStrip.
+                // Clear removes the old tiles, which are then disposed here. Each one was built with
+                // its own ContextMenuStrip, which is disposed with it.
+                List<LiveDashTile> oldTiles = this.tilePanel.Controls.OfType<LiveDashTile>().ToList();
                 this.tilePanel.Controls.Clear();
+                foreach (LiveDashTile oldTile in oldTiles)
+                {
+                    ContextMenuStrip oldMenu = oldTile.ContextMenuStrip;
+                    oldTile.Dispose();
+                    oldMenu?.Dispose();
+                }
 
                 if (this.model != null)
                 {
@@ -500,7 +507,8 @@ namespace FENLAVIK.UI.Component.Main.LiveDash
                 int midpoint = tile.Left + tile.Width / 2;
                 if (clientPoint.X < midpoint)
                 {
-                    lastIndex = i;
+                    int dragIndex = tiles.IndexOf(this.dragTile);
+                    lastIndex = dragIndex >= 0 && dragIndex < i ? i - 1 : i;
                     break;
                 }
             }
