@@ -59,7 +59,7 @@ namespace FENLAVIK.UI.Component.Settings.KeyboardShortcuts
                 ShortcutCell.Value = text;
                 // An open drop-down editor keeps its own selection, so it is updated as well or it
                 // would go on showing the old shortcut.
-                if (ShortcutCell.DataGridView.EditingControl is DataGridViewComboBoxEditingControl combobox)                
+                if (ShortcutCell.DataGridView.CurrentCell == ShortcutCell && ShortcutCell.DataGridView.EditingControl is DataGridViewComboBoxEditingControl combobox)                
                     combobox.SelectedItem = text;                
             });
         }
