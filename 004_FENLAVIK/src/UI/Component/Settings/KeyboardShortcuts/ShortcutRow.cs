@@ -41,7 +41,7 @@ namespace FENLAVIK.UI.Component.Settings.KeyboardShortcuts
             base.OnBeginEdit();
 
             // While editing, the cell's value shows the edit text rather than the display text.
-            SetShortcutDisplayText(EditText);
+            ShortcutCell.DataGridView.InvokeIfRequired(() => ShortcutCell.Value = EditText);
             SetShortcutEditText(EditText);
         }
 
