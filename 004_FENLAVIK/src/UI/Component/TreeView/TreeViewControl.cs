@@ -280,7 +280,7 @@ namespace FENLAVIK.UI.Component.TreeView
             // When the text is cleared again, recording of expand and collapse resumes. This runs
             // after the subscribers have reacted, so any expansions they cause while restoring the
             // tree are also ignored.
-            if (string.IsNullOrEmpty(searchTextBox.Text))
+            if (string.IsNullOrEmpty(searchTextBox.Text) && searchMode)
             {
                 this.treeView.AfterExpand += TreeView_AfterExpand;
                 this.treeView.AfterCollapse += TreeView_AfterCollapse;
