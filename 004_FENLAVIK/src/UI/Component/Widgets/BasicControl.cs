@@ -73,6 +73,11 @@ namespace FENLAVIK.UI.Component.Widgets
         private WidgetChromeMode chromeMode;
         private WidgetSnapGuideOverlay snapGuideOverlay;
 
+        private Size topEdgeSize;
+        private Size bottomEdgeSize;
+        private Size leftEdgeSize;
+        private Size rightEdgeSize;
+
         public BasicControl()
         {
             InitializeComponent();
@@ -104,6 +109,11 @@ namespace FENLAVIK.UI.Component.Widgets
             AddBorderEventHandlers(bottomEdge);
             AddBorderEventHandlers(rightEdge);
             AddBorderEventHandlers(leftEdge);
+
+            topEdgeSize = topEdge.Size;
+            bottomEdgeSize = bottomEdge.Size;
+            leftEdgeSize = leftEdge.Size;
+            rightEdgeSize = rightEdge.Size;
 
             ApplyChromeMode();
 
@@ -522,6 +532,10 @@ namespace FENLAVIK.UI.Component.Widgets
                 bottomEdge.Visible = true;
                 leftEdge.Visible = true;
                 rightEdge.Visible = true;
+                topEdge.Size = topEdgeSize;
+                bottomEdge.Size = bottomEdgeSize;
+                leftEdge.Size = leftEdgeSize;
+                rightEdge.Size = rightEdgeSize;
                 leftEdge.Dock = DockStyle.Left;
                 rightEdge.Dock = DockStyle.Right;
                 topEdge.Dock = DockStyle.Top;
