@@ -216,7 +216,12 @@ namespace FENLAVIK.UI.Component.Widgets
             // Layout stays suspended while rows are cleared and added, so the panel lays out once
             // instead of after every control.
             resultsPanel.SuspendLayout();
+            List<Control> oldRows = resultsPanel.Controls.Cast<Control>().ToList();
             resultsPanel.Controls.Clear();
+            foreach (Control oldRow in oldRows)
+            {
+                oldRow.Dispose();
+            }
 
             // Two empty states exist: the caller's text when nothing is loaded, and a fixed
             // message when items exist but none pass the filters.
