@@ -160,9 +160,16 @@ namespace FENLAVIK.UI.Component.Widgets.MultiDro
         {
             this.InvokeIfRequired(() =>
             {
-                // Clean up
+                // Clean up. The old readouts are unhooked first, as removing them may still raise
+                // their VisibleChanged, which indexes the styles cleared here.
+                foreach (DigitalReadoutControl control in DigitalReadoutControls)
+                {
+                    control.VisibleChanged -= DroControl_VisibleChanged;
+                }
                 tableLayoutPanel.ColumnCount = 0;
                 tableLayoutPanel.RowCount = 0;
+                tableLayoutPanel.ColumnStyles.Clear();
+                tableLayoutPanel.RowStyles.Clear();
                 tableLayoutPanel.Controls.Clear();
                 foreach (DigitalReadoutControl control in DigitalReadoutControls)
                 {
@@ -190,12 +197,14 @@ namespace FENLAVIK.UI.Component.Widgets.MultiDro
                 {
                     DigitalReadoutControl droControl = CreateDigitalReadoutControl();
                     DigitalReadoutControls.Add(droControl);
+                    // While the tile itself is not shown, a new readout counts as visible.
+                    bool droShown = droControl.Visible || !Visible;
                     if (Alignment == Alignment.Vertical)
                     {
                         // Exactly one style is added per channel, so the style index matches the
                         // readout index used in DroControl_VisibleChanged.
                         tableLayoutPanel.RowStyles.Add(new RowStyle(SizeType.Percent, 50));
-                        if (droControl.Visible)
+                        if (droShown)
                         {
                             tableLayoutPanel.Controls.Add(droControl);
                         }
@@ -203,7 +212,7 @@ namespace FENLAVIK.UI.Component.Widgets.MultiDro
                     else
                     {
                         tableLayoutPanel.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50));
-                        if (droControl.Visible)
+                        if (droShown)
                         {
                             tableLayoutPanel.Controls.Add(droControl);
                         }
@@ -217,7 +226,7 @@ namespace FENLAVIK.UI.Component.Widgets.MultiDro
                         droControl.VisibleChanged -= DroControl_VisibleChanged;
                     };
 
-                    if (droControl.Visible)
+                    if (droShown)
                     {
                         VisibleDataLinks.Add(droControl);
                     }
@@ -246,6 +255,11 @@ namespace FENLAVIK.UI.Component.Widgets.MultiDro
         {
             if (sender is DigitalReadoutControl droControl)
             {
+                // Changes caused by a hidden container leave the tracked set as it is.
+                if (Parent != null && !Parent.Visible)
+                {
+                    return;
+                }
                 // When nothing is visible, any visibility change forces this readout back on. The
                 // tile therefore reappears showing the readout that changed, instead of staying
                 // hidden.
