@@ -369,10 +369,10 @@ namespace FENLAVIK.UI.Component.Widgets.Table
         /// <param name="y">Vertical Y value</param>
         public void SetCurrentXY(float x, float y)
         {
-            // Positions are clamped to the column and row count at the top but not at the bottom,
+            // Positions are clamped to the last column and row at the top but not at the bottom,
             // so negative input passes through.
-            VerticalLineAt = x < ColumnCount ? x : ColumnCount;
-            HorizontalLineAt = y < RowCount ? y : RowCount;
+            VerticalLineAt = x < ColumnCount ? x : ColumnCount - 1;
+            HorizontalLineAt = y < RowCount ? y : RowCount - 1;
 
             // Trail points are shifted half a cell so the trail runs through cell centres rather
             // than cell corners, e.g. x = 2 gives 2.5.
