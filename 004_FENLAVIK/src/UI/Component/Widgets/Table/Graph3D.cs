@@ -66,6 +66,7 @@ namespace FENLAVIK.UI.Component.Widgets.Table
                 table = value;
                 if (value != null)
                 {
+                    initialized = false;
                     // Default view of 70 degrees about X and 25 degrees about Z. initialized is
                     // still false at this point, so UpdatePoints rebuilds points from the table.
                     Set_viewport_angle(70, 0, 25);
@@ -205,7 +206,7 @@ namespace FENLAVIK.UI.Component.Widgets.Table
         {
             PointClass pt1 = points[(int)y * table.Cols + (int)x];
             pt1 = pt1.Translate((int)(yVec.x * inc), (int)(yVec.y * inc), (int)(yVec.z * inc));
-            pt1.originalZ = (int)(pt1.originalZ + inc);
+            pt1.originalZ = (float)(pt1.originalZ + inc);
             points[(int)y * table.Cols + (int)x] = pt1;
 
             this.extentValues = this.GetOriginalExtents();
@@ -374,12 +375,22 @@ namespace FENLAVIK.UI.Component.Widgets.Table
         /// The axisPoints layout is fixed. Entries 0 to 3 are the floor corners, 4 to 7 are the top
         /// corners, and each following pair is a tick line starting at index 8, first for y, then
         /// x, then 11 z ticks. Label entries use the order y ticks, x ticks, z ticks, then the Y, X
-        /// and Z titles. Other code locates groups from those counts. The fixed array sizes cap
-        /// yRows + xCols + 11 + 3 at 49 labels and 8 + 2 × (rows + cols + 11) at 94 points, so
-        /// tables with more than 35 breakpoints in total overflow.
+        /// and Z titles. Other code locates groups from those counts. The arrays hold at least
+        /// yRows + xCols + 11 + 3 labels and 8 + 2 × (rows + cols + 11) points, and grow here
+        /// when a larger table needs more.
         /// </summary>
         private void CreateAxis(ref Extent extents, Extent extentValues, string XLabel, string YLabel, string ZLabel)
         {
+            int breakpointCount = table.Input0.ToArray().Length + table.Input1.ToArray().Length;
+            if (axisLabels.Length < breakpointCount + 14)
+            {
+                axisLabels = new string[breakpointCount + 14];
+                axisLabelPoints = new PointClass[breakpointCount + 14];
+                axisLabelAnchorPoints = new PointClass[breakpointCount + 14];
+            }
+            if (axisPoints.Length < 8 + 2 * (breakpointCount + 11))
+                axisPoints = new PointClass[8 + 2 * (breakpointCount + 11)];
+
             Array.Clear(axisPoints, 0, axisPoints.Length);
             Array.Clear(axisLabelPoints, 0, axisLabelPoints.Length);
             Array.Clear(axisLabelAnchorPoints, 0, axisLabelAnchorPoints.Length);
