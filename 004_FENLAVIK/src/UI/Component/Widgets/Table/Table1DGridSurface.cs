@@ -757,7 +757,7 @@ namespace FENLAVIK.UI.Component.Widgets.Table
                     selectedCells.Add(new Table1DCellCoord(row, col));
                 }
             }
-            currentCell = new Table1DCellCoord(endRow, toCol);
+            currentCell = new Table1DCellCoord(Math.Max(1, Math.Min(RowCount - 1, end.Row)), end.Col);
             CurrentCellChanged?.Invoke(this, EventArgs.Empty);
             OnSelectionChanged();
         }
