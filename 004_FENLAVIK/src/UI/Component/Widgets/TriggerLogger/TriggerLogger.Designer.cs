@@ -76,7 +76,7 @@ namespace FENLAVIK.UI.Component.Widgets.TriggerLogger
             // 
             this.tableLayoutPanelParent.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
             this.tableLayoutPanelParent.ColumnCount = 1;
-            this.tableLayoutPanelParent.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Absolute, 300F));
+            this.tableLayoutPanelParent.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
             this.tableLayoutPanelParent.Controls.Add(this.tableLayoutPanelChannels, 0, 1);
             this.tableLayoutPanelParent.Controls.Add(this.tableLayoutPanelTop, 0, 0);
             this.tableLayoutPanelParent.Controls.Add(this.tableLayoutPanelBottom, 0, 2);
