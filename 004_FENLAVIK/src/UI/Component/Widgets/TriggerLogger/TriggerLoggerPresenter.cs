@@ -178,13 +178,16 @@ namespace FENLAVIK.UI.Component.Widgets.TriggerLogger
 
 
             // Every channel's last entry gets the batch's final timestamp so gap checks in the
-            // next batch measure from there. The indexer throws if a channel has never reported,
-            // and Last throws on an empty list.
+            // next batch measure from there. Channels that have never reported, and empty batches,
+            // are skipped.
             lock (TriggerLoggerModel.SyncRoot)
             {
                 foreach (ushort channelId in TriggerLoggerModel.ChannelsIds)
                 {
-                    ReportResponse.Entity lastEntity = TriggerLoggerModel.LastChannelEntity[channelId];
+                    if (list.Count == 0 || !TriggerLoggerModel.LastChannelEntity.TryGetValue(channelId, out ReportResponse.Entity lastEntity))
+                    {
+                        continue;
+                    }
                     ReportResponse.Entity cloneEntity = new ReportResponse.Entity(lastEntity.Channel, lastEntity.State, list.Last().Gap, lastEntity.SyncState);
                     TriggerLoggerModel.LastChannelEntity[channelId] = cloneEntity;
                 }
@@ -464,7 +467,7 @@ namespace FENLAVIK.UI.Component.Widgets.TriggerLogger
 
                 // Empty fields are removed, so a blank cell shifts the later values into the wrong
                 // columns.
-                string[] headers = reader.ReadLine().Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+                string[] headers = (reader.ReadLine() ?? string.Empty).Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
                 List<TriggerLoggerChannel> channelAttributes = new List<TriggerLoggerChannel>();
                 foreach (string header in headers)
                 {
