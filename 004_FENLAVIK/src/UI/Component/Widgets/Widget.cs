@@ -237,9 +237,15 @@ namespace FENLAVIK.UI.Component.Widgets
                 if (value != locationGridSnap)
                 {
                     if (value)
+                    {
                         MouseUp += GridSnap_MouseUp;
+                        topEdge.MouseUp += GridSnap_MouseUp;
+                    }
                     else
+                    {
                         MouseUp -= GridSnap_MouseUp;
+                        topEdge.MouseUp -= GridSnap_MouseUp;
+                    }
 
                     locationGridSnap = value;
                 }
@@ -487,16 +493,19 @@ namespace FENLAVIK.UI.Component.Widgets
         private void borderColorTimeout(object stateInfo)
         {
             // This runs on a thread-pool thread. When not disposed, it sets the edge colours
-            // directly from that thread.
+            // on the UI thread.
             if (IsDisposed)
                 return;
 
             // Only green is cleared automatically, which gives a short success flash. Other
             // colours stay until they are changed.
-            if (BorderColor == Color.Green)
+            this.InvokeIfRequired(new Action(() =>
             {
-                SetBorderColor(DefaultEdgeDeselectedColor);
-            }
+                if (!IsDisposed && BorderColor == Color.Green)
+                {
+                    SetBorderColor(DefaultEdgeDeselectedColor);
+                }
+            }));
         }
 
         public void SetBorderColor(Color edgeColor)
