@@ -118,7 +118,7 @@ namespace FENLAVIK.UI.Component.Widgets
             this.InvokeSafe(MenuClick, sender, e);
             // MenuClick subscribers run before the menu opens, so they can add or remove items
             // that this click then shows.
-            this.ContextMenu.Show(MenuButton, MenuButton.Location);
+            this.ContextMenu.Show(MenuButton, new Point(0, MenuButton.Height));
         }
 
         private void UnlockButton_Click(object sender, EventArgs e)
