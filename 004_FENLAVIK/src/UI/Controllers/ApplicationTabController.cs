@@ -254,6 +254,8 @@ namespace FENLAVIK.UI.Controllers
 
         private void ApplicationTabModel_WidgetsCleared(object sender, EventArgs e)
         {
+            FuelTable = null;
+            IgnitionTable = null;
             WidgetControls.Clear();
             FocusableWidgetControls.Clear();
             ApplicationTabView.ClearWidgets();
@@ -323,6 +325,8 @@ namespace FENLAVIK.UI.Controllers
         /// </summary>
         private void ApplicationTabView_TabDeselected(object sender, EventArgs e)
         {
+            FuelTable = null;
+            IgnitionTable = null;
             WidgetControls.Clear();
             FocusableWidgetControls.Clear();
             ApplicationTabView.ClearWidgets();
@@ -391,6 +395,11 @@ namespace FENLAVIK.UI.Controllers
             this.ApplicationTabView.TabDeselected -= ApplicationTabView_TabDeselected;
             this.ApplicationTabView.AddDroRequested -= ApplicationTabView_AddDroRequested;
             this.ApplicationTabView.AddTableRequested -= ApplicationTabView_AddTableRequested;
+
+            ApplicationModel.PropertyChanged -= ApplicationModel_PropertyChanged;
+            ApplicationTabModel.WidgetAdded -= ApplicationTabModel_WidgetAdded;
+            ApplicationTabModel.WidgetRemoved -= ApplicationTabModel_WidgetRemoved;
+            ApplicationTabModel.WidgetsCleared -= ApplicationTabModel_WidgetsCleared;
         }
 
         private void ApplicationModel_PropertyChanged(object sender, Util.ComponentModel.PropertyValueChangedEventArgs e)
