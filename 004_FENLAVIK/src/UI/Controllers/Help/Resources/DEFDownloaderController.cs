@@ -78,7 +78,15 @@ namespace FENLAVIK.UI.Controllers.Help.Resources
                             Model.ResourceModel.LocalDefs,
                             CancellationTokenSource.Token);
                         // Uses the new token, so Stop cancels this transfer.
-                        await downloadController.Download(defFile);
+                        bool downloaded = await downloadController.Download(defFile);
+                        if (!downloaded)
+                        {
+                            Logger.LogError($"DEFDownloaderController:DownloadAsync: Download of DEF file from FTP did not complete {defFile.ToString()}");
+                            View.ShowErrorPage("Error downloading file. Please contact support.");
+
+                            this.InvokeSafe(DownloadFailed, this, Model.DEFInfo);
+                            return;
+                        }
 
                         // Saves the local index only after the file is downloaded, so it does not
                         // list a file that failed to arrive.
