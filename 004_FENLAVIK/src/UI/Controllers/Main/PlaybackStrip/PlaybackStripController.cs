@@ -178,6 +178,9 @@ namespace FENLAVIK.UI.Controllers.Main.PlaybackStrip
             // a null or empty path.
             if (Model.Load(filePath))
             {
+                StopTimer();
+                SeekIndex = 0;
+                View.SetTrackBarValue(0);
                 Model.Pause();
                 View.Pause();
                 View.Live(false);
