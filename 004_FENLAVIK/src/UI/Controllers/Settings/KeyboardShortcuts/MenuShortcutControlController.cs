@@ -109,11 +109,6 @@ namespace FENLAVIK.UI.Controllers.Settings.KeyboardShortcuts
                 }
                 // Declining the first question still leaves doAssignment false, so the second loop
                 // runs but nothing is cleared and the edit is dropped.
-                if (doAssignment && menuShortcutToClear != null)
-                {
-                    Model.Replace(menuShortcutToClear.ClearKeyCombos());
-                }
-
                 IShortcut shortcutToClear = null;
                 foreach (var shortcut in Model.GetShortcuts())
                 {
@@ -121,9 +116,13 @@ namespace FENLAVIK.UI.Controllers.Settings.KeyboardShortcuts
                     {
                         // Show a pop up window alerting the user that they are replacing the current shortcut binding
                         shortcutToClear = shortcut;
-                        doAssignment = View.DialogBuilder.ShowQuestion(string.Format(Q_TEXT_FORMAT, shortcut.Name, shortcut.Id), Q_TITLE, false) == DialogResult.Yes;
+                        doAssignment = doAssignment && View.DialogBuilder.ShowQuestion(string.Format(Q_TEXT_FORMAT, shortcut.Name, shortcut.Id), Q_TITLE, false) == DialogResult.Yes;
                         break;
                     }
+                }
+                if (doAssignment && menuShortcutToClear != null)
+                {
+                    Model.Replace(menuShortcutToClear.ClearKeyCombos());
                 }
                 if (doAssignment && shortcutToClear != null)
                 {
