@@ -110,21 +110,20 @@ namespace FENLAVIK.UI.Controllers.Settings.KeyboardShortcuts
                         break;
                     }
                 }
-                if (doAssignment && shortcutToClear != null)
-                {
-                    Model.Replace(shortcutToClear.ClearKeyCombos());
-                }
-
                 IMenuShortcut menuShortcutToClear = null;
                 foreach (var menuShortcut in Model.GetMenuShortcuts())
                 {
-                    if (Shortcut.ConflictsWith(menuShortcut))
+                    if (doAssignment && Shortcut.ConflictsWith(menuShortcut))
                     {
                         // Show a pop up window alerting the user that they are replacing the current shortcut binding
                         menuShortcutToClear = menuShortcut;
                         doAssignment = View.DialogBuilder.ShowQuestion(string.Format(Q_TEXT_FORMAT, menuShortcut.Name, menuShortcut.Id), Q_TITLE, false) == DialogResult.Yes;
                         break;
                     }
+                }
+                if (doAssignment && shortcutToClear != null)
+                {
+                    Model.Replace(shortcutToClear.ClearKeyCombos());
                 }
                 if (doAssignment && menuShortcutToClear != null)
                 {
