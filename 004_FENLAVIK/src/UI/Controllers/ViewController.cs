@@ -559,7 +559,7 @@ namespace FENLAVIK.UI.Controllers
 
             foreach (var widget in currentTab.Widgets)
             {
-                if (widget.MyType == WidgetTypes.DigitalReadOutHistogram)
+                if (widget.Widget != null && widget.MyType == WidgetTypes.DigitalReadOutHistogram)
                 {
                     ((DigitalReadoutHistogram)widget.Widget).TimeFrame = timeFrame;
                 }
