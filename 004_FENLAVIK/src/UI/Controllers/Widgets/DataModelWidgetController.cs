@@ -47,13 +47,13 @@ namespace FENLAVIK.UI.Controllers.Widgets
         {
             // While the data model is dirty the fail colour is kept, so focus does not paint over
             // it.
-            if (!Model.DataModel.Dirty)
+            if (Model.DataModel == null || !Model.DataModel.Dirty)
                 View.SetBorderColor(BorderColorFocused);
         }
         protected override void OnViewLeave(object sender, EventArgs e)
         {
-            // Dereferences DataModel before the null check below, so a null DataModel throws here.
-            if (!Model.DataModel.Dirty)
+            // A null DataModel counts as not dirty.
+            if (Model.DataModel == null || !Model.DataModel.Dirty)
             {
                 edgeColorTimer.Stop();
                 View.SetBorderColor(BorderColorDefault);
