@@ -57,9 +57,11 @@ namespace FENLAVIK.UI.Controllers.Widgets.Histograms
 
             // Because the handler is attached after the time frame is set, setting the initial
             // time frame does not write back to the widget.
+            View.TimeFrameChanged -= OnViewTimeFrameChanged;
             View.TimeFrameChanged += OnViewTimeFrameChanged;
 
             //Wire view adding channels
+            View.AddChannelClick -= OnViewAddChannelClick;
             View.AddChannelClick += OnViewAddChannelClick;
 
             //Create the channels
@@ -73,6 +75,8 @@ namespace FENLAVIK.UI.Controllers.Widgets.Histograms
 
         protected override void OnWidgetClear(HistogramWidget oldWidget)
         {
+            View.TimeFrameChanged -= OnViewTimeFrameChanged;
+            View.AddChannelClick -= OnViewAddChannelClick;
         }
     }
 }
