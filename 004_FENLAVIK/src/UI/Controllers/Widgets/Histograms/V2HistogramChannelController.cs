@@ -93,8 +93,8 @@ namespace FENLAVIK.UI.Controllers.Widgets.Histograms
 		}
 
 		/// <summary>
-		/// For DataModel the handler moves to the new collection, but ViewPoints still holds the
-		/// old items until the next collection change.
+		/// For DataModel the handler moves to the new collection and ViewPoints is reloaded from
+		/// it.
 		/// </summary>
 		private void Model_PropertyChanged(object sender, PropertyValueChangedEventArgs e)
 		{
@@ -102,10 +102,14 @@ namespace FENLAVIK.UI.Controllers.Widgets.Histograms
 			{
 				IV2HistogramChannelModel model = (IV2HistogramChannelModel)sender;
 
+				ViewPoints.Clear();
 				if (model.DataModel != null)
 				{
 					model.DataModel.CollectionChanged += DataModel_CollectionChanged;
+					ViewPoints.AddRange(model.DataModel.Items);
 				}
+				View.BindPoints(ViewPoints.ToArray());
+				View.InvalidateView(true);
 			}
 			else if (e.PropertyName == "IsVisible")
 			{
