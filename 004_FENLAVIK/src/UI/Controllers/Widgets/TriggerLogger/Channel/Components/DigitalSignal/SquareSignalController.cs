@@ -184,7 +184,8 @@ namespace FENLAVIK.UI.Controllers.Widgets.TriggerLogger.Channel.Components.Digit
         /// <summary>
         /// Counts level changes between p1.X and p2.X for this channel. The point just before p1.X
         /// serves as the starting level, so an edge right at the start of the selection is still
-        /// counted. A span with a single point and no earlier point gives zero edges.
+        /// counted, whichever way the selection was dragged. A span with a single point and no
+        /// earlier point gives zero edges.
         /// </summary>
         public virtual void AreaSelected(DataPoint<double> p1, DataPoint<double> p2)
         {
@@ -198,17 +199,20 @@ namespace FENLAVIK.UI.Controllers.Widgets.TriggerLogger.Channel.Components.Digit
 
             TriggerLoggerPoint aux_point = null;
 
+            double startX = Math.Min(p1.X, p2.X);
+            double endX = Math.Max(p1.X, p2.X);
+
             lock (Model.DataModel.SyncRoot)
             {
                 foreach (TriggerLoggerPoint point in Model.DataModel.Items)
                 {
-                    if (point.Timestamp < p1.X)
+                    if (point.Timestamp < startX)
                     {
                         aux_point = point;
                     }
                     else
                     {
-                        if (point.Timestamp > p2.X)
+                        if (point.Timestamp > endX)
                         {
                             break;
                         }
