@@ -111,9 +111,9 @@ namespace FENLAVIK.UI.Controllers.Widgets
                 View.SizeChanged += OnViewSizeChanged;
                 View.LocationChanged += OnViewLocationChanged;
                 newValue.PropertyChanged += OnWidgetPropertyChanged;
-                // Removes rather than adds the changing handler, so OnWidgetPropertyChanging is
-                // not called for the new widget.
-                newValue.PropertyChanging -= OnWidgetPropertyChanging;
+                // Adds the changing handler, so OnWidgetPropertyChanging is
+                // called for the new widget.
+                newValue.PropertyChanging += OnWidgetPropertyChanging;
                 OnWidgetDisplay(newValue);
             }
         }
