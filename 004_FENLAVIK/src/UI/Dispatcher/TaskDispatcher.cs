@@ -101,7 +101,11 @@ namespace FENLAVIK.UI.Dispatcher
 
                     lock (Lock)
                     {
-                        action = RefreshActions.First();
+                        action = RefreshActions.FirstOrDefault();
+                        if (action == null)
+                        {
+                            break;
+                        }
                         RefreshActions.Remove(action);
 
                         // The action is parked in recurrent before it runs, so it is queued again
