@@ -367,6 +367,7 @@ namespace FENLAVIK.UI.Forms.Help.Update
         private void RefreshUpdatesList()
         {
             dataGridView.Rows.Clear();
+            lastItemChecked = null;
 
             if (Updates == null)
                 return;
