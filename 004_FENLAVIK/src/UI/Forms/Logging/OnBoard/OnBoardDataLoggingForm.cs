@@ -155,7 +155,8 @@ namespace FENLAVIK.UI.Forms.Logging.OnBoard
             // Local validation messages come before the presenter's errors, and both tabs show the
             // same text.
             var allErrors = new List<string>(localErrors);
-            allErrors.AddRange(errors);
+            if (errors != null)
+                allErrors.AddRange(errors);
             configureFeedbackLabel.Text = string.Join<string>(Environment.NewLine, allErrors);
             logsFeedBackLabel.Text = string.Join<string>(Environment.NewLine, allErrors);
         }
