@@ -137,6 +137,7 @@ namespace FENLAVIK.UI.Forms.Logging.Pc
             this.InvokeIfRequired(new Action(delegate
             {
                 channelsList.ClearSelected();
+                channelsList.Items.Clear();
                 channels.Clear();
 
                 if (chans != null)
