@@ -324,8 +324,9 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             // The bar is 15 pixels shorter than the cell, leaving a gap between stacked row
             // headers.
             var bar = new Rectangle(x, y + 3, width, height - 15);
-            using (var chrome = new LinearGradientBrush(bar, Color.Transparent, HeaderChrome, LinearGradientMode.Horizontal))
-                g.FillRectangle(chrome, bar);
+            if (bar.Width > 0 && bar.Height > 0)
+                using (var chrome = new LinearGradientBrush(bar, Color.Transparent, HeaderChrome, LinearGradientMode.Horizontal))
+                    g.FillRectangle(chrome, bar);
             using (var edge = new SolidBrush(Color.Yellow))
                 g.FillRectangle(edge, x + width - 7, y + 3, 7, height - 15);
             using (var textBrush = new SolidBrush(TextColor))
