@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -458,9 +459,9 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
                 // range stays 0..1.
                 if (isBool) sig.Signed = false;
                 _cmbSigned.SelectedIndex = sig.Signed ? 0 : 1;
-                _txtOffset.Text = sig.Offset.ToString();
-                _txtMultiplier.Text = sig.Mult.ToString();
-                _txtDefaultValue.Text = sig.ConstValue.ToString();
+                _txtOffset.Text = sig.Offset.ToString(CultureInfo.InvariantCulture);
+                _txtMultiplier.Text = sig.Mult.ToString(CultureInfo.InvariantCulture);
+                _txtDefaultValue.Text = sig.ConstValue.ToString(CultureInfo.InvariantCulture);
                 UpdateSourceDisplay();
                 UpdateHexReadout();
             }
@@ -502,9 +503,9 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             sig.Signed = _cmbSigned.SelectedIndex == 0 && sig.BitLength != 1;
             // Unparsable text, such as a lone "-" or ".", leaves the previous stored value in
             // place rather than resetting it to zero.
-            if (float.TryParse(_txtOffset.Text, out float off)) sig.Offset = off;
-            if (float.TryParse(_txtMultiplier.Text, out float mul)) sig.Mult = mul;
-            if (float.TryParse(_txtDefaultValue.Text, out float def)) sig.ConstValue = def;
+            if (float.TryParse(_txtOffset.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out float off)) sig.Offset = off;
+            if (float.TryParse(_txtMultiplier.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out float mul)) sig.Mult = mul;
+            if (float.TryParse(_txtDefaultValue.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out float def)) sig.ConstValue = def;
             UpdateHexReadout();
             RefreshSelectedValidity();
             _canMessageArea.Invalidate();
@@ -533,7 +534,7 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             // unparsable Fixed Value text (such as "-" or "") is also shown as invalid with the
             // allowed range.
             if (sig.Mult == 0 || float.IsNaN(sig.Mult) || float.IsInfinity(sig.Mult)
-                || !float.TryParse(_txtDefaultValue.Text, out float value))
+                || !float.TryParse(_txtDefaultValue.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
             {
                 _lblHexDefault.Text = $"Invalid ({min}, {max})";
                 _lblHexDefault.ForeColor = VisualDesignerTheme.Danger;
