@@ -93,7 +93,16 @@ namespace FENLAVIK.UI.Forms.Tools.DateTime
             // The six fields come from separate device values, so a set that doesn't form a real
             // date (such as month 0 or day 31 in a 30-day month) makes this constructor throw, and
             // UpdateUI runs on every value change.
-            System.DateTime date  = new System.DateTime(year, month, day, hour, min, sec);
+            System.DateTime date;
+            try
+            {
+                date = new System.DateTime(year, month, day, hour, min, sec);
+            }
+            catch (ArgumentOutOfRangeException)
+            {
+                // Keep the current display until the fields form a real date
+                return;
+            }
 
             // Atualiza UI
             DateAndTimeForm.UpdateCurrentDateTime(date);
