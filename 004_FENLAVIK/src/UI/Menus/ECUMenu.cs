@@ -340,9 +340,13 @@ namespace FENLAVIK.UI.Menus {
         private void StartFWUpdateClick(object sender, EventArgs e) {
             Form view;
             // Picks the manual update form for the device type named by IsNodizSTM, and the
-            // regular form for every other device. DeviceDataModel is read without a null check;
-            // the popup handler only disables this item when the protocol service reports no
+            // regular form for every other device. DeviceDataModel is checked here because the
+            // popup handler only disables this item when the protocol service reports no
             // connection.
+            if (ApplicationModel.DeviceDataModel == null) {
+                Util.ShowErrorMessage("ECU is not available", "Error");
+                return;
+            }
             if (ApplicationModel.DeviceDataModel.VersionInformation.IsNodizSTM()) {
                 view = new ManualFirmwareUpdateForm(ApplicationModel);
             } else {
