@@ -141,12 +141,12 @@ namespace FENLAVIK.UI.Model.Faults {
 				// Handlers are detached before the links are replaced, so a rebind never leaves
 				// duplicate or stale subscriptions. A null model just detaches.
 				if (rpmLink != null) rpmLink.PropertyChanged -= RpmLink_PropertyChanged;
-				foreach (DataLinkModel link in activeBitLinks) link.PropertyChanged -= ActiveBitsLink_PropertyChanged;
+				foreach (DataLinkModel link in activeBitLinks) if (link != null) link.PropertyChanged -= ActiveBitsLink_PropertyChanged;
 				rpmLink = model?.GetDataLink(RPM_LINK_ID);
 				activeBitLinks = new[] { ACTIVE_BITS_0_LINK_ID, ACTIVE_BITS_1_LINK_ID, ACTIVE_BITS_2_LINK_ID }
-					.Select(id => model?.GetDataLink(id)).Where(link => link != null).ToArray();
+					.Select(id => model?.GetDataLink(id)).ToArray();
 				if (rpmLink != null) rpmLink.PropertyChanged += RpmLink_PropertyChanged;
-				foreach (DataLinkModel link in activeBitLinks) link.PropertyChanged += ActiveBitsLink_PropertyChanged;
+				foreach (DataLinkModel link in activeBitLinks) if (link != null) link.PropertyChanged += ActiveBitsLink_PropertyChanged;
 			}
 			UpdateEngineRunning();
 			UpdateActiveIndexes(ReadActiveIndexes());
@@ -175,9 +175,9 @@ namespace FENLAVIK.UI.Model.Faults {
 			}
 			DataLinkModel[] links = activeBitLinks;
 			// A missing active-bits link reads as 0, meaning no faults active in that word.
-			float bits0 = links.Length > 0 ? links[0].Value : 0f;
-			float bits1 = links.Length > 1 ? links[1].Value : 0f;
-			float bits2 = links.Length > 2 ? links[2].Value : 0f;
+			float bits0 = links.Length > 0 && links[0] != null ? links[0].Value : 0f;
+			float bits1 = links.Length > 1 && links[1] != null ? links[1].Value : 0f;
+			float bits2 = links.Length > 2 && links[2] != null ? links[2].Value : 0f;
 			return FaultFrameDecoder.ActiveIndexes(bits0, bits1, bits2);
 		}
 
