@@ -517,7 +517,7 @@ namespace FENLAVIK.UI.Model.Logging.TriggerLogger
                 // Read Header
                 var lineHeader = sw.ReadLine();
                 // A file with no lines at all gives a null header here.
-                var parts = lineHeader.Split(',');
+                var parts = (lineHeader ?? String.Empty).Split(',');
 
                 // Create csv to internal header
                 var csv2header = new Dictionary<String, int>();
