@@ -111,8 +111,8 @@ namespace FENLAVIK.UI.Model.Widgets
         /// <returns>The data id from the widget.</returns>
         public virtual DataId GetDataId(Widget widget)
         {
-            // The result is null when the widget is null or its type yields no ids. It throws when
-            // the visitor returns an empty array.
+            // The result is null when the widget is null or its type yields no ids. It is also null
+            // when the visitor returns an empty array.
             return DataIdSelector.GetDataId(widget);
         }
 
@@ -239,8 +239,8 @@ namespace FENLAVIK.UI.Model.Widgets
             public virtual DataId GetDataId(Widget widget)
             {
                 // This returns only the first id. A histogram with several links is reduced to
-                // one, and one with none throws IndexOutOfRangeException.
-                return widget?.Accept(this)?[0];
+                // one, and one with none yields null.
+                return widget?.Accept(this)?.FirstOrDefault();
             }
 
             /// <summary>
