@@ -138,10 +138,10 @@ namespace FENLAVIK.UI.Model.Widgets
             if (propertyName.Equals("Widget"))
             {
                 // The widget has changed, get the new data ids for the new widget.
-                DataModelsChangeNotifier.RemoveDataIds(GetDataIds(newValue as W));
-                // Both calls take their ids from newValue, not oldValue, so the ids of the
-                // previous widget are not the ones removed. For a widget whose visitor returns
-                // null, such as a digital readout or trigger logger, both calls receive null.
+                DataModelsChangeNotifier.RemoveDataIds(GetDataIds(oldValue as W));
+                // The removal takes its ids from oldValue and the addition from newValue. For a
+                // widget whose visitor returns null, such as a digital readout or trigger logger,
+                // the matching call receives null.
                 DataModelsChangeNotifier.AddDataIds(GetDataIds(newValue as W));
             }
 
@@ -237,9 +237,9 @@ namespace FENLAVIK.UI.Model.Widgets
             /// <returns>The data id from the widget.</returns>
             public virtual DataId GetDataId(Widget widget)
             {
-                // This throws IndexOutOfRangeException when Accept returns an empty array, as a
-                // histogram with no links does. For widgets that yield null it returns null.
-                return widget?.Accept(this)?[0];
+                // This returns null when Accept returns an empty array, as a histogram with no
+                // links does, and for widgets that yield null.
+                return widget?.Accept(this)?.FirstOrDefault();
             }
 
             /// <summary>
