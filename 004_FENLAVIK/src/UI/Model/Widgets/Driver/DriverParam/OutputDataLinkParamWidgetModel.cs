@@ -137,7 +137,7 @@ namespace FENLAVIK.UI.Model.Widgets.Driver.DriverParam
                     // as a duplicate.
                     for (int i = 0; i < DriverModel.OutputLinkIds.Length; ++i)
                     {
-                        if (i != Index && DriverModel.outputLinkIds[i] == newValue)
+                        if (i != Index && DriverModel.OutputLinkIds[i] == newValue)
                         {
                             duplicatesFound = true;
                             // Each clash is reported as (output index, output name), e.g. outputs
