@@ -40,8 +40,9 @@ namespace FENLAVIK.UI.Model.Widgets.Histograms
                         Widget.TimeFrame = TimeFrame.DEFAULT_TIMEFRAME.Value;
                     }
 
-                    // Channel models are added without clearing first, so assigning a second
-                    // widget appends to the existing channel models.
+                    // Channel models are cleared first, so assigning a second widget replaces
+                    // the existing channel models.
+                    ChannelModels.Clear();
                     for (int i = 0; i < 4; i++)
                     {
                         // Pads the link list up to four entries so the indexer below never runs
