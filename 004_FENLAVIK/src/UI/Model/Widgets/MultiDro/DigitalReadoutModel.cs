@@ -378,7 +378,7 @@ namespace FENLAVIK.UI.Model.Widgets.MultiDro
         /// </summary>
         private void DataLink_PropertyChanged(object sender, PropertyValueChangedEventArgs e)
         {
-            if (e.PropertyName.Equals("DecimalPlaces"))
+            if (e.PropertyName.Equals("DecimalPlaces") && DataModel != null)
             {
                 Value = GetLabel();
                 HasWarning = CheckWarning();
