@@ -60,8 +60,7 @@ namespace FENLAVIK.UI.Providers
         private void Settings_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             MeasurementUnitType prefMeasUnitType = MeasurementUnitType.Unknown;
-            // A change to an unrelated setting leaves the type as Unknown, so the unit changes
-            // only if the model has a unit of type Unknown.
+            // A change to an unrelated setting leaves the displayed unit as it is.
             if (e.PropertyName.Equals(nameof(Settings.Default.AnalogTemperatureReadings)) && DataLinkModel.IsAnalogTemperatureReading)
             {
                 prefMeasUnitType = Settings.Default.AnalogTemperatureReadings;
@@ -71,6 +70,10 @@ namespace FENLAVIK.UI.Providers
                 && !DataLinkModel.IsAnalogTemperatureReading)
             {
                 prefMeasUnitType = Settings.Default.AnalogReadings;
+            }
+            else
+            {
+                return;
             }
 
             foreach (var unit in DataLinkModel.MeasurementUnits)
