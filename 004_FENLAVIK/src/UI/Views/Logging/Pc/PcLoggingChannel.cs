@@ -38,9 +38,9 @@ namespace FENLAVIK.UI.Views.Logging.Pc
 
         public override bool Equals(object obj)
         {
-            // The argument is compared against the data link itself, not against another channel's
-            // data link.
-            return DataLink.Equals(obj);
+            // Two channels are equal when their wrapped data links are equal.
+            var other = obj as PcLoggingChannel;
+            return other != null && DataLink.Equals(other.DataLink);
         }
 
         public override int GetHashCode()
