@@ -994,6 +994,7 @@ namespace FENLAVIK.UI.Wizards.Calibrations.DBW
                     return false;
                 }
 
+                this.thread = new Thread(RunAlgorithm);
                 this.thread.Start();
                 return true;
             }
