@@ -18,9 +18,9 @@ namespace FENLAVIK.UI.Wizards
             BackColor = Theme.ApplicationBackColour;
             ForeColor = Theme.ForeTextColor;
             Notes = notes;
-            // The box rejoins rows with CRLF, so notes split on LF here are written back with CRLF
+            // The box rejoins rows with CRLF, so notes split on CRLF or LF here are written back with CRLF
             // line ends.
-            notesTextBox.Lines = notes.Text.Split('\n');
+            notesTextBox.Lines = notes.Text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
             BringToFront();
         }
 
