@@ -29,5 +29,29 @@ namespace FENLAVIK.Tests
                 Ui.Do(form.Dispose);
             }
         }
+
+        [Fact]
+        public void FormOpensOnANonexistentDateFromTheUnitAndShowsTheNextRealOne()
+        {
+            using (var link = new EcuLink())
+            {
+                ushort Id(DataLinkKey key) => link.Model.DeviceDataModel.GetDataLinkModelForSource(key).Id;
+                // The unit's clock reads 31 February 2030, 10:20:30.
+                link.Hold(Id(DataLinkKey.DAY), 31);
+                link.Hold(Id(DataLinkKey.MONTH), 2);
+                link.Hold(Id(DataLinkKey.YEAR), 2030);
+                link.Hold(Id(DataLinkKey.HOUR), 10);
+                link.Hold(Id(DataLinkKey.MIN), 20);
+                link.Hold(Id(DataLinkKey.SEC), 30);
+                Assert.True(SpinWait.SpinUntil(() => link.Model.DeviceDataModel.GetDataLinkModelForSource(DataLinkKey.DAY).Value == 31
+                    && link.Model.DeviceDataModel.GetDataLinkModelForSource(DataLinkKey.MONTH).Value == 2
+                    && link.Model.DeviceDataModel.GetDataLinkModelForSource(DataLinkKey.SEC).Value == 30, 5000), "the unit's clock");
+                var form = Ui.Get(() => new DateAndTimeForm(link.Model));
+
+                link.Hold(Id(DataLinkKey.DAY), 28);
+                Ui.Until(() => Ui.Find<Label>(form, l => l.Text == "2030-02-28 10:20:30") != null, "the real date in the form", 10000);
+                Ui.Do(form.Dispose);
+            }
+        }
     }
 }
