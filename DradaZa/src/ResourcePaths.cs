@@ -31,21 +31,21 @@ namespace DradaZa
         public static readonly string NODES_CATEGORIES_PATH = @"Icons\Nodes\Categories\";
         public static readonly string SETTINGS_ICONS_PATH = @"Icons\Settings\";
         public static readonly string GENERIC_ICONS_PATH = @"Icons\Generic\";
-        public static readonly string PLAYBCK_STRIP_ICONS_PATH = @"Icons\PlaybackStrip\";
+        public static readonly string PLAYBACK_STRIP_ICONS_PATH = @"Icons\PlaybackStrip\";
         
         /// <summary>
         /// The file names are joined to the prefixes in the initializers, so the prefix fields must
         /// be declared above the fields that use them. Static readonly fields initialize in textual
         /// order, and a prefix declared later would still be null at that point.
         /// </summary>
-        public static readonly string RECORD_RED_IMG = PLAYBCK_STRIP_ICONS_PATH + "RecordRed_96.png";
-        public static readonly string RECORD_GRAY_IMG = PLAYBCK_STRIP_ICONS_PATH + "RecordGray_96.png";
-        public static readonly string RECORD_LEFT_IMG = PLAYBCK_STRIP_ICONS_PATH + "Left_96.png";
-        public static readonly string RECORD_DOUBLE_LEFT_IMG = PLAYBCK_STRIP_ICONS_PATH + "DoubleLeft_96.png";
-        public static readonly string RECORD_PLAY_IMG = PLAYBCK_STRIP_ICONS_PATH + "Play_96.png";
-        public static readonly string RECORD_PAUSE_IMG = PLAYBCK_STRIP_ICONS_PATH + "Pause_96.png";
-        public static readonly string RECORD_RIGHT_IMG = PLAYBCK_STRIP_ICONS_PATH + "Right_96.png";
-        public static readonly string RECORD_DOUBLE_RIGHT_IMG = PLAYBCK_STRIP_ICONS_PATH + "DoubleRight_96.png";
+        public static readonly string RECORD_RED_IMG = PLAYBACK_STRIP_ICONS_PATH + "RecordRed_96.png";
+        public static readonly string RECORD_GRAY_IMG = PLAYBACK_STRIP_ICONS_PATH + "RecordGray_96.png";
+        public static readonly string RECORD_LEFT_IMG = PLAYBACK_STRIP_ICONS_PATH + "Left_96.png";
+        public static readonly string RECORD_DOUBLE_LEFT_IMG = PLAYBACK_STRIP_ICONS_PATH + "DoubleLeft_96.png";
+        public static readonly string RECORD_PLAY_IMG = PLAYBACK_STRIP_ICONS_PATH + "Play_96.png";
+        public static readonly string RECORD_PAUSE_IMG = PLAYBACK_STRIP_ICONS_PATH + "Pause_96.png";
+        public static readonly string RECORD_RIGHT_IMG = PLAYBACK_STRIP_ICONS_PATH + "Right_96.png";
+        public static readonly string RECORD_DOUBLE_RIGHT_IMG = PLAYBACK_STRIP_ICONS_PATH + "DoubleRight_96.png";
         
 
         public static readonly string SENSORS_IMG = TREE_ICONS_PATH + "sensors.png";

@@ -203,7 +203,7 @@ namespace FENLAVIK.Comms
         /// Gets the requets.
         /// </summary>
         /// <returns></returns>
-        public List<EntityMessageRequest> GetRequets()
+        public List<EntityMessageRequest> GetRequests()
         {
             lock (this)
             {
@@ -217,7 +217,7 @@ namespace FENLAVIK.Comms
         /// </summary>
         /// <param name="clear">clear internal buffer after reading.</param>
         /// <returns></returns>
-        public List<EntityMessageRequest> GetRequets(bool clear)
+        public List<EntityMessageRequest> GetRequests(bool clear)
         {
             lock (this)
             {
@@ -234,7 +234,7 @@ namespace FENLAVIK.Comms
         /// <summary>
         /// Clears the requets.
         /// </summary>
-        public void ClearRequets()
+        public void ClearRequests()
         {
             lock (this)
             {
@@ -253,9 +253,9 @@ namespace FENLAVIK.Comms
                 // Taking the snapshot and clearing happen under the same lock, and Monitor locks
                 // are reentrant. Frames are sent while the lock is held, so concurrent appends
                 // wait until the batch has gone out.
-                List<EntityMessageRequest> messages = GetRequets();
+                List<EntityMessageRequest> messages = GetRequests();
 
-                ClearRequets();
+                ClearRequests();
 
                 if (messages.Count > 0)
                 {

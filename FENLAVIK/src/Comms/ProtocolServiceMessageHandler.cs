@@ -130,7 +130,7 @@ namespace FENLAVIK.Comms
                     // produce several requests.
                     entityRequestCreator.AppendRequests(model, true, true, true);
                 }
-                foreach (EntityMessageRequest request in entityRequestCreator.GetRequets())
+                foreach (EntityMessageRequest request in entityRequestCreator.GetRequests())
                 {
                     // A null response means the request failed. Cancelling the source stops every
                     // later link in the chain, and the error event reports the request that
@@ -469,7 +469,7 @@ namespace FENLAVIK.Comms
                 // which asks for all three.
                 entityRequestCreator.AppendRequests(ECUDataModel.GetDataModelId(id), true, false, false);
             }
-            foreach (EntityMessageRequest request in entityRequestCreator.GetRequets())
+            foreach (EntityMessageRequest request in entityRequestCreator.GetRequests())
             {
                 Action action = () =>
                 {

@@ -489,7 +489,7 @@ namespace FENLAVIK.UI
             }));
         }
 
-        public void SelectPrviousTab()
+        public void SelectPreviousTab()
         {
             this.InvokeIfRequired(new Action(() =>
             {

@@ -149,7 +149,7 @@ namespace FENLAVIK.UI
         public static Color TABBackColorActive = AccentSelection;
         public static Color TABBackColorHover = AccentTelemetrySoft;
         public static Color TABTextColor = ForeTextColor;
-        public static Color TABbaseColor = SurfaceHeader;
+        public static Color TabBaseColor = SurfaceHeader;
 
         //Digital RealDisplays Colours
         public static Color DigitalReadOutBackColor = SurfaceSunken;

@@ -14,7 +14,7 @@ namespace FENLAVIK.UI
             form.ForeColor = Theme.TextPrimary;
             form.Font = Theme.UiFont(8.75f, FontStyle.Regular);
 
-            tabs.BackColor = Theme.TABbaseColor;
+            tabs.BackColor = Theme.TabBaseColor;
             tabs.ForeColor = Theme.TABTextColor;
             // RenderMode is set before Renderer because assigning Renderer switches RenderMode to
             // Custom. Setting Professional afterwards would replace the custom renderer.
@@ -144,11 +144,11 @@ namespace FENLAVIK.UI
         /// </summary>
         private sealed class MotorsportColorTable : ProfessionalColorTable
         {
-            public override Color ToolStripGradientBegin => Theme.TABbaseColor;
-            public override Color ToolStripGradientMiddle => Theme.TABbaseColor;
-            public override Color ToolStripGradientEnd => Theme.TABbaseColor;
-            public override Color MenuStripGradientBegin => Theme.TABbaseColor;
-            public override Color MenuStripGradientEnd => Theme.TABbaseColor;
+            public override Color ToolStripGradientBegin => Theme.TabBaseColor;
+            public override Color ToolStripGradientMiddle => Theme.TabBaseColor;
+            public override Color ToolStripGradientEnd => Theme.TabBaseColor;
+            public override Color MenuStripGradientBegin => Theme.TabBaseColor;
+            public override Color MenuStripGradientEnd => Theme.TabBaseColor;
             public override Color MenuItemSelected => Theme.AccentTelemetrySoft;
             public override Color MenuItemSelectedGradientBegin => Theme.AccentTelemetrySoft;
             public override Color MenuItemSelectedGradientEnd => Theme.AccentTelemetrySoft;

@@ -192,7 +192,7 @@ namespace FENLAVIK.Comms.Channels
                 if (ConnectLoopTask == null)
                 {
                     ReconnectEnabled = true;
-                    ConnectLoopTask = Task.Factory.StartNew(ConnnectLoop, TaskCreationOptions.LongRunning).Unwrap();
+                    ConnectLoopTask = Task.Factory.StartNew(ConnectLoop, TaskCreationOptions.LongRunning).Unwrap();
 
                     ConnectLoopTask.ContinueWith((prev) =>
                     {
@@ -232,7 +232,7 @@ namespace FENLAVIK.Comms.Channels
         /// Each pass gets a fresh token source. Passes stop when ReconnectCount reaches 15 or
         /// reconnecting is disabled. ReconnectCount is reset only by the timer, not by Connect.
         /// </summary>
-        private async Task ConnnectLoop()
+        private async Task ConnectLoop()
         {
             int count = 0;
             bool reconnect = false;
@@ -267,7 +267,7 @@ namespace FENLAVIK.Comms.Channels
                 }
                 catch (Exception ex)
                 {
-                    Logger.LogError("{0}:{1}:Device channel error. {2}", nameof(AbstractDeviceChannel), nameof(ConnnectLoop), ex.ToString());
+                    Logger.LogError("{0}:{1}:Device channel error. {2}", nameof(AbstractDeviceChannel), nameof(ConnectLoop), ex.ToString());
                     Close();
                     delay = TimeoutMs;
                 }

@@ -26,7 +26,7 @@ namespace FENLAVIK.UI.Component
         /// <summary>
         /// Represent default gauge widget size
         /// </summary>
-        public static readonly Size DefaultGaugeWidgetSieze = new Size(250, 250);
+        public static readonly Size DefaultGaugeWidgetSize = new Size(250, 250);
 
 
         /// <summary>
@@ -190,8 +190,8 @@ namespace FENLAVIK.UI.Component
                     // which add to a DataLinks list.
                     gWidget.DataLink = new DataLink() { Id = dataLinkModel.Id, DecimalPlaces = 2 };
 
-                    gWidget.Width = DefaultGaugeWidgetSieze.Width;
-                    gWidget.Height = DefaultGaugeWidgetSieze.Height;
+                    gWidget.Width = DefaultGaugeWidgetSize.Width;
+                    gWidget.Height = DefaultGaugeWidgetSize.Height;
                     break;
                 default:
                     break;

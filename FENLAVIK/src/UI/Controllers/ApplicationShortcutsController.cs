@@ -74,7 +74,7 @@ namespace FENLAVIK.UI.Controllers
             {
                 if (Model.WidgetLayout != null)
                 {
-                    View.SelectPrviousTab();
+                    View.SelectPreviousTab();
                 }
             }
             else

@@ -150,7 +150,7 @@ namespace FENLAVIK.UI.Controllers
             ResetView();
 
             MainForm = sender;
-            this.BackColor = Theme.TABbaseColor;
+            this.BackColor = Theme.TabBaseColor;
 
             Layout xmlCfg = LayoutHelper.LoadLayout(ApplicationModel.GetInst().UILayoutFile);
 

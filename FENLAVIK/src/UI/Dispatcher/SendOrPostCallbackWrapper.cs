@@ -11,11 +11,11 @@ namespace FENLAVIK.UI.Dispatcher {
         public bool Recurrent { get; private set; }
 
         public SendOrPostCallbackWrapper(TaskDispatcher dispatcher,
-            SendOrPostCallback callback, object target, bool recurent) {
+            SendOrPostCallback callback, object target, bool recurrent) {
             this.Dispatcher = dispatcher;
             this.Callback = callback;
             Target = target;
-            Recurrent = recurent;
+            Recurrent = recurrent;
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace FENLAVIK.UI.Menus {
         private MenuItem CanInputMessagesItem { get; set; }
         private MenuItem CanOutputMessagesItem { get; set; }
         private MenuItem AutotuneConfig { get; set; }
-        private MenuItem AutotuneEnble { get; set; }
+        private MenuItem AutotuneEnable { get; set; }
         private MenuItem TuningAssistant { get; set; }
         private MenuItem FactoryResetItem { get; set; }
         private MenuItem RaceUnlockItem { get; set; }
@@ -72,8 +72,8 @@ namespace FENLAVIK.UI.Menus {
             AutotuneConfig = new MenuItem(Strings.MainMenuAutotuneConfig, AutotuneCfgClick);
             new MenuItemShortcutController(AutotuneConfig, applicationModel.SettingsModel.KeyboardShortcutsModel, KeyboardShortcutsIds.MENU_ECU_AUTOTUNE_CONFIGURE);
             
-            AutotuneEnble = new MenuItem(Strings.MainMenuAutotuneEnable, EnableAutotuneClick);
-            new MenuItemShortcutController(AutotuneEnble, applicationModel.SettingsModel.KeyboardShortcutsModel, KeyboardShortcutsIds.MENU_ECU_AUTOTUNE_ENABLE);
+            AutotuneEnable = new MenuItem(Strings.MainMenuAutotuneEnable, EnableAutotuneClick);
+            new MenuItemShortcutController(AutotuneEnable, applicationModel.SettingsModel.KeyboardShortcutsModel, KeyboardShortcutsIds.MENU_ECU_AUTOTUNE_ENABLE);
             
             TuningAssistant = new MenuItem("Tuning Assistant...", TuningAssistantClick);
 
@@ -94,7 +94,7 @@ namespace FENLAVIK.UI.Menus {
             MenuItem.MenuItems.Add(TriggerLogger);
             MenuItem.MenuItems.Add("-");
             MenuItem.MenuItems.Add(AutotuneConfig);
-            MenuItem.MenuItems.Add(AutotuneEnble);
+            MenuItem.MenuItems.Add(AutotuneEnable);
             MenuItem.MenuItems.Add(TuningAssistant);
             MenuItem.MenuItems.Add("-");
             MenuItem.MenuItems.Add(FactoryResetItem);

@@ -52,19 +52,19 @@ namespace FENLAVIK.Models.Data.Driver
             set
             {
                 //remove the observers
-                foreach (DriverModelParam tlm in ConfigParams.ToArray())
+                foreach (DriverModelParam configParam in ConfigParams.ToArray())
                 {
-                    if (tlm is not null)
-                        tlm.PropertyChanged -= Config_PropertyChanged;
+                    if (configParam is not null)
+                        configParam.PropertyChanged -= Config_PropertyChanged;
                 }
 
                 (ConfigParams as ObservableArray<DriverModelParam>).CopyFrom(value);
 
                 //add the observers
-                foreach (DriverModelParam tlm in ConfigParams.ToArray())
+                foreach (DriverModelParam configParam in ConfigParams.ToArray())
                 {
-                    if (tlm is not null)
-                        tlm.PropertyChanged += Config_PropertyChanged;
+                    if (configParam is not null)
+                        configParam.PropertyChanged += Config_PropertyChanged;
                 }
             }
         }
@@ -691,7 +691,7 @@ namespace FENLAVIK.Models.Data.Driver
             // persistence.
             creator?.AppendRequests(this, false, true, true);
 
-            SendMessages(creator.GetRequets(true));
+            SendMessages(creator.GetRequests(true));
 
             OnPersisted(true);
         }
@@ -702,7 +702,7 @@ namespace FENLAVIK.Models.Data.Driver
 
             creator?.AppendRequests(this, false, true, false);
 
-            SendMessages(creator.GetRequets(true));
+            SendMessages(creator.GetRequests(true));
 
             OnPersisted(false);
         }

@@ -300,7 +300,7 @@ namespace FENLAVIK.Models.Data.Table
 
             // When no protocol service is attached, the creator is null, so null is returned and
             // no request is built.
-            return creator?.GetRequets(true);
+            return creator?.GetRequests(true);
         }
 
         private void DataLink_PropertyChanged(object sender, PropertyValueChangedEventArgs e)

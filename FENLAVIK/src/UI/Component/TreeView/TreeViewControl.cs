@@ -96,7 +96,7 @@ namespace FENLAVIK.UI.Component.TreeView
 
         public event EventHandler<string> SearchTextChanged;
 
-        protected Component.Generic.TextBox.PlacehoderTextBox searchTextBox;
+        protected Component.Generic.TextBox.PlaceholderTextBox searchTextBox;
 
         public System.Windows.Forms.TreeView TreeView
         {
@@ -237,7 +237,7 @@ namespace FENLAVIK.UI.Component.TreeView
         {
             var treeNode = e.Node.Tag as TreeNode.IBasicTreeNode<object>;
             if (treeNode != null)
-                treeNode.SholdBeExpanded = false;
+                treeNode.ShouldBeExpanded = false;
             this.ScheduleNavigationScrollSync();
         }
 
@@ -245,7 +245,7 @@ namespace FENLAVIK.UI.Component.TreeView
         {
             var treeNode = e.Node.Tag as TreeNode.IBasicTreeNode<object>;
             if (treeNode != null)
-                treeNode.SholdBeExpanded = true;
+                treeNode.ShouldBeExpanded = true;
             this.ScheduleNavigationScrollSync();
         }
 
@@ -306,12 +306,12 @@ namespace FENLAVIK.UI.Component.TreeView
                         this.TreeView.Nodes.Add(node.TreeNode);
 
                     // With a filter active, every root is expanded so matches are visible. Without
-                    // one, each root goes back to its remembered SholdBeExpanded state.
+                    // one, each root goes back to its remembered ShouldBeExpanded state.
                     if (this.FilterFunc != null)
                         node.TreeNode.Expand();
                     else
                     {
-                        if (node.SholdBeExpanded)
+                        if (node.ShouldBeExpanded)
                             node.TreeNode.Expand();
                         else
                             node.TreeNode.Collapse();
@@ -951,7 +951,7 @@ namespace FENLAVIK.UI.Component.TreeView
         private void InitializeComponent()
         {
             this.treeView = new FENLAVIK.UI.Forms.Common.CustomTreeView();
-            this.searchTextBox = new FENLAVIK.UI.Component.Generic.TextBox.PlacehoderTextBox();
+            this.searchTextBox = new FENLAVIK.UI.Component.Generic.TextBox.PlaceholderTextBox();
             this.SuspendLayout();
             // 
             // treeView

@@ -587,10 +587,10 @@ namespace FENLAVIK.UI.Component.Widgets
 
         private void Border_MouseMove(object sender, MouseEventArgs e)
         {
-            if (!(sender is Control wadget))
+            if (!(sender is Control edge))
                 return;
 
-            if (wadget.Tag is not BorderSides border)
+            if (edge.Tag is not BorderSides border)
                 return;
 
             if (e.Button == MouseButtons.Left && Parent != null)
@@ -620,10 +620,10 @@ namespace FENLAVIK.UI.Component.Widgets
 
         private void Border_MouseUp(object sender, MouseEventArgs e)
         {
-            if (!(sender is Control wadget))
+            if (!(sender is Control edge))
                 return;
 
-            if (wadget.Tag is not BorderSides border)
+            if (edge.Tag is not BorderSides border)
                 return;
 
             bool dragSmartSnapped = currentDragSmartSnapped;
@@ -719,10 +719,10 @@ namespace FENLAVIK.UI.Component.Widgets
 
         private void Border_ToggleAttributes(object sender, EventArgs e)
         {
-            if (!(sender is Control wadget))
+            if (!(sender is Control edge))
                 return;
 
-            if (wadget.Tag is not BorderSides border)
+            if (edge.Tag is not BorderSides border)
                 return;
 
             // Enter sets this side's bit and Leave clears it, so this relies on Enter and Leave
@@ -730,34 +730,34 @@ namespace FENLAVIK.UI.Component.Widgets
             // default cursor.
             BorderSide ^= border; //Flip the bits for the hover over border
 
-            wadget.Cursor = Cursors.Default;
+            edge.Cursor = Cursors.Default;
             switch (BorderSide)
             {
                 case BorderSides.Left:
                 case BorderSides.Right:
-                    wadget.Cursor = Cursors.VSplit;
+                    edge.Cursor = Cursors.VSplit;
                     break;
                 case BorderSides.Bottom:
-                    wadget.Cursor = Cursors.HSplit;
+                    edge.Cursor = Cursors.HSplit;
                     break;
                 case BorderSides.Top:
-                    wadget.Cursor = Cursors.SizeAll;
+                    edge.Cursor = Cursors.SizeAll;
                     break;
             }
 
             if (chromeMode == WidgetChromeMode.TelemetryTile)
             {
-                wadget.BackColor = Color.Transparent;
+                edge.BackColor = Color.Transparent;
                 SetTelemetryChromeActive(true);
                 return;
             }
 
             // This also toggles on Enter and Leave: hover shows EdgeSelectedColor, and leaving
             // restores BorderColor.
-            if (wadget.BackColor.Equals(BorderColor))
-                wadget.BackColor = EdgeSelectedColor;
+            if (edge.BackColor.Equals(BorderColor))
+                edge.BackColor = EdgeSelectedColor;
             else
-                wadget.BackColor = BorderColor;
+                edge.BackColor = BorderColor;
         }
 
         public void SetBorderColor(Color color)

@@ -82,7 +82,7 @@ namespace FENLAVIK.UI.Component.Widgets {
             public BasicControl Visit(HistogramWidget widget) {
                 var histogram = new V2Histogram(ApplicationModel, widget);
 
-                var histogramController = new V2DROHistogranController(histogram, new V2HistogramWidgetModel(ApplicationModel));
+                var histogramController = new V2DROHistogramController(histogram, new V2HistogramWidgetModel(ApplicationModel));
                 histogramController.Model.Widget = widget;
 
                 return histogram;

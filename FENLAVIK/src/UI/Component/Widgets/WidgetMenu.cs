@@ -84,7 +84,7 @@ namespace FENLAVIK.UI.Component.Widgets
             HelpIcon.Click += HelpIcon_Click;
 
             // The help icon is clickable but stays hidden until ShowHelpIcon or
-            // SetHelpIconButtonVisibile is called.
+            // SetHelpIconButtonVisible is called.
             HelpIcon.Enabled = true;
             HelpIcon.Visible = false;
 
@@ -464,7 +464,7 @@ namespace FENLAVIK.UI.Component.Widgets
             });
         }
 
-        public void SetSaveButtonVisibile(bool visibility)
+        public void SetSaveButtonVisible(bool visibility)
         {
             this.InvokeIfRequired(() =>
             {
@@ -472,7 +472,7 @@ namespace FENLAVIK.UI.Component.Widgets
             });
         }
 
-        public void SetMenuButtonVisibile(bool visibility)
+        public void SetMenuButtonVisible(bool visibility)
         {
             this.InvokeIfRequired(() =>
             {
@@ -480,7 +480,7 @@ namespace FENLAVIK.UI.Component.Widgets
             });
         }
 
-        public void SetUnlockButtonVisibile(bool visibility)
+        public void SetUnlockButtonVisible(bool visibility)
         {
             this.InvokeIfRequired(() =>
             {
@@ -496,7 +496,7 @@ namespace FENLAVIK.UI.Component.Widgets
             });
         }
 
-        public void SetHelpIconButtonVisibile(bool visibility)
+        public void SetHelpIconButtonVisible(bool visibility)
         {
             this.InvokeIfRequired(() =>
             {

@@ -68,7 +68,7 @@ namespace FENLAVIK.UI.Controllers.Autotune
             // When autotune stops, the crosshair goes back to normal feedback.
             if(e.PropertyName.Equals("Started") && !Model.Started)
             {
-                View.AutotuneFeedbackUpdate(ChrosshairFeedback.Normal);
+                View.AutotuneFeedbackUpdate(CrosshairFeedback.Normal);
             }
             // Start reads the saved settings again, so the shown table is checked again as a target.
             else if (e.PropertyName.Equals("Started"))
@@ -93,16 +93,16 @@ namespace FENLAVIK.UI.Controllers.Autotune
             switch (e.AutotuneFeedback)
             {
                 case AutotuneFeedback.Correct:
-                    View.AutotuneFeedbackUpdate(ChrosshairFeedback.Correct);
+                    View.AutotuneFeedbackUpdate(CrosshairFeedback.Correct);
                     break;
                 case AutotuneFeedback.ToLean:
-                    View.AutotuneFeedbackUpdate(ChrosshairFeedback.TooLean);
+                    View.AutotuneFeedbackUpdate(CrosshairFeedback.TooLean);
                     break;
                 case AutotuneFeedback.ToRich:
-                    View.AutotuneFeedbackUpdate(ChrosshairFeedback.TooRich);
+                    View.AutotuneFeedbackUpdate(CrosshairFeedback.TooRich);
                     break;
                 case AutotuneFeedback.OffCeter:
-                    View.AutotuneFeedbackUpdate(ChrosshairFeedback.OffCenter);
+                    View.AutotuneFeedbackUpdate(CrosshairFeedback.OffCenter);
                     break;
             }
         }

@@ -96,8 +96,8 @@ namespace FENLAVIK.UI.Controllers.Tools
             }
 
             FirmwareUpdateCompatibilityReport report = Model.CompatibilityReport;
-            if (report == null || report.Status == FirmwareUpdateCompatibilityReport.ComatibilityStatus.FAIL
-                || report.Status == FirmwareUpdateCompatibilityReport.ComatibilityStatus.FAIL_NO_ECU)
+            if (report == null || report.Status == FirmwareUpdateCompatibilityReport.CompatibilityStatus.FAIL
+                || report.Status == FirmwareUpdateCompatibilityReport.CompatibilityStatus.FAIL_NO_ECU)
             {
                 View.MessageBoxDialog.ShowError(report?.Report ?? "No device information available", TITLE);
                 return;

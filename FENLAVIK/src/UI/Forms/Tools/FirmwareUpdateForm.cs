@@ -87,8 +87,8 @@ namespace FENLAVIK.UI.Forms.Tools
                 reportLabel.Text = value?.Report ?? string.Empty;
                 reportLabel.ForeColor = value == null || value.isSuccessful() ? SystemColors.ControlText : Color.Firebrick;
                 startButton.Enabled = value != null
-                    && value.Status != FirmwareUpdateCompatibilityReport.ComatibilityStatus.FAIL
-                    && value.Status != FirmwareUpdateCompatibilityReport.ComatibilityStatus.FAIL_NO_ECU;
+                    && value.Status != FirmwareUpdateCompatibilityReport.CompatibilityStatus.FAIL
+                    && value.Status != FirmwareUpdateCompatibilityReport.CompatibilityStatus.FAIL_NO_ECU;
             });
         }
 

@@ -18,7 +18,7 @@ namespace FENLAVIK.UI.Model.Presets
 		/// Maps each compatible table id to every (file, table preset) pair that lists it. A table
 		/// preset listing several ids appears under each of them.
 		/// </summary>
-		private Dictionary<ushort, List<Tuple<IPresets, IPreset>>> CompatibilePresets { get; set; }
+		private Dictionary<ushort, List<Tuple<IPresets, IPreset>>> CompatiblePresets { get; set; }
         private static FENLAVIK.Util.Log.ILogger Logger = LogRepository.Instance["Core"];
         private static string ME_PRES_EXT = ".mepres";
 
@@ -28,7 +28,7 @@ namespace FENLAVIK.UI.Model.Presets
 		/// </summary>
 		public PresetsModel()
 		{
-			this.CompatibilePresets = new Dictionary<ushort, List<Tuple<IPresets, IPreset>>>();
+			this.CompatiblePresets = new Dictionary<ushort, List<Tuple<IPresets, IPreset>>>();
 			LoadResourcePresets();
 			LoadUserPresets();
 		}
@@ -115,10 +115,10 @@ namespace FENLAVIK.UI.Model.Presets
 			foreach (var compatibleId in table.CompatibleIds)
 			{
 				List<Tuple<IPresets, IPreset>> presetList;
-				if (!CompatibilePresets.TryGetValue(compatibleId, out presetList))
+				if (!CompatiblePresets.TryGetValue(compatibleId, out presetList))
 				{
 					presetList = new List<Tuple<IPresets, IPreset>>();
-					CompatibilePresets[compatibleId] = presetList;
+					CompatiblePresets[compatibleId] = presetList;
 				}
 				presetList.Add(new Tuple<IPresets, IPreset>(parent, table));
 			}
@@ -142,7 +142,7 @@ namespace FENLAVIK.UI.Model.Presets
 			foreach (var compatibleId in table.CompatibleIds)
 			{
 				List<Tuple<IPresets, IPreset>> presetList;
-				if (CompatibilePresets.TryGetValue(compatibleId, out presetList))
+				if (CompatiblePresets.TryGetValue(compatibleId, out presetList))
 				{
 					// Entries are matched by reference on both the parent and the table. An id
 					// whose list becomes empty keeps its empty list in the dictionary.
@@ -160,7 +160,7 @@ namespace FENLAVIK.UI.Model.Presets
             Tuple<IPresets, IPreset>[] result = new Tuple<IPresets, IPreset>[0];
             List<Tuple<IPresets, IPreset>> presetList;
 
-            if (CompatibilePresets.TryGetValue(id, out presetList))
+            if (CompatiblePresets.TryGetValue(id, out presetList))
             {
                 result = presetList.ToArray();
             }

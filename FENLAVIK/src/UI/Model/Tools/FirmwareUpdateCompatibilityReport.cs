@@ -9,7 +9,7 @@ namespace FENLAVIK.UI.Model.Tools
         /// Flag values, but GetCompatibilityReport only ever assigns one of them.
         /// </summary>
         [Flags]
-        public enum ComatibilityStatus
+        public enum CompatibilityStatus
         {
             SUCCESS = 0b0000,
             FAIL = 0b0001,
@@ -17,11 +17,11 @@ namespace FENLAVIK.UI.Model.Tools
             WARNING = 0b0100,
             WARNING_EXPERT_MODE = 0b1000
         }
-        public FirmwareUpdateCompatibilityReport.ComatibilityStatus Status { get; private set; }
+        public FirmwareUpdateCompatibilityReport.CompatibilityStatus Status { get; private set; }
 
         public string Report { get; private set; }
 
-        public FirmwareUpdateCompatibilityReport(FirmwareUpdateCompatibilityReport.ComatibilityStatus status, String report)
+        public FirmwareUpdateCompatibilityReport(FirmwareUpdateCompatibilityReport.CompatibilityStatus status, String report)
         {
             this.Report = report;
             this.Status = status;
@@ -31,7 +31,7 @@ namespace FENLAVIK.UI.Model.Tools
         /// </summary>
         public bool isSuccessful()
         {
-            return this.Status == ComatibilityStatus.SUCCESS; 
+            return this.Status == CompatibilityStatus.SUCCESS; 
         }
 
 
@@ -45,32 +45,32 @@ namespace FENLAVIK.UI.Model.Tools
         {
             // An empty report means there is nothing to note.
             string report = "";
-            ComatibilityStatus status = ComatibilityStatus.SUCCESS;
+            CompatibilityStatus status = CompatibilityStatus.SUCCESS;
 
             if (current == null)
             {
                 report = "No device information available";
-                status = ComatibilityStatus.FAIL_NO_ECU;
+                status = CompatibilityStatus.FAIL_NO_ECU;
             }
             else if (fwImage == null)
             {
                 report = "No firmware update file selected";
-                status = ComatibilityStatus.FAIL;
+                status = CompatibilityStatus.FAIL;
             }
             else if (!fwImage.ProductName.Equals(current.ProductName))
             {
                 report = "Product name " + fwImage.ProductName + " is different than " + current.ProductName;
-                status = fwUpdateIgnoreCheck ? ComatibilityStatus.WARNING_EXPERT_MODE : ComatibilityStatus.FAIL;
+                status = fwUpdateIgnoreCheck ? CompatibilityStatus.WARNING_EXPERT_MODE : CompatibilityStatus.FAIL;
             }
             else if (!fwImage.ModelName.Equals(current.ModelName))
             {
                 report = "Model name " + fwImage.ModelName + " is different than " + current.ModelName;
-                status = fwUpdateIgnoreCheck ? ComatibilityStatus.WARNING_EXPERT_MODE : ComatibilityStatus.FAIL;
+                status = fwUpdateIgnoreCheck ? CompatibilityStatus.WARNING_EXPERT_MODE : CompatibilityStatus.FAIL;
             }
             else if (!fwImage.Version.Equals(current.Version))
             {
                 report = "DEF version " + fwImage.Version + " is different than " + current.Version;
-                status = ComatibilityStatus.WARNING;
+                status = CompatibilityStatus.WARNING;
             }
             else if (fwImage.FWVersion.Equals(current.FWVersion))
             {

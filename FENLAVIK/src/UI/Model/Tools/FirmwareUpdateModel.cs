@@ -34,7 +34,7 @@ namespace FENLAVIK.UI.Model.Tools
         public FirmwareUpdateModel(DeviceDataInformationModel current)
         {
             // The singleton keeps a reference to this instance until Dispose removes the handler.
-            ExpertModeModel.GetInstance().PropertyChanged += FirmwareUpdateModel_PropertyChanged1;
+            ExpertModeModel.GetInstance().PropertyChanged += ExpertModeModel_PropertyChanged;
             this.PropertyChanged += FirmwareUpdateModel_PropertyChanged;
             // The handler is attached first, so this assignment can already produce a report.
             this.CurrentModelInformation = current;
@@ -43,7 +43,7 @@ namespace FENLAVIK.UI.Model.Tools
         /// <summary>
         /// Runs on every expert-mode property change, not only FWUpdateIgnoreCheck.
         /// </summary>
-        private void FirmwareUpdateModel_PropertyChanged1(object sender, PropertyValueChangedEventArgs e)
+        private void ExpertModeModel_PropertyChanged(object sender, PropertyValueChangedEventArgs e)
         {
             CompatibilityReport = FirmwareUpdateCompatibilityReport.GetCompatibilityReport(TargetModelInformation, CurrentModelInformation, ExpertModeModel.GetInstance().FWUpdateIgnoreCheck);
         }
@@ -74,7 +74,7 @@ namespace FENLAVIK.UI.Model.Tools
                 {
                     // Handlers are removed before the properties are nulled below, so those
                     // assignments compute no new report.
-                    ExpertModeModel.GetInstance().PropertyChanged      -= FirmwareUpdateModel_PropertyChanged1;
+                    ExpertModeModel.GetInstance().PropertyChanged      -= ExpertModeModel_PropertyChanged;
                     this.PropertyChanged -= FirmwareUpdateModel_PropertyChanged;
                     CurrentModelInformation = null;
                     TargetModelInformation = null;

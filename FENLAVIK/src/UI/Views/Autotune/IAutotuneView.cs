@@ -6,7 +6,7 @@ namespace FENLAVIK.UI.Views.Autotune
     /// <summary>
     /// Feedback states for the autotune crosshair. The member names are used as they stand.
     /// </summary>
-    public enum ChrosshairFeedback
+    public enum CrosshairFeedback
     {
         Normal,
         OffCenter,
@@ -17,7 +17,7 @@ namespace FENLAVIK.UI.Views.Autotune
 
     public interface IAutotuneView : IDataModelWidget<TableModel>
     {
-        void AutotuneFeedbackUpdate(ChrosshairFeedback feedback);
+        void AutotuneFeedbackUpdate(CrosshairFeedback feedback);
         /// <summary>
         /// Updates the autotune value for one table cell, given by column x and row y.
         /// </summary>

@@ -30,7 +30,7 @@ namespace FENLAVIK.UI.Views.Main
         /// <summary>
         /// Selects the previous tab. The name is used as it stands.
         /// </summary>
-        void SelectPrviousTab();
+        void SelectPreviousTab();
 
         /// <summary>
         /// Selects a tab by its zero-based index.

@@ -78,7 +78,7 @@ namespace FENLAVIK.UI.Views.Widgets
         void HideSaveButton();
 
         /// <summary>Sets if the save button in the toolbar is visible.</summary>
-        void SetSaveButtonVisibile( bool visibility );
+        void SetSaveButtonVisible( bool visibility );
 
         /// <summary>Shows the edit button in the toolbar.</summary>
         void ShowMenuButton();
@@ -87,7 +87,7 @@ namespace FENLAVIK.UI.Views.Widgets
         void HideMenuButton();
 
         /// <summary>Sets if the edit button in the toolbar is visible.</summary>
-        void SetMenuButtonVisibile( bool visibility );
+        void SetMenuButtonVisible( bool visibility );
 
         /// <summary>Shows the unlock button in the toolbar.</summary>
         void ShowUnlockButton();
@@ -96,7 +96,7 @@ namespace FENLAVIK.UI.Views.Widgets
         void HideUnlockButton();
 
         /// <summary>Sets if the unlock button in the toolbar is visible.</summary>
-        void SetUnlockButtonVisibile( bool visibility );
+        void SetUnlockButtonVisible( bool visibility );
 
         /// <summary>Shows the help button in the toolbar.</summary>
         void ShowHelpIcon();
@@ -108,7 +108,7 @@ namespace FENLAVIK.UI.Views.Widgets
         void SetHelpIconButtonEnabled( bool enabled );
 
         /// <summary>Sets if the help button in the toolbar is visible.</summary>
-        void SetHelpIconButtonVisibile( bool visibility );
+        void SetHelpIconButtonVisible( bool visibility );
 
         /// <summary>Sets the help tooltip test on this help button.</summary>
         void SetHelpIconToolTip( string tooltip );

@@ -41,7 +41,7 @@ namespace FENLAVIK.Comms.Messages.Enumerations.Status
         /// For statuses that need a longer explanation than their name, as Model/Feature Lock-Down
         /// does.
         /// </summary>
-        protected MessageStatus(byte value, string name, string desciption) : base(value, name, desciption)
+        protected MessageStatus(byte value, string name, string description) : base(value, name, description)
         {
         }
 

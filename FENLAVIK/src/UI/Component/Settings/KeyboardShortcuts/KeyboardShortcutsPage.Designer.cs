@@ -9,7 +9,7 @@ namespace FENLAVIK.UI.Component.Settings.KeyboardShortcuts
     private System.Windows.Forms.TableLayoutPanel mainPanel;
     private System.Windows.Forms.Label titleLabel;
     private System.Windows.Forms.Label searchLabel;
-    private Generic.TextBox.PlacehoderTextBox searchTextBox;
+    private Generic.TextBox.PlaceholderTextBox searchTextBox;
     private System.Windows.Forms.SplitContainer splitContainer;
     private CustomDataGridView shortcutsDataGridView;
     private System.Windows.Forms.DataGridView groupsDataGridView;
@@ -39,7 +39,7 @@ namespace FENLAVIK.UI.Component.Settings.KeyboardShortcuts
       this.mainPanel = new System.Windows.Forms.TableLayoutPanel();
       this.titleLabel = new System.Windows.Forms.Label();
       this.searchLabel = new System.Windows.Forms.Label();
-      this.searchTextBox = new Generic.TextBox.PlacehoderTextBox();
+      this.searchTextBox = new Generic.TextBox.PlaceholderTextBox();
       this.splitContainer = new System.Windows.Forms.SplitContainer();
       this.groupsDataGridView = new System.Windows.Forms.DataGridView();
       this.imageColumn = new System.Windows.Forms.DataGridViewImageColumn();

@@ -48,7 +48,7 @@ namespace FENLAVIK.UI.Component.TreeView.TreeNode
             });
         }
         private static TaskDispatcher TaskDispatcher = TaskDispatcherRegistry.INSTANCE.GetHighSpeedDispatcher();
-        public bool SholdBeExpanded { get; set; }
+        public bool ShouldBeExpanded { get; set; }
 
         /// <summary>
         /// The TreeView we are attached to.
@@ -225,12 +225,12 @@ namespace FENLAVIK.UI.Component.TreeView.TreeNode
             }
 
             // While a filter is active every node is expanded so hits are visible; without one,
-            // only nodes flagged SholdBeExpanded stay open.
+            // only nodes flagged ShouldBeExpanded stay open.
             if (func != null)
             {
                 this.TreeNode.Expand();
             }
-            else if (SholdBeExpanded) 
+            else if (ShouldBeExpanded) 
             {
                 this.TreeNode.Expand();
             }

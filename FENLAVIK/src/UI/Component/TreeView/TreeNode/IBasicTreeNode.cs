@@ -12,7 +12,7 @@ namespace FENLAVIK.UI.Component.TreeView.TreeNode
 
 		System.Windows.Forms.TreeNode TreeNode { get; }
 
-		bool SholdBeExpanded { get; set; }
+		bool ShouldBeExpanded { get; set; }
 
 		void FireDoubleClick();
 

@@ -322,9 +322,9 @@ namespace FENLAVIK.UI.Component.Widgets.Histograms
 
             public event EventHandler Disposed; 
 
-            public V2HistogramChannelView(V2Histogram historgram, Color color, int index)
+            public V2HistogramChannelView(V2Histogram histogram, Color color, int index)
             {
-                this.Parent = historgram;
+                this.Parent = histogram;
                 this.Index = index;
                 this.AxisX = Parent.AxisX;
 

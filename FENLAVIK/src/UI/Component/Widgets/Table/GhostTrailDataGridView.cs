@@ -461,7 +461,7 @@ namespace FENLAVIK.UI.Component.Widgets.Table
         {
             // Painting is queued on the dispatcher instead of drawn inline, so callers on other
             // threads do not touch the control directly.
-            TaskDispatcher?.ScheduleAction(UI_RefreshGoshtPoints);
+            TaskDispatcher?.ScheduleAction(UI_RefreshGhostPoints);
         }
 
         /// <summary>
@@ -603,7 +603,7 @@ namespace FENLAVIK.UI.Component.Widgets.Table
         /// <summary>
         /// Refreshes the ghost points.
         /// </summary>
-        private void UI_RefreshGoshtPoints()
+        private void UI_RefreshGhostPoints()
         {
             // Queued actions can run after the control is torn down; CreateGraphics would fail on
             // a disposed handle.

@@ -295,14 +295,14 @@ namespace FENLAVIK.UI.Component.Widgets.Table
                 this.ContextMenu.MenuItems.Add(InterpolateInput0);
                 this.ContextMenu.MenuItems.Add(InterpolateOutputByInput0);
                 this.ContextMenu.MenuItems.Add(Separator);
-                this.ContextMenu.MenuItems.Add(new MenuItem(Strings.ImportFromCalibration, new EventHandler(ContexMenu_ImportFromCalibration)));
+                this.ContextMenu.MenuItems.Add(new MenuItem(Strings.ImportFromCalibration, new EventHandler(ContextMenu_ImportFromCalibration)));
                 this.ContextMenu.MenuItems.Add(new MenuItem(Strings.ImportFromBuiltInLibrary, new EventHandler(CM_ImportFromBuiltInLibrary)));
                 this.ContextMenu.MenuItems.Add(new MenuItem("-"));
                 this.ContextMenu.MenuItems.Add(TableDisplayDecimalsPreference.CreateMenu(
                     () => DataModel?.Id,
                     () => UI_MeasurementUnitDataProviderPropertyChanged()));
 
-                widgetMenu.AddMenuItem(new MenuItem(Strings.ImportFromCalibration, new EventHandler(ContexMenu_ImportFromCalibration)));
+                widgetMenu.AddMenuItem(new MenuItem(Strings.ImportFromCalibration, new EventHandler(ContextMenu_ImportFromCalibration)));
                 widgetMenu.AddMenuItem(new MenuItem(Strings.ImportFromBuiltInLibrary, new EventHandler(CM_ImportFromBuiltInLibrary)));
                 widgetMenu.AddMenuItem(TableDisplayDecimalsPreference.CreateMenu(
                     () => DataModel?.Id,
@@ -858,7 +858,7 @@ namespace FENLAVIK.UI.Component.Widgets.Table
         }
 
         
-        private void ContexMenu_ImportFromCalibration(object sender, EventArgs e)
+        private void ContextMenu_ImportFromCalibration(object sender, EventArgs e)
         {
             OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.Filter = "Calibration files (*.mecal)|*.mecal|All files (*.*)|*.*";
@@ -893,7 +893,7 @@ namespace FENLAVIK.UI.Component.Widgets.Table
                 catch (Exception exception)
                 {
                     Logger.LogError("{0}:{1}: Problem importing. Exception: {2}{3}",
-                        nameof(Table1dControl), nameof(ContexMenu_ImportFromCalibration), Environment.NewLine, exception.ToString());
+                        nameof(Table1dControl), nameof(ContextMenu_ImportFromCalibration), Environment.NewLine, exception.ToString());
                 }
             }
         }

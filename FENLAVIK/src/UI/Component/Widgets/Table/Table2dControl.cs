@@ -2839,33 +2839,33 @@ namespace FENLAVIK.UI.Component.Widgets.Table
         /// Colours the crosshair to show the autotune feedback. Values not listed leave the colour
         /// unchanged.
         /// </summary>
-        public void UI_AutotuneFeedbackUpdate(ChrosshairFeedback feedback)
+        public void UI_AutotuneFeedbackUpdate(CrosshairFeedback feedback)
         {
             // set the line color to reflect whether it need adjustment or not.
             switch (feedback)
             {
-                case ChrosshairFeedback.Normal:
+                case CrosshairFeedback.Normal:
                     this.tableGridSurface.LineColor = Theme.TWODTableCrosshair;
                     break;
-                case ChrosshairFeedback.OffCenter:
+                case CrosshairFeedback.OffCenter:
                     this.tableGridSurface.LineColor = Theme.TWODtableAutotuneCursorOffCenterBackColor;
                     break;
-                case ChrosshairFeedback.Correct:
+                case CrosshairFeedback.Correct:
                     this.tableGridSurface.LineColor = Theme.TWODtableAutotuneCellCorrectBackColor;
                     break;
-                case ChrosshairFeedback.TooLean:
+                case CrosshairFeedback.TooLean:
                     this.tableGridSurface.LineColor = Theme.TWODtableAutotuneCellTooLeanBackColor;
                     break;
-                case ChrosshairFeedback.TooRich:
+                case CrosshairFeedback.TooRich:
                     this.tableGridSurface.LineColor = Theme.TWODtableAutotuneCellTooRichBackColor;
                     break;
             }
             this.tableGridSurface.RefreshLines();
         }
 
-        public void AutotuneFeedbackUpdate(ChrosshairFeedback feedback)
+        public void AutotuneFeedbackUpdate(CrosshairFeedback feedback)
         {
-            TaskDispatcher.ScheduleAction<ChrosshairFeedback>(UI_AutotuneFeedbackUpdate, feedback);
+            TaskDispatcher.ScheduleAction<CrosshairFeedback>(UI_AutotuneFeedbackUpdate, feedback);
         }
 
         /// <summary>

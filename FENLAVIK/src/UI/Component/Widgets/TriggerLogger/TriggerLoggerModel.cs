@@ -31,7 +31,7 @@ namespace FENLAVIK.UI.Component.Widgets.TriggerLogger
         /// <summary>
         /// Id's of enabled channels from TriggerLogger config response
         /// </summary>
-        public List<ushort> ChanelBitmask { get; set; }
+        public List<ushort> ChannelBitmask { get; set; }
 
         /// <summary>
         /// Existing TriggerLoggerChannelModels

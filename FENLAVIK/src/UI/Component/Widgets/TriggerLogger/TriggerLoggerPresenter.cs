@@ -284,7 +284,7 @@ namespace FENLAVIK.UI.Component.Widgets.TriggerLogger
             {
                 // The bitmask and frequency are taken from the response even when its status is
                 // not OK.
-                TriggerLoggerModel.ChanelBitmask = setState.ChanelBitmask;
+                TriggerLoggerModel.ChannelBitmask = setState.ChannelBitmask;
                 TriggerLoggerModel.Frequency = setState.Freq;
 
                 if (setState.Status == SetStateResponse.RequestStatus.OK)

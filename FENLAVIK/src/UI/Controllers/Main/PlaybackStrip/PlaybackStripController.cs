@@ -85,8 +85,8 @@ namespace FENLAVIK.UI.Controllers.Main.PlaybackStrip
             ToolStripMenuItemShortcutController logPCPlaybackLoadController = new ToolStripMenuItemShortcutController(View.LoadFile, Model.ApplicationModel.SettingsModel.KeyboardShortcutsModel, KeyboardShortcutsIds.MENU_LOGGING_PC_PLAYBACK_LOAD);
             ToolStripMenuItemShortcutController logPCPlaybackPlayPauseController = new ToolStripMenuItemShortcutController(View.PlayPause, Model.ApplicationModel.SettingsModel.KeyboardShortcutsModel, KeyboardShortcutsIds.MENU_LOGGING_PC_PLAYBACK_PLAY_PAUSE);
             ToolStripMenuItemShortcutController logPCPlaybackBackward01sController = new ToolStripMenuItemShortcutController(View.Backward01s, Model.ApplicationModel.SettingsModel.KeyboardShortcutsModel, KeyboardShortcutsIds.MENU_LOGGING_PC_PLAYBACK_SMALL_BACKWARD);
-            ToolStripMenuItemShortcutController logPCPlaybackBackward12sController = new ToolStripMenuItemShortcutController(View.Backward1s, Model.ApplicationModel.SettingsModel.KeyboardShortcutsModel, KeyboardShortcutsIds.MENU_LOGGING_PC_PLAYBACK_BIG_BACKWARD);
-            ToolStripMenuItemShortcutController logPCPlaybackForward01s = new ToolStripMenuItemShortcutController(View.Forward01s, Model.ApplicationModel.SettingsModel.KeyboardShortcutsModel, KeyboardShortcutsIds.MENU_LOGGING_PC_PLAYBACK_SMALL_FORWARD);
+            ToolStripMenuItemShortcutController logPCPlaybackBackward1sController = new ToolStripMenuItemShortcutController(View.Backward1s, Model.ApplicationModel.SettingsModel.KeyboardShortcutsModel, KeyboardShortcutsIds.MENU_LOGGING_PC_PLAYBACK_BIG_BACKWARD);
+            ToolStripMenuItemShortcutController logPCPlaybackForward01sController = new ToolStripMenuItemShortcutController(View.Forward01s, Model.ApplicationModel.SettingsModel.KeyboardShortcutsModel, KeyboardShortcutsIds.MENU_LOGGING_PC_PLAYBACK_SMALL_FORWARD);
             ToolStripMenuItemShortcutController logPCPlaybackForward1sController = new ToolStripMenuItemShortcutController(View.Forward1s, Model.ApplicationModel.SettingsModel.KeyboardShortcutsModel, KeyboardShortcutsIds.MENU_LOGGING_PC_PLAYBACK_BIG_FORWARD);
 
         }

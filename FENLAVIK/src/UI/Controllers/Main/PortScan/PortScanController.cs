@@ -17,8 +17,6 @@ namespace FENLAVIK.UI.Controllers.Main.PortScan
     /// </summary>
     public class PortScanController
     {
-        // Ignore Spelling: ddd
-
         private static readonly ILogger Logger = LogRepository.Instance["Core"];
 
         private string selectedPort;
@@ -95,9 +93,9 @@ namespace FENLAVIK.UI.Controllers.Main.PortScan
                 if (!found)
                 {
                     serialDevice.SetBaudRate(115200);
-                    var ddd = new DeviceController(new DeviceModel(serialDevice));
-                    info = ddd.Connect();
-                    ddd.Disconnect();
+                    var retryDeviceController = new DeviceController(new DeviceModel(serialDevice));
+                    info = retryDeviceController.Connect();
+                    retryDeviceController.Disconnect();
                     if (info != null)
                     {
                         found = true;

@@ -55,17 +55,17 @@ namespace FENLAVIK.UI.Controllers.Main.StatusStrip
 
         private void Label_MouseLeave(object sender, EventArgs e)
         {
-            Color foreCoor = View.Label.BackColor;
+            Color backColor = View.Label.BackColor;
             // Restores full opacity (255) with the same RGB, undoing the hover tint.
-            View.Label.SetBackColor(Color.FromArgb(255, foreCoor.R, foreCoor.G, foreCoor.B));
+            View.Label.SetBackColor(Color.FromArgb(255, backColor.R, backColor.G, backColor.B));
         }
 
         private void Label_MouseEnter(object sender, EventArgs e)
         {
-            Color foreCoor = View.Label.BackColor;
+            Color backColor = View.Label.BackColor;
             // Keeps the RGB but drops alpha to 100 of 255 as hover feedback. A status change
             // during hover replaces it with an opaque named colour.
-            View.Label.SetBackColor(Color.FromArgb(100, foreCoor.R, foreCoor.G, foreCoor.B));
+            View.Label.SetBackColor(Color.FromArgb(100, backColor.R, backColor.G, backColor.B));
         }
 
         private void ApplicationModel_PropertyChanged(object sender, Util.ComponentModel.PropertyValueChangedEventArgs e)

@@ -27,7 +27,7 @@ namespace FENLAVIK.UI.Controllers.Widgets.Driver
             View.ImportFromCalibrationClick += OnImportFromCalibrationClick;
             // The view and its save button stay hidden until a data model is displayed.
             View.SetVisible(false);
-            View.WidgetMenu.SetSaveButtonVisibile(false);
+            View.WidgetMenu.SetSaveButtonVisible(false);
             Model.Widget = widget;
         }
 
@@ -124,18 +124,18 @@ namespace FENLAVIK.UI.Controllers.Widgets.Driver
         {
             View.ClearParams();
             View.SetVisible(false);
-            View.WidgetMenu.SetSaveButtonVisibile(false);
-            View.WidgetMenu.SetMenuButtonVisibile(false);
-            View.WidgetMenu.SetHelpIconButtonVisibile(false);
+            View.WidgetMenu.SetSaveButtonVisible(false);
+            View.WidgetMenu.SetMenuButtonVisible(false);
+            View.WidgetMenu.SetHelpIconButtonVisible(false);
         }
 
         protected override void OnDataModelDisplay(Models.Data.Driver.DriverModel dataModel)
         {
             View.SetVisible(true);
             View.SetLocked(dataModel.Locked);
-            View.WidgetMenu.SetMenuButtonVisibile(true);
+            View.WidgetMenu.SetMenuButtonVisible(true);
             View.WidgetMenu.SetHelpIconButtonEnabled(true);
-            View.WidgetMenu.SetHelpIconButtonVisibile(true);
+            View.WidgetMenu.SetHelpIconButtonVisible(true);
             // Old rows are cleared before new ones are added, so displaying a second driver does
             // not stack rows.
             View.ClearParams();

@@ -168,11 +168,11 @@ namespace FENLAVIK.UI.Forms.Help.Update
             nameColumn.Name = "Application Name";
             nameColumn.ReadOnly = true;
             dataGridView.Columns.Add(nameColumn);
-            DataGridViewTextBoxColumn versionColumnt = new DataGridViewTextBoxColumn();
-            versionColumnt.SortMode = DataGridViewColumnSortMode.NotSortable;
-            versionColumnt.Name = "Version";
-            versionColumnt.ReadOnly = true;
-            dataGridView.Columns.Add(versionColumnt);
+            DataGridViewTextBoxColumn versionColumn = new DataGridViewTextBoxColumn();
+            versionColumn.SortMode = DataGridViewColumnSortMode.NotSortable;
+            versionColumn.Name = "Version";
+            versionColumn.ReadOnly = true;
+            dataGridView.Columns.Add(versionColumn);
             DataGridViewButtonColumn releaseColumn = new DataGridViewButtonColumn();
             releaseColumn.SortMode = DataGridViewColumnSortMode.NotSortable;
             releaseColumn.ReadOnly = true;

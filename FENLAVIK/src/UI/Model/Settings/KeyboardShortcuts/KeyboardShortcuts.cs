@@ -148,16 +148,16 @@ namespace FENLAVIK.UI.Model.Settings.KeyboardShortcuts {
 		}
 
 		/// <summary>
-		/// Returns the groups, shortcuts and menu shortcuts of this object (here called oldKeyboardShoertcuts)
+		/// Returns the groups, shortcuts and menu shortcuts of this object (here called oldKeyboardShortcuts)
 		/// for which no equal entry exists in newObject.
 		/// </summary>
 		public KeyboardShortcuts Diff(IKeyboardShortcuts newObject) {
 			// Entries found only in newObject never appear in the result; for example old {a,b}
 			// against new {a} with equal a gives {b}.
-			IKeyboardShortcuts oldKeyboardShoertcuts = this;
+			IKeyboardShortcuts oldKeyboardShortcuts = this;
 
 			Dictionary<string, IGroup> groups = new Dictionary<string, IGroup>();
-			foreach (IGroup group in oldKeyboardShoertcuts.GetGroups()) {
+			foreach (IGroup group in oldKeyboardShortcuts.GetGroups()) {
 				groups[group.Id] = group;
 			}
 
@@ -172,7 +172,7 @@ namespace FENLAVIK.UI.Model.Settings.KeyboardShortcuts {
 
 			// menu shortcuts
 			Dictionary<string, IMenuShortcut> menuShortcuts = new Dictionary<string, IMenuShortcut>();
-			foreach (IMenuShortcut shortcut in oldKeyboardShoertcuts.GetMenuShortcuts()) {
+			foreach (IMenuShortcut shortcut in oldKeyboardShortcuts.GetMenuShortcuts()) {
 				menuShortcuts[shortcut.Id] = shortcut;
 			}
 
@@ -187,7 +187,7 @@ namespace FENLAVIK.UI.Model.Settings.KeyboardShortcuts {
 
 			// shortcuts
 			Dictionary<string, IShortcut> shortcuts = new Dictionary<string, IShortcut>();
-			foreach (IShortcut shortcut in oldKeyboardShoertcuts.GetShortcuts()) {
+			foreach (IShortcut shortcut in oldKeyboardShortcuts.GetShortcuts()) {
 				shortcuts[shortcut.Id] = shortcut;
 			}
 

@@ -58,13 +58,13 @@ namespace FENLAVIK.UI.Model.Settings.KeyboardShortcuts {
 		public virtual IMenuShortcut Load(IMenuShortcut localObject) {
 			IList<IKeyCombo> keys = new List<IKeyCombo>();
 			if (localObject != null) {
-				foreach (IKeyCombo shrtct in localObject.GetKeyCombos()) {
-					keys.Add(new KeyCombo(shrtct.Control, shrtct.Alt, shrtct.Shift, shrtct.KeyValue));
+				foreach (IKeyCombo keyCombo in localObject.GetKeyCombos()) {
+					keys.Add(new KeyCombo(keyCombo.Control, keyCombo.Alt, keyCombo.Shift, keyCombo.KeyValue));
 				}
 			}
 			else {
-				foreach (IKeyCombo shrtct in this.GetKeyCombos()) {
-					keys.Add(new KeyCombo(shrtct.Control, shrtct.Alt, shrtct.Shift, shrtct.KeyValue));
+				foreach (IKeyCombo keyCombo in this.GetKeyCombos()) {
+					keys.Add(new KeyCombo(keyCombo.Control, keyCombo.Alt, keyCombo.Shift, keyCombo.KeyValue));
 				}
 			}
 			return new MenuShortcut(this.Id, this.Name, this.Description, this.GroupId, keys);

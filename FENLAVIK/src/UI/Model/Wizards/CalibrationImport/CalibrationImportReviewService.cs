@@ -443,10 +443,10 @@ namespace FENLAVIK.UI.Model.Wizards.CalibrationImport
             }
 
             bool sameShape = IsSameShape(targetTable, sourceTable);
-            bool condensible = !sameShape && IsCondensableHrt(targetTable, sourceTable);
+            bool condensable = !sameShape && IsCondensableHrt(targetTable, sourceTable);
             bool expandable = !sameShape && IsExpandableHrt(targetTable, sourceTable);
             bool rescalable = !sameShape && IsRescalableTable(targetTable, sourceTable);
-            bool transformable = condensible || expandable || rescalable;
+            bool transformable = condensable || expandable || rescalable;
 
             int changedCells = 0;
             int changedAxis = 0;
@@ -512,14 +512,14 @@ namespace FENLAVIK.UI.Model.Wizards.CalibrationImport
                 ItemName = targetTable.Name,
                 TargetValue = TableSummary(targetTable),
                 SourceValue = TableSummary(sourceTable),
-                Reason = condensible
+                Reason = condensable
                     ? "16 points reduced to first and last"
                     : (expandable
                         ? "2 points spread over 16 (straight line)"
                         : (rescalable
                             ? "16x16 interpolated to 8x8"
                             : (!sameShape ? "Different table size" : (!anyChange ? "Identical values" : TableChangeSummary(changedCells, changedAxis, enabledChanged))))),
-                Details = condensible
+                Details = condensable
                     ? "The target table is a 2-point line. The first and last points of the imported 16-point " +
                       "table will be used; any curvature in between is lost."
                     : (expandable

@@ -225,7 +225,7 @@ namespace FENLAVIK.UI.Wizards.Calibrations.DBW
             this.FormClosing +=
             delegate (object sender, FormClosingEventArgs e)
             {
-                dbwCalibrationWizardController.OnwizardClosing(sender, e);
+                dbwCalibrationWizardController.OnWizardClosing(sender, e);
             };
 
             advancedWizard.PageChanged += delegate (object sender, WizardPageChangedEventArgs e)

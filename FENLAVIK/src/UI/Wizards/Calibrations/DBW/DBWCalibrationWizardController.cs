@@ -232,7 +232,7 @@ namespace FENLAVIK.UI.Wizards.Calibrations.DBW
             View.Raw1Val = MeasurementUnitDataProvider.GetLabel(pps1_raw.Value);
             View.Raw2Val = MeasurementUnitDataProvider.GetLabel(pps2_raw.Value);
 
-            // Each subscription here has a matching removal in OnwizardClosing. The handlers run
+            // Each subscription here has a matching removal in OnWizardClosing. The handlers run
             // on whatever thread raises the change.
             pps1_raw.PropertyChanged += new PropertyValueChangedEventHandler(dataValueChanged);
             pps2_raw.PropertyChanged += new PropertyValueChangedEventHandler(dataValueChanged);
@@ -252,7 +252,7 @@ namespace FENLAVIK.UI.Wizards.Calibrations.DBW
             StopAlgorithms();
         }
 
-        internal void OnwizardClosing(object sender, FormClosingEventArgs e)
+        internal void OnWizardClosing(object sender, FormClosingEventArgs e)
         {
             // A new delegate removes the earlier one because delegates compare by target and
             // method.

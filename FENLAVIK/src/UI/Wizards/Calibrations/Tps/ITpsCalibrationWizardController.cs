@@ -7,7 +7,7 @@ namespace FENLAVIK.UI.Wizards.Calibrations.Tps {
         /// <summary>
         /// The name uses a lower-case w. Implementers and callers must match this exact spelling.
         /// </summary>
-        void OnwizardClosing(object sender, EventArgs e);
+        void OnWizardClosing(object sender, EventArgs e);
         void OnWizardNext(object sender, EventArgs e);
         void OnWizardBack(object sender, EventArgs e);
         void OnWizardCancel(object sender, EventArgs e);

@@ -62,7 +62,7 @@ namespace FENLAVIK.UI.Wizards.Calibrations.Tps
             // the controller later redirects all events.
             this.Load += (sender, e) => { TpsCalibrationWizardController.OnWizardLoad(sender, e); };
             this.FormClosed += (sender, e) => { TpsCalibrationWizardController.OnWizardClosed(sender, e);};
-            this.FormClosing += (sender, e) => { TpsCalibrationWizardController.OnwizardClosing(sender, e); };
+            this.FormClosing += (sender, e) => { TpsCalibrationWizardController.OnWizardClosing(sender, e); };
 
             // When page 3 is reached, it is marked as the finish page so the Finish button applies
             // there.

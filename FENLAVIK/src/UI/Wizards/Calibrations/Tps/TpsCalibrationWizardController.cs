@@ -99,7 +99,7 @@ namespace FENLAVIK.UI.Wizards.Calibrations.Tps {
 			// Fixed-point, with the current culture's default number of decimals.
 			View.TpsValueLabel = this.Tps.Value.ToString("F");
 
-			// These subscriptions are removed in OnwizardClosing.
+			// These subscriptions are removed in OnWizardClosing.
 			TpsRaw.PropertyChanged += TpsRaw_PropertyChanged;
 			this.Tps.PropertyChanged += Tps_PropertyChanged;
 		}
@@ -135,7 +135,7 @@ namespace FENLAVIK.UI.Wizards.Calibrations.Tps {
 		public void OnWizardClosed(object sender, EventArgs e) {
 		}
 
-		public void OnwizardClosing(object sender, EventArgs e) {
+		public void OnWizardClosing(object sender, EventArgs e) {
 			TpsRaw.PropertyChanged -= TpsRaw_PropertyChanged;
 			this.Tps.PropertyChanged -= Tps_PropertyChanged;
 		}

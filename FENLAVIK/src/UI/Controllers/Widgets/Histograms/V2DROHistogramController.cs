@@ -8,10 +8,10 @@ namespace FENLAVIK.UI.Controllers.Widgets.Histograms
     using FENLAVIK.Util.ComponentModel;
     using FENLAVIK.Xml.Model.Layout.V2.Widgets;
 
-    public class V2DROHistogranController : WidgetController<IV2HistogramView, IV2HistogramModel, HistogramWidget>
+    public class V2DROHistogramController : WidgetController<IV2HistogramView, IV2HistogramModel, HistogramWidget>
     {
 
-        public V2DROHistogranController(IV2HistogramView view, IV2HistogramModel model) :
+        public V2DROHistogramController(IV2HistogramView view, IV2HistogramModel model) :
             base(view, model)
         {
         }

@@ -8,7 +8,7 @@ namespace FENLAVIK.UI.Component.Generic.TextBox
     /// Text box that shows PlaceholderText in PlaceholderTextColor while it is empty and not
     /// focused. The hint is kept in the box itself, so Text reads empty while it shows.
     /// </summary>
-    public class PlacehoderTextBox : System.Windows.Forms.TextBox
+    public class PlaceholderTextBox : System.Windows.Forms.TextBox
     {
         private string placeholderText = string.Empty;
         private Color placeholderTextColor = Color.Gray;
