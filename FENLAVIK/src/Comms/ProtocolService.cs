@@ -67,7 +67,7 @@ namespace FENLAVIK.Comms
         /// </summary>
         public string PortName => DeviceChannel.DeviceId;
 
-        private IDeviceChannel OfflineDeviceChanel { get; set; }
+        private IDeviceChannel OfflineDeviceChannel { get; set; }
 
         private IDeviceChannel selectedDeviceChannel;
         /// <summary>
@@ -143,11 +143,11 @@ namespace FENLAVIK.Comms
             this.ProtocolServiceResponseHandler.CalibrationLoadError += CalibrationLoadErrorEvent;
 
             //Start on the offline channel
-            OfflineDeviceChanel = new OfflineDeviceChannel();
+            OfflineDeviceChannel = new OfflineDeviceChannel();
             // The offline channel is both active and selected from the start, so DeviceChannel is
             // never null.
-            DeviceChannel = OfflineDeviceChanel;
-            SelectedDeviceChannel = OfflineDeviceChanel;
+            DeviceChannel = OfflineDeviceChannel;
+            SelectedDeviceChannel = OfflineDeviceChannel;
 
             //Hook to its connection and message frame sent/received events.
             DeviceChannel.DeviceStatusChanged += OnDeviceStatusChanged;
@@ -322,7 +322,7 @@ namespace FENLAVIK.Comms
         //Connect
         public void Offline()
         {
-            ConnectTo(OfflineDeviceChanel);
+            ConnectTo(OfflineDeviceChannel);
         }
 
         public void Connect()

@@ -19,7 +19,7 @@ namespace FENLAVIK.UI.Forms.Logging.Pc
         {
             this.channelsList = new System.Windows.Forms.CheckedListBox();
             this.folderPath = new System.Windows.Forms.TextBox();
-            this.button1 = new System.Windows.Forms.Button();
+            this.browseButton = new System.Windows.Forms.Button();
             this.BrowseForFolder = new System.Windows.Forms.FolderBrowserDialog();
             this.ConfirmButton = new System.Windows.Forms.Button();
             this.LoggingCancelButton = new System.Windows.Forms.Button();
@@ -50,15 +50,15 @@ namespace FENLAVIK.UI.Forms.Logging.Pc
             this.folderPath.Size = new System.Drawing.Size(207, 20);
             this.folderPath.TabIndex = 1;
             // 
-            // button1
+            // browseButton
             // 
-            this.button1.Location = new System.Drawing.Point(281, 344);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(33, 23);
-            this.button1.TabIndex = 2;
-            this.button1.Text = "...";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.browseButton.Location = new System.Drawing.Point(281, 344);
+            this.browseButton.Name = "browseButton";
+            this.browseButton.Size = new System.Drawing.Size(33, 23);
+            this.browseButton.TabIndex = 2;
+            this.browseButton.Text = "...";
+            this.browseButton.UseVisualStyleBackColor = true;
+            this.browseButton.Click += new System.EventHandler(this.BrowseButton_Click);
             // 
             // ConfirmButton
             // 
@@ -152,7 +152,7 @@ namespace FENLAVIK.UI.Forms.Logging.Pc
             this.Controls.Add(this.label1);
             this.Controls.Add(this.LoggingCancelButton);
             this.Controls.Add(this.ConfirmButton);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.browseButton);
             this.Controls.Add(this.folderPath);
             this.Controls.Add(this.channelsList);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
@@ -168,7 +168,7 @@ namespace FENLAVIK.UI.Forms.Logging.Pc
 
         private System.Windows.Forms.CheckedListBox channelsList;
         private System.Windows.Forms.TextBox folderPath;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button browseButton;
         private System.Windows.Forms.FolderBrowserDialog BrowseForFolder;
         private System.Windows.Forms.Button ConfirmButton;
         private System.Windows.Forms.Button LoggingCancelButton;

@@ -18,7 +18,7 @@ namespace FENLAVIK.UI.Forms.Logging.Pc
             InitializeComponent();
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void BrowseButton_Click(object sender, EventArgs e)
         {
             if (BrowseForFolder.ShowDialog() == DialogResult.OK)
             {
