@@ -41,7 +41,7 @@ namespace FENLAVIK.Comms.Channels
             Builder.SetReadTimeout(350);
             Builder.SetWriteTimeout(2000);
             Builder.SetPortName(portName);
-            Builder.SetBaudRate(230400);
+            Builder.SetBaudRate(SerialPortBuilder.FAST_BAUD_RATE);
             DeviceStatus = DeviceStatus.UNKNOWN;
         }
 

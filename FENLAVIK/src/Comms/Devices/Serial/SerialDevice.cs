@@ -31,7 +31,7 @@ namespace FENLAVIK.Comms.Devices.Serial
             // Afterwards the baud rate can only change while the port is closed.
             Builder.SetReadTimeout(3000);
             Builder.SetWriteTimeout(3000);
-            Builder.SetBaudRate(230400);
+            Builder.SetBaudRate(SerialPortBuilder.FAST_BAUD_RATE);
             SerialPort = Builder.GetSerialPort();
         }
 

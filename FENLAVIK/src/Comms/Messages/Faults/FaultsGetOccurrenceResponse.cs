@@ -52,7 +52,7 @@ namespace FENLAVIK.Comms.Messages.Faults
 
             // A record needs success, Size of at least 28, and 28 record bytes after the 5-byte
             // header.
-            if (Status.IsSuccessful() && Size >= 28 && payload.Length >= 1 + 2 + 2 + 28)
+            if (Status.IsSuccessful() && Size >= FaultLogRecord.HEADER_SIZE && payload.Length >= 1 + 2 + 2 + FaultLogRecord.HEADER_SIZE)
             {
                 // Size is clamped to the bytes present, so Size 40 with 30 bytes left gives a
                 // stride of 30.

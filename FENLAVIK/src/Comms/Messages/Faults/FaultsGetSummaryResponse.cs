@@ -52,7 +52,7 @@ namespace FENLAVIK.Comms.Messages.Faults
 
             // Summary entries are 26 bytes each from offset 7, so Num 2 needs 59 bytes. A
             // truncated payload yields fewer entries than Num.
-            for (int off = 7, i = 0; i < Num && off + 26 <= payload.Length; off += 26, ++i)
+            for (int off = 7, i = 0; i < Num && off + FaultSummaryEntry.SERIALIZED_SIZE <= payload.Length; off += FaultSummaryEntry.SERIALIZED_SIZE, ++i)
             {
                 Entries.Add(new FaultSummaryEntry(payload, off));
             }

@@ -172,14 +172,14 @@ namespace FENLAVIK.UI.Component.Widgets.Driver
 
         private DriverModel GetCustomCanDriver()
         {
-            return currentApplicationModel?.DeviceDataModel?.GetDriverModel(0x203D);
+            return currentApplicationModel?.DeviceDataModel?.GetDriverModel(DriverModel.DRV_CUSTOM_CAN_ID);
         }
 
         private void UpdateCustomCanPanel()
         {
             // The CAN buttons show only for driver 0x2020, and only when the device model also
             // holds driver 0x203D.
-            bool visible = currentDriverModel !=null && currentDriverModel.Id == 0x2020 && GetCustomCanDriver() != null;
+            bool visible = currentDriverModel !=null && currentDriverModel.Id == DriverModel.DRV_CAN_SETTINGS_ID && GetCustomCanDriver() != null;
             customCanPanel.Visible = visible;
         }
 

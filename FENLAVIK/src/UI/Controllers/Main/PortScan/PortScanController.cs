@@ -92,7 +92,7 @@ namespace FENLAVIK.UI.Controllers.Main.PortScan
 
                 if (!found)
                 {
-                    serialDevice.SetBaudRate(115200);
+                    serialDevice.SetBaudRate(Comms.Channels.SerialPortBuilder.SLOW_BAUD_RATE);
                     var retryDeviceController = new DeviceController(new DeviceModel(serialDevice));
                     info = retryDeviceController.Connect();
                     retryDeviceController.Disconnect();

@@ -57,7 +57,7 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             if (ApplicationModel.DeviceStatus.DeviceCommsStatus.Equals(DeviceCommsStatus.OFFLINE_MODE))
             {
                 var result = OemStreamReservedIds.GetForCanSettings(
-                    ApplicationModel.DeviceDataModel?.GetDriverModel(8224));
+                    ApplicationModel.DeviceDataModel?.GetDriverModel(DriverModel.DRV_CAN_SETTINGS_ID));
                 EventEmitter.Global.Emit(FENLAVIK.Events.ApplicationGlobal.CustomCanReservedIds, this, result);
             }
             else

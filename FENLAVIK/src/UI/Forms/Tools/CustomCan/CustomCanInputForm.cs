@@ -362,9 +362,9 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
                 : Font;
 
             // arm badge, two bits per slot
-            int arm = (int)((long)session.ReadLink(2331) >> (2 * item.SlotIndex)) & 3;
+            int arm = (int)((long)session.ReadLink(CustomCanEditSession.LinkMsgStates) >> (2 * item.SlotIndex)) & 3;
             string badge = arm == 2 ? "◐ " : (arm == 1 ? "● " : "○ ");
-            int err = (int)session.ReadLink(2335);
+            int err = (int)session.ReadLink(CustomCanEditSession.LinkCfgErr);
             // An item is marked when it fails local validation or its bit is set in the error
             // word, indexed by slot.
             if (!item.Valid || (err & (1 << item.SlotIndex)) != 0)
@@ -436,8 +436,8 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             string status = session.DescribeStatus();
             statusLabel.Text = "Status: " + status;
             statusLabel.ForeColor = status.StartsWith("Bitrate") ? Color.Orange : VisualDesignerTheme.Fore;
-            string counters = $"RXd: {session.ReadLink(2333):0}  "
-                            + $"TXd: {session.ReadLink(2334):0}";
+            string counters = $"RXd: {session.ReadLink(CustomCanEditSession.LinkRxCount):0}  "
+                            + $"TXd: {session.ReadLink(CustomCanEditSession.LinkTxCount):0}";
             // live preview of the linked channel for the selected signal
             CustomCanRxSignal live = SelectedItem != null && selectedSignalIndex >= 0
                 ? SelectedItem.Message.Signals[selectedSignalIndex] : null;
@@ -450,8 +450,8 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             countersLabel.Text = counters;
 
             // re-colour items if a message finished or errored since the last tick
-            int err = (int)session.ReadLink(2335);
-            long states = (long)session.ReadLink(2331);
+            int err = (int)session.ReadLink(CustomCanEditSession.LinkCfgErr);
+            long states = (long)session.ReadLink(CustomCanEditSession.LinkMsgStates);
             if (err != lastCfgErr || states != lastMsgStates)
             {
                 lastCfgErr = err;

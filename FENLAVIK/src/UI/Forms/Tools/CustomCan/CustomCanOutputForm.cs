@@ -689,7 +689,7 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             // Bits 12 and up of link 2335 carry one flag per TX slot. Slot 0 maps to bit 12, and
             // slot 11 maps to bit 23. The ✗ shows for either a local validation failure or this
             // flag.
-            int cfgErr = (int)_session.ReadLink(2335);
+            int cfgErr = (int)_session.ReadLink(CustomCanEditSession.LinkCfgErr);
             if (!ti.Valid || (cfgErr & (1 << (12 + ti.SlotIndex))) != 0)
             {
                 TextRenderer.DrawText(e.Graphics, "✗", Font, textRect, VisualDesignerTheme.Danger,
@@ -743,11 +743,11 @@ namespace FENLAVIK.UI.Forms.Tools.CustomCan
             // Any status text starting with "Bitrate" is highlighted orange.
             _statusLabel.ForeColor = status.StartsWith("Bitrate") ? Color.Orange : VisualDesignerTheme.Fore;
             // Links 2333 and 2334 are read as counters and shown as whole numbers.
-            _countersLabel.Text = $"RXd: {_session.ReadLink(2333):0}  " + $"TXd: {_session.ReadLink(2334):0}";
+            _countersLabel.Text = $"RXd: {_session.ReadLink(CustomCanEditSession.LinkRxCount):0}  " + $"TXd: {_session.ReadLink(CustomCanEditSession.LinkTxCount):0}";
 
             // The list is repainted only when this value changes, because the per-slot error marks
             // in DrawItem depend on it.
-            int cfgErr = (int)_session.ReadLink(2335);
+            int cfgErr = (int)_session.ReadLink(CustomCanEditSession.LinkCfgErr);
             if (cfgErr != _lastCfgErr)
             {
                 _lastCfgErr = cfgErr;
