@@ -95,9 +95,7 @@ namespace FENLAVIK.Comms
             public List<EntityMessageRequest> Visit(DataLinkModel dataLinkModel)
             {
                 // Data link models produce no requests.
-                List<EntityMessageRequest> requests = new List<EntityMessageRequest>();
-
-                return requests;
+                return new List<EntityMessageRequest>();
             }
 
             /// <summary>

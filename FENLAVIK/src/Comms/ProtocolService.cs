@@ -298,8 +298,7 @@ namespace FENLAVIK.Comms
         {
             // Returns null when the saved port is not currently listed. Callers must handle that
             // before passing the result on.
-            IDeviceChannel device = GetDevice(Settings.Default.LastPortName);
-            return device;
+            return GetDevice(Settings.Default.LastPortName);
         }
 
         //Selects the device and reconnects to it if a channel is open

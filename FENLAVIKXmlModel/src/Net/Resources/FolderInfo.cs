@@ -112,8 +112,7 @@ namespace FENLAVIK.Xml.Model.Net.Resources
 
 		public IFolderInfo<T>[] ListFolders()
 		{
-			IFolderInfo<T>[] result = this.Folders;
-			return result;
+			return this.Folders;
 		}
 		public T[] ListFiles(bool recursive = false)
 		{

@@ -23,7 +23,7 @@ namespace FENLAVIK.Comms.Messages.Factory {
             IMessageFactory messageFactory;
             // An index past the end of bytes throws here, and only MessageFactory catches it.
             if (MessageFactories.TryGetValue(bytes[index], out messageFactory)) {
-                result = MessageFactories[bytes[index]].createMessage(bytes, index + 1);
+                result = messageFactory.createMessage(bytes, index + 1);
             }
             else {
                 // Positions 2, 3 and 4 are logged as type, class and command whatever index was
