@@ -29,7 +29,7 @@ namespace FENLAVIK.Comms.Messages.DBW
         }
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageRequestVisitor<T>) visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace FENLAVIK.Comms.Messages.DataLog
         public override T Accept<T>(IMessageVisitor<T> visitor)
 
         {
-            return ((IMessageRequestVisitor<T>) visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

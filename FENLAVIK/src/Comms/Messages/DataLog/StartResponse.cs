@@ -16,7 +16,7 @@ namespace FENLAVIK.Comms.Messages.DataLog
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageResponseVisitor<T>) visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

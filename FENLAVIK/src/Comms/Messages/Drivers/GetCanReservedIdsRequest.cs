@@ -17,7 +17,7 @@ namespace FENLAVIK.Comms.Messages.Drivers
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageRequestVisitor<T>) visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

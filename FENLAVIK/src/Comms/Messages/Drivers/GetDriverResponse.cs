@@ -30,7 +30,7 @@ namespace FENLAVIK.Comms.Messages.Drivers
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageResponseVisitor<T>) visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace FENLAVIK.Comms.Messages.Drivers
         /// </summary>
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageResponseVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

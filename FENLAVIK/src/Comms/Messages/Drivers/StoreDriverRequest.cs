@@ -32,7 +32,7 @@ namespace FENLAVIK.Comms.Messages.Drivers
         /// </summary>
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageRequestVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

@@ -15,7 +15,7 @@ namespace FENLAVIK.Comms.Messages.Faults {
         /// InvalidCastException.
         /// </summary>
         public override T Accept<T>(IMessageVisitor<T> visitor) {
-            return ((IMessageRequestVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
     public class FaultsClearResponse : MessageResponse {
@@ -31,7 +31,7 @@ namespace FENLAVIK.Comms.Messages.Faults {
         public FaultsClearResponse(byte[] payload) : base(MessageType.RSP, Enumerations.Class.MessageClass.Faults, FaultsCommand.Clear, payload) {
         }
         public override T Accept<T>(IMessageVisitor<T> visitor) {
-            return ((IMessageResponseVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 

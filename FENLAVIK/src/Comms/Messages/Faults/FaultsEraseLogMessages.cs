@@ -8,7 +8,7 @@ namespace FENLAVIK.Comms.Messages.Faults {
         }
 
         public override T Accept<T>(IMessageVisitor<T> visitor) {
-            return ((IMessageRequestVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
     public class FaultsEraseLogResponse : MessageResponse {
@@ -27,7 +27,7 @@ namespace FENLAVIK.Comms.Messages.Faults {
         /// The visitor must implement IMessageResponseVisitor&lt;T&gt;, or the cast throws.
         /// </summary>
         public override T Accept<T>(IMessageVisitor<T> visitor) {
-            return ((IMessageResponseVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 

@@ -63,7 +63,7 @@ namespace FENLAVIK.Comms.Messages.Faults
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageResponseVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

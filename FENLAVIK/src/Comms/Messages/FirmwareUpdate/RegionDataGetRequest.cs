@@ -52,7 +52,7 @@ namespace FENLAVIK.Comms.Messages.FirmwareUpdate
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageRequestVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

@@ -65,7 +65,7 @@ namespace FENLAVIK.Comms.Messages.FirmwareUpdate
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageResponseVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

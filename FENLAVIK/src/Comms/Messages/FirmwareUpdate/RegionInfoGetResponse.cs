@@ -51,7 +51,7 @@ namespace FENLAVIK.Comms.Messages.FirmwareUpdate
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageResponseVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

@@ -32,7 +32,7 @@ namespace FENLAVIK.Comms.Messages.Reporting
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageResponseVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

@@ -64,7 +64,7 @@ namespace FENLAVIK.Comms.Messages.Reporting
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageResponseVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
         public struct Entity
         {

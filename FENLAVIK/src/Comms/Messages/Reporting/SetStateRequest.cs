@@ -37,7 +37,7 @@ namespace FENLAVIK.Comms.Messages.Reporting
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageRequestVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace FENLAVIK.Comms.Messages.Sys
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageRequestVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

@@ -14,7 +14,7 @@ namespace FENLAVIK.Comms.Messages.Sys
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageResponseVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

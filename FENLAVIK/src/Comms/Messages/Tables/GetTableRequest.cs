@@ -26,7 +26,7 @@ namespace FENLAVIK.Comms.Messages.Tables
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageRequestVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace FENLAVIK.Comms.Messages.Tables
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageResponseVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }

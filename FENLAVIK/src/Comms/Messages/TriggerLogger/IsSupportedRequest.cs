@@ -14,7 +14,7 @@ namespace FENLAVIK.Comms.Messages.TriggerLogger
 
 		public override T Accept<T>(IMessageVisitor<T> visitor)
 		{
-			return ((IMessageRequestVisitor<T>)visitor).Visit(this);
+			return visitor.Visit(this);
 		}
 	}
 }

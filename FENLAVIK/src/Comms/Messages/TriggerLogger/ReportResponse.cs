@@ -52,7 +52,7 @@ namespace FENLAVIK.Comms.Messages.TriggerLogger
 
         public override T Accept<T>(IMessageVisitor<T> visitor)
         {
-            return ((IMessageResponseVisitor<T>)visitor).Visit(this);
+            return visitor.Visit(this);
         }
     }
 }
