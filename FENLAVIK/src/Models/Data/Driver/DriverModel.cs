@@ -37,7 +37,7 @@ namespace FENLAVIK.Models.Data.Driver
             // observers hear of the change.
             set
             {
-                (ConfigParams as ObservableArray<DriverModelParam>).Resize(value);
+                ConfigParams.Resize(value);
 
                 this.SetProperty(ref numberOfConfigs, value);
             }
@@ -46,7 +46,7 @@ namespace FENLAVIK.Models.Data.Driver
         [XmlArray(ElementName = "configParams")]
         public DriverModelParam[] configParams
         {
-            get { return (ConfigParams as ObservableArray<DriverModelParam>).ToArray(); }
+            get { return ConfigParams.ToArray(); }
             // Observers are moved from the old items to the new ones so that edits to a replaced
             // parameter no longer mark this driver dirty.
             set
@@ -58,7 +58,7 @@ namespace FENLAVIK.Models.Data.Driver
                         configParam.PropertyChanged -= Config_PropertyChanged;
                 }
 
-                (ConfigParams as ObservableArray<DriverModelParam>).CopyFrom(value);
+                ConfigParams.CopyFrom(value);
 
                 //add the observers
                 foreach (DriverModelParam configParam in ConfigParams.ToArray())
@@ -187,7 +187,7 @@ namespace FENLAVIK.Models.Data.Driver
             get { return numberOfOutputs; }
             set
             {
-                (OutputLinkIds as ObservableArray<ushort>).Resize(value);
+                OutputLinkIds.Resize(value);
 
                 this.SetProperty(ref numberOfOutputs, value);
             }
@@ -196,8 +196,8 @@ namespace FENLAVIK.Models.Data.Driver
         [XmlArray(ElementName = "outputLinkIds")]
         public ushort[] outputLinkIds
         {
-            get { return (OutputLinkIds as ObservableArray<ushort>).ToArray(); }
-            set { (OutputLinkIds as ObservableArray<ushort>).CopyFrom(value); }
+            get { return OutputLinkIds.ToArray(); }
+            set { OutputLinkIds.CopyFrom(value); }
         }
 
         [XmlIgnore]
@@ -280,7 +280,7 @@ namespace FENLAVIK.Models.Data.Driver
             get { return numberOfInputs; }
             set
             {
-                (InputLinkIds as ObservableArray<ushort>).Resize(value);
+                InputLinkIds.Resize(value);
 
                 this.SetProperty(ref numberOfInputs, value);
             }
@@ -289,8 +289,8 @@ namespace FENLAVIK.Models.Data.Driver
         [XmlArray(ElementName = "inputLinkIds")]
         public ushort[] inputLinkIds
         {
-            get { return (InputLinkIds as ObservableArray<ushort>).ToArray(); }
-            set { (InputLinkIds as ObservableArray<ushort>).CopyFrom(value); }
+            get { return InputLinkIds.ToArray(); }
+            set { InputLinkIds.CopyFrom(value); }
         }
 
         [XmlIgnore]

@@ -143,8 +143,8 @@ namespace FENLAVIK.UI.Model.Widgets
             // and a later change may set it to null.
             if (dataModel != null)
             {
-                (dataModel as BindableBase).PropertyChanged -= OnDataModelPropertyChanged;
-                (dataModel as BindableBase).PropertyChanging -= OnDataModelPropertyChanging;
+                dataModel.PropertyChanged -= OnDataModelPropertyChanged;
+                dataModel.PropertyChanging -= OnDataModelPropertyChanging;
             }
         }
 
@@ -160,8 +160,8 @@ namespace FENLAVIK.UI.Model.Widgets
             // with no subscriptions.
             if (dataModel != null)
             {
-                (dataModel as BindableBase).PropertyChanged += OnDataModelPropertyChanged;
-                (dataModel as BindableBase).PropertyChanging += OnDataModelPropertyChanging;
+                dataModel.PropertyChanged += OnDataModelPropertyChanged;
+                dataModel.PropertyChanging += OnDataModelPropertyChanging;
             }
         }
 
@@ -270,7 +270,7 @@ namespace FENLAVIK.UI.Model.Widgets
             /// <returns>The associated data id.</returns>
             public DataId[] Visit(DriverWidget widget)
             {
-                return new DataId[] { (widget as DriverWidget).Driver };
+                return new DataId[] { widget.Driver };
             }
 
             /// <summary>

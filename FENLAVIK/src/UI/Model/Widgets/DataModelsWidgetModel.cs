@@ -85,8 +85,8 @@ namespace FENLAVIK.UI.Model.Widgets
         /// <param name="dataModel">The data model that has been added to the application.</param>
         private void DataModelsChangeNotifier_DataModelAdded(object sender, M dataModel)
         {
-            (dataModel as BindableBase).PropertyChanged += OnDataModelPropertyChanged;
-            (dataModel as BindableBase).PropertyChanging += OnDataModelPropertyChanging;
+            dataModel.PropertyChanged += OnDataModelPropertyChanged;
+            dataModel.PropertyChanging += OnDataModelPropertyChanging;
 
             // The array is rebuilt rather than appended in place so that assigning DataModels goes
             // through SetProperty and raises a change notification with a new reference. This
@@ -105,8 +105,8 @@ namespace FENLAVIK.UI.Model.Widgets
         /// <param name="dataModel">The data model that has been removed from the application.</param>
         private void DataModelsChangeNotifier_DataModelRemoved(object sender, M dataModel)
         {
-            (dataModel as BindableBase).PropertyChanged -= OnDataModelPropertyChanged;
-            (dataModel as BindableBase).PropertyChanging -= OnDataModelPropertyChanging;
+            dataModel.PropertyChanged -= OnDataModelPropertyChanged;
+            dataModel.PropertyChanging -= OnDataModelPropertyChanging;
 
             // The handlers are detached before the list is rebuilt. List.Remove drops only the
             // first matching entry and does nothing if the model is absent, but the array is still
@@ -271,7 +271,7 @@ namespace FENLAVIK.UI.Model.Widgets
             {
                 // This always yields a one-element array, even when Driver is null, so callers can
                 // receive a null entry.
-                return new DataId[] { (widget as DriverWidget).Driver };
+                return new DataId[] { widget.Driver };
             }
 
             /// <summary>
