@@ -115,7 +115,7 @@ namespace FENLAVIK.Models.Firmware
             // The writer's buffer is flushed before CopyTo writes to the underlying stream
             // directly, so the prefix stays ahead of the copied bytes.
             fileWriter.Flush();
-            ((Stream)defFile).CopyTo((Stream)file);
+            defFile.CopyTo(file);
             // Lengths are counted in characters but the text is written as ASCII bytes; a string
             // over 255 characters makes Convert.ToByte throw.
             fileWriter.Write(Convert.ToByte(fwInformation.ProductName.Length));

@@ -32,7 +32,7 @@ namespace FENLAVIK.Comms.Messages.DataLog
             // appended.
             bytes.AddRange(BitConverter.GetBytes((UInt16)loggedIds.Count));
             // true is sent as 1 and false as 0.
-            bytes.Add((Byte)Convert.ToByte(switchActiveState));
+            bytes.Add(Convert.ToByte(switchActiveState));
             foreach(var loggedId in loggedIds)
             {
                 bytes.AddRange(BitConverter.GetBytes(loggedId));

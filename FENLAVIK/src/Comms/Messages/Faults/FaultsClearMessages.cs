@@ -25,7 +25,7 @@ namespace FENLAVIK.Comms.Messages.Faults {
         /// </summary>
         public bool IsBusy {
             get {
-                return (MessageStatus)base.Status == MessageStatus.ProtocolBusy;
+                return base.Status == MessageStatus.ProtocolBusy;
             }
         }
         public FaultsClearResponse(byte[] payload) : base(MessageType.RSP, Enumerations.Class.MessageClass.Faults, FaultsCommand.Clear, payload) {

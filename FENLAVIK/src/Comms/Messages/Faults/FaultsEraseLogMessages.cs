@@ -18,7 +18,7 @@ namespace FENLAVIK.Comms.Messages.Faults {
         /// </summary>
         public bool IsRefusedEngineRunning {
             get {
-                return (MessageStatus)base.Status == MessageStatus.ProtocolBusy;
+                return base.Status == MessageStatus.ProtocolBusy;
             }
         }
         public FaultsEraseLogResponse(byte[] payload) : base(MessageType.RSP, Enumerations.Class.MessageClass.Faults, FaultsCommand.EraseLog, payload) {

@@ -176,7 +176,7 @@ namespace FENLAVIK.UI.Model.Undo
                 return;
             PropertyValueChangedEventHandler handler = (sender, e) =>
                 CaptureParamChange(driver, param, e);
-            ((BindableBase)param).PropertyChanged += handler;
+            param.PropertyChanged += handler;
             _paramHandlers[param] = handler;
             // The unbinder goes through UnhookParam, so a param already unhooked on replacement is
             // skipped.
@@ -187,7 +187,7 @@ namespace FENLAVIK.UI.Model.Undo
         {
             if (param != null && _paramHandlers.TryGetValue(param, out var handler))
             {
-                ((BindableBase)param).PropertyChanged -= handler;
+                param.PropertyChanged -= handler;
                 _paramHandlers.Remove(param);
             }
         }
