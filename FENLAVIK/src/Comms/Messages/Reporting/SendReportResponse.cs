@@ -121,7 +121,7 @@ namespace FENLAVIK.Comms.Messages.Reporting
                         value = BitConverter.ToSingle(payload, idx);
                         break;
                     case ReportingType.INT_2B:
-                        value = (Int16)BitConverter.ToInt16(payload, idx);
+                        value = BitConverter.ToInt16(payload, idx);
                         break;
                     case ReportingType.UINT_2B:
                         // The 16 bits are read as unsigned, so 0xFFFF gives 65535, not -1.
@@ -131,12 +131,12 @@ namespace FENLAVIK.Comms.Messages.Reporting
                         value = (SByte)payload[idx];
                         break;
                     case ReportingType.UINT_1B:
-                        value = (Byte)payload[idx];
+                        value = payload[idx];
                         break;
                     case ReportingType.BOOL_1B:
                         // The byte is kept as read, so any nonzero value stays as is rather than
                         // becoming 1.
-                        value = (Byte)payload[idx];
+                        value = payload[idx];
                         break;
                 }
 

@@ -612,7 +612,7 @@ namespace FENLAVIK.UI.Model.Logging.TriggerLogger
         {
             // Logging counts as supported only when the status is Success. Any other status
             // disables toggling.
-            IsEnabled = (Enumeration)isSupportedResponse.Status == (Enumeration)Status.MessageStatus.Success;
+            IsEnabled = isSupportedResponse.Status == Status.MessageStatus.Success;
             this.InvokeSafe(LoggingEnabled, this, IsEnabled);
             return messageVisitorAdapter.Visit(isSupportedResponse);
         }
@@ -626,7 +626,7 @@ namespace FENLAVIK.UI.Model.Logging.TriggerLogger
         {
             // A failed response leaves Frequency and the started state as they were, and no event
             // is raised.
-            if ((Enumeration)setStateResponse.Status == (Enumeration)Status.MessageStatus.Success)
+            if (setStateResponse.Status == Status.MessageStatus.Success)
             {
                 // The unit's tick frequency is used to turn accumulated gaps into seconds.
                 Frequency = setStateResponse.Freq;
