@@ -111,8 +111,7 @@ namespace FENLAVIK.UI.Controllers.Widgets
                 View.SizeChanged += OnViewSizeChanged;
                 View.LocationChanged += OnViewLocationChanged;
                 newValue.PropertyChanged += OnWidgetPropertyChanged;
-                // Adds the changing handler, so OnWidgetPropertyChanging is
-                // called for the new widget.
+                // Adds the changing handler, so OnWidgetPropertyChanging is called for the new widget.
                 newValue.PropertyChanging += OnWidgetPropertyChanging;
                 OnWidgetDisplay(newValue);
             }

@@ -381,15 +381,17 @@ namespace FENLAVIK.UI.Component.Widgets.Table
         /// </summary>
         private void CreateAxis(ref Extent extents, Extent extentValues, string XLabel, string YLabel, string ZLabel)
         {
-            int breakpointCount = table.Input0.ToArray().Length + table.Input1.ToArray().Length;
-            if (axisLabels.Length < breakpointCount + 14)
+            int breakpointCount = table.Input0.Length + table.Input1.Length;
+            int labelCount = breakpointCount + 14;
+            int pointCount = 8 + 2 * (breakpointCount + 11);
+            if (axisLabels.Length < labelCount)
             {
-                axisLabels = new string[breakpointCount + 14];
-                axisLabelPoints = new PointClass[breakpointCount + 14];
-                axisLabelAnchorPoints = new PointClass[breakpointCount + 14];
+                axisLabels = new string[labelCount];
+                axisLabelPoints = new PointClass[labelCount];
+                axisLabelAnchorPoints = new PointClass[labelCount];
             }
-            if (axisPoints.Length < 8 + 2 * (breakpointCount + 11))
-                axisPoints = new PointClass[8 + 2 * (breakpointCount + 11)];
+            if (axisPoints.Length < pointCount)
+                axisPoints = new PointClass[pointCount];
 
             Array.Clear(axisPoints, 0, axisPoints.Length);
             Array.Clear(axisLabelPoints, 0, axisLabelPoints.Length);
