@@ -36,21 +36,24 @@ namespace FENLAVIK.Util.ComponentModel
         public void List_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (e.Action == NotifyCollectionChangedAction.Add)
+            {
+                // The dispatchers at and above the new index move up one key first, so none is
+                // overwritten.
+                for (int index = List.Count - 1; index > e.NewStartingIndex; index--)
+                    MovePropertyDispatcher(index - 1, index);
+                PropertyDispatchers.Remove(PropertyName + "[" + e.NewStartingIndex.ToString() + "]");
                 RegisterPropertyDispatcher(e.NewItems[0], PropertyName + "[" + e.NewStartingIndex.ToString() + "]");
+            }
             else if (e.Action == NotifyCollectionChangedAction.Remove)
             {
                 UnregisterPropertyDispatcher(PropertyName + "[" + e.OldStartingIndex.ToString() + "]");
                 int oldIndex = e.OldStartingIndex;
-                PropertyChangedDispatcher<T> newValueDispatcher;
                 // After a removal, the dispatchers above the gap move down one key. Example:
                 // removing [1] from [0..3] moves [2] to [1] and [3] to [2], then drops the stale
-                // key [3]. The loop stops at the first missing key, so an item without a
-                // dispatcher ends the shifting early.
-                while (PropertyDispatchers.TryGetValue(PropertyName + "[" + (oldIndex + 1).ToString() + "]", out newValueDispatcher)) //shift Property names
+                // key [3]. An item without a dispatcher leaves its new key empty.
+                for (; oldIndex < List.Count; oldIndex++) //shift Property names
                 {
-                    PropertyDispatchers[PropertyName + "[" + (oldIndex).ToString() + "]"] = newValueDispatcher;
-                    newValueDispatcher.ParentPropertyName = PropertyName + "[" + (oldIndex).ToString() + "]";
-                    oldIndex++;
+                    MovePropertyDispatcher(oldIndex + 1, oldIndex);
                 }
                 PropertyDispatchers.Remove(PropertyName + "[" + (oldIndex).ToString() + "]");
             }
@@ -61,30 +64,29 @@ namespace FENLAVIK.Util.ComponentModel
             }
             else if (e.Action == NotifyCollectionChangedAction.Move)
             {
-                // Swaps the dispatchers at the two indexes; this throws if either index has no
-                // dispatcher.
-                PropertyChangedDispatcher<T> newValueDispatcher = PropertyDispatchers[PropertyName + "[" + e.OldStartingIndex.ToString() + "]"];
-                PropertyChangedDispatcher<T> oldValueDispatcher = PropertyDispatchers[PropertyName + "[" + e.NewStartingIndex.ToString() + "]"];
+                // The moved item's dispatcher is set aside, the ones between the two indexes move
+                // one key towards the old index, and the moved one goes to the new index.
+                PropertyDispatchers.TryGetValue(PropertyName + "[" + e.OldStartingIndex.ToString() + "]", out PropertyChangedDispatcher<T> newValueDispatcher);
+                int step = e.NewStartingIndex > e.OldStartingIndex ? 1 : -1;
+                for (int index = e.OldStartingIndex; index != e.NewStartingIndex; index += step)
+                    MovePropertyDispatcher(index + step, index);
 
-                PropertyDispatchers[PropertyName + "[" + e.OldStartingIndex.ToString() + "]"] = oldValueDispatcher;
-                PropertyDispatchers[PropertyName + "[" + e.NewStartingIndex.ToString() + "]"] = newValueDispatcher;
-
-                oldValueDispatcher.ParentPropertyName = PropertyName + "[" + e.OldStartingIndex.ToString() + "]";
-                newValueDispatcher.ParentPropertyName = PropertyName + "[" + e.NewStartingIndex.ToString() + "]";
+                PropertyDispatchers.Remove(PropertyName + "[" + e.NewStartingIndex.ToString() + "]");
+                if (newValueDispatcher != null)
+                {
+                    PropertyDispatchers[PropertyName + "[" + e.NewStartingIndex.ToString() + "]"] = newValueDispatcher;
+                    newValueDispatcher.ParentPropertyName = PropertyName + "[" + e.NewStartingIndex.ToString() + "]";
+                }
 
             }
             else if (e.Action == NotifyCollectionChangedAction.Reset)
             {
-                int index = 0;
-                PropertyChangedDispatcher<T> valueDispatcher;
-                // Stops at the first index with no dispatcher, so entries beyond that gap remain
-                // registered.
-                while (PropertyDispatchers.TryGetValue(PropertyName + "[" + (index).ToString() + "]", out valueDispatcher))
+                // Every dispatcher goes, including those beyond an item that has none.
+                foreach (PropertyChangedDispatcher<T> valueDispatcher in PropertyDispatchers.Values)
                 {
-                    PropertyDispatchers.Remove(PropertyName + "[" + index.ToString() + "]");
                     valueDispatcher.Dispose();
-                    index++;
                 }
+                PropertyDispatchers.Clear();
             }
 
             // Every collection change is reported as a change of the collection property itself,
@@ -101,6 +103,21 @@ namespace FENLAVIK.Util.ComponentModel
                 PropertyChangedDispatcher<T> newValueDispatcher = new PropertyChangedDispatcher<T>(propertyName, newValue, ParentOnPropertyChanged);
                 PropertyDispatchers[propertyName] = newValueDispatcher;
             }
+        }
+
+        /// <summary>
+        /// Stores the dispatcher under key [from] under key [to] instead, or leaves [to] empty
+        /// when [from] has none.
+        /// </summary>
+        private void MovePropertyDispatcher(int from, int to)
+        {
+            if (PropertyDispatchers.TryGetValue(PropertyName + "[" + from.ToString() + "]", out PropertyChangedDispatcher<T> dispatcher))
+            {
+                PropertyDispatchers[PropertyName + "[" + to.ToString() + "]"] = dispatcher;
+                dispatcher.ParentPropertyName = PropertyName + "[" + to.ToString() + "]";
+            }
+            else
+                PropertyDispatchers.Remove(PropertyName + "[" + to.ToString() + "]");
         }
 
         private void UnregisterPropertyDispatcher(string propertyName)
@@ -122,12 +139,10 @@ namespace FENLAVIK.Util.ComponentModel
                 if (disposing)
                 {
                     List.CollectionChanged -= List_CollectionChanged;
-                    int index = 0;
-                    // Removes dispatchers by index for the current item count.
-                    foreach (T item in List)
+                    // Removes every stored dispatcher, whatever its key.
+                    foreach (string propertyName in new List<string>(PropertyDispatchers.Keys))
                     {
-                        UnregisterPropertyDispatcher(PropertyName + "[" + index.ToString() + "]");
-                        index++;
+                        UnregisterPropertyDispatcher(propertyName);
                     }
                 }
                 disposedValue = true;
