@@ -194,11 +194,13 @@ namespace FENLAVIK.Comms.Devices.Model
                     while(EventBuffer.Count > 0)
                     {
                         DeviceModel.MessageEvent node = EventBuffer.Dequeue();
+                        // Handlers run on this thread, in queue order, with _eventBufferLock let
+                        // go, so a handler that sends a reply doesn't wait on a reader that waits
+                        // in AddEvent.
+                        Monitor.Exit(_eventBufferLock);
 
                         if (node.Type == DeviceModel.MessageEvent.EventType.Sent)
                         {
-                            // Handlers run on this thread, in queue order, while _eventBufferLock
-                            // is held. AddEvent callers on other threads block until they return.
                             EventsExtension.InvokeSafe(this, MessageSent, this, node.MessageFrame);
                         }
                         else if (node.Type == DeviceModel.MessageEvent.EventType.Received)
@@ -209,11 +211,14 @@ namespace FENLAVIK.Comms.Devices.Model
                         {
                             EventsExtension.InvokeSafe(this, Timeout, this, EventArgs.Empty);
                         }
+                        Monitor.Enter(_eventBufferLock);
                     }
 
                     // Waits without a timeout, so only AddEvent or Close wakes it to recheck
-                    // IsOpen.
-                    Monitor.Wait(_eventBufferLock);
+                    // IsOpen. A closed device isn't waited on, since Close may have pulsed while
+                    // a handler ran with the lock let go.
+                    if (Device.IsOpen)
+                        Monitor.Wait(_eventBufferLock);
                 }
             } while (Device.IsOpen);
             DeviceModel.Logger.LogInfo("DeviceModel:EventLoop: Stop.");
