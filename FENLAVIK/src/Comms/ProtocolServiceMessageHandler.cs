@@ -20,6 +20,7 @@ using FENLAVIK.Util.Events;
 using FENLAVIK.Util.Log;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -594,12 +595,12 @@ namespace FENLAVIK.Comms
 
                 // The timestamp is written as the total seconds since DateTime's zero tick, taken
                 // from local time.
-                logArray[Indx++] = (new TimeSpan(timestamp.Ticks)).TotalSeconds.ToString();
+                logArray[Indx++] = (new TimeSpan(timestamp.Ticks)).TotalSeconds.ToString(CultureInfo.InvariantCulture);
                 
                 foreach (UInt16 key in ECUDataModel.AllDataLinks.Keys)
                 {
                     FENLAVIK.Models.Data.DataLink.DataLinkModel model = ECUDataModel.AllDataLinks[key];
-                    logArray[Indx++] = model.Value.ToString();
+                    logArray[Indx++] = model.Value.ToString(CultureInfo.InvariantCulture);
                 }
 
 

@@ -1,6 +1,7 @@
 using FENLAVIK.Util.Log;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using FENLAVIK.Models.Data.DataLink;
@@ -182,7 +183,7 @@ namespace FENLAVIK.Comms
                         if(lineItems.Length > 0)
                         {
                             // CSV log format will always lead with the time column
-                            var time = TimeSpan.FromSeconds(double.Parse(lineItems[0])).Ticks;
+                            var time = TimeSpan.FromSeconds(double.Parse(lineItems[0], CultureInfo.InvariantCulture)).Ticks;
 
                             // You must append the time column to the dictionary key 
                             // (this is because we will process the list backwards when writing)
@@ -207,7 +208,7 @@ namespace FENLAVIK.Comms
                                 collection.AddLast(
                                     new DataLinkModelValue(
                                         time, 
-                                        float.Parse(lineItems[i])));
+                                        float.Parse(lineItems[i], CultureInfo.InvariantCulture)));
 
                                 if (collection.Count > MaxLines)
                                 {

@@ -11,6 +11,7 @@ using FENLAVIK.Util.Xml;
 using FENLAVIK.Xml.Model.Logging.Pc;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -270,12 +271,12 @@ namespace FENLAVIK.UI.Model.Logging.Pc
                 }
 
                 var row = new object[Channels.Count + 2];
-                row[0] = new TimeSpan(DateTime.Now.Ticks).TotalSeconds.ToString();
+                row[0] = new TimeSpan(DateTime.Now.Ticks).TotalSeconds.ToString(CultureInfo.InvariantCulture);
                 row[1] = marker ? "1" : "0";
                 marker = false;
                 for (int i = 0; i < Channels.Count; i++)
                 {
-                    row[i + 2] = Channels[i].Value.ToString();
+                    row[i + 2] = Channels[i].Value.ToString(CultureInfo.InvariantCulture);
                 }
 
                 try
