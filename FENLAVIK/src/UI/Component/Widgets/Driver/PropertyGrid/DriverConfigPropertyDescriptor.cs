@@ -152,7 +152,7 @@ namespace FENLAVIK.UI.Component.Widgets.Driver.PropertyGrid
                 return;
             }
 
-            // The new value is written first and each duplicate is then set to the chosen default,
+            // Each duplicate is set to the chosen default first and the new value is then written,
             // so all of them are stored together.
             if (result.Result == ValidationResultType.UserApproval)
             {
@@ -169,11 +169,11 @@ namespace FENLAVIK.UI.Component.Widgets.Driver.PropertyGrid
                     return;
                 }
 
-                SetRawValue(rawValue);
                 foreach (DriverModelParam param in result.Duplicates)
                 {
                     param.Value = result.DefaultValue.Value;
                 }
+                SetRawValue(rawValue);
                 owner.RequestRefresh();
                 return;
             }

@@ -75,12 +75,12 @@ namespace FENLAVIK.UI.Controllers.Widgets.Driver.DriverParam
 
                 if (View.MessageBoxDialog.ShowQuestionWithWarning(text, Strings.Error) == DialogResult.Yes)
                 {
-                    Model.SetValue(selectedOption.Id);
-
                     foreach (DriverModelParam param in result.Duplicates)
                     {
                         param.Value = result.DefaultValue.Value;
                     }
+
+                    Model.SetValue(selectedOption.Id);
                 }
                 else
                 {

@@ -181,16 +181,16 @@ namespace FENLAVIK.UI.Controllers.Widgets.Driver.DriverParam
 
                 if (warningResult == DialogResult.Yes)
                 {
-                    //Save Value
-                    Model.SetValue(DriverModelParamMeasurementUnitDataProvider.GetValue(value));
-
                     //Set duplicates to default
                     foreach (DriverModelParam dup in validateResult.Duplicates)
                     {
-                        // Each listed duplicate is given the default value only after the new
-                        // value has been saved, and only when the user answered Yes.
+                        // Each listed duplicate is given the default value before the new value
+                        // is saved, so both are stored, and only when the user answered Yes.
                         dup.Value = validateResult.DefaultValue.Value;
                     }
+
+                    //Save Value
+                    Model.SetValue(DriverModelParamMeasurementUnitDataProvider.GetValue(value));
                 }
                 else
                 {
@@ -205,10 +205,10 @@ namespace FENLAVIK.UI.Controllers.Widgets.Driver.DriverParam
 
             View.SetSectionName(Model.Param.SectionName);
             View.SetName(Model.Param.UsedName + DriverModelParamMeasurementUnitDataProvider.MeasurementUnit.NameWithBrackets());
-            View.SetTextBackColor(Theme.DriveConfigBackColor);
             View.SetToolTip(Model.Param.ToolTipText);
             View.SetReadOnly(Model.Param.ReadOnly);
             View.SetInput(DriverModelParamMeasurementUnitDataProvider.GetLabel(Model.Value));
+            View.SetTextBackColor(Theme.DriveConfigBackColor);
 
             CheckConstraint();
         }
