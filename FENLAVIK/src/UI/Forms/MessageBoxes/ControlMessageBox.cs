@@ -27,6 +27,7 @@ namespace FENLAVIK.UI.Forms.MessageBoxes
         protected TableLayoutPanel tableLayoutPanelContent;
         protected Label labelImage;
         private FlowLayoutPanel flowLayoutPanelButtons;
+        private readonly MessageBoxButtons shownButtons;
 
         #endregion
 
@@ -62,6 +63,7 @@ namespace FENLAVIK.UI.Forms.MessageBoxes
         public ControlMessageBox(string title, MessageBoxButtons buttons, MessageBoxIcon icon, bool showCheckBox)
         {
             InitializeComponent();
+            shownButtons = buttons;
             // Mono's auto-sized form ignores its MinimumSize and shrinks below the text and the
             // buttons.
             if (Type.GetType("Mono.Runtime") != null) AutoSize = false;
@@ -157,8 +159,10 @@ namespace FENLAVIK.UI.Forms.MessageBoxes
             StyleInputDialogButton(buttonNo, primary: false);
             StyleInputDialogButton(buttonCancel, primary: false);
 
-            this.AcceptButton = buttonOk.Visible ? buttonOk : (buttonYes.Visible ? buttonYes : null);
-            this.CancelButton = buttonCancel.Visible ? buttonCancel : (buttonNo.Visible ? buttonNo : null);
+            // Visible reads false on every button while the form is hidden, so the buttons the
+            // constructor kept are worked out from the button set.
+            this.AcceptButton = shownButtons == MessageBoxButtons.YesNo || shownButtons == MessageBoxButtons.YesNoCancel ? buttonYes : buttonOk;
+            this.CancelButton = shownButtons == MessageBoxButtons.OK ? null : (shownButtons == MessageBoxButtons.YesNo ? buttonNo : buttonCancel);
         }
 
         /// <summary>
@@ -275,7 +279,7 @@ namespace FENLAVIK.UI.Forms.MessageBoxes
         private void ControlMessageBox_Load(object sender, EventArgs e)
         {
             // Keyboard focus starts in the content rather than on a button.
-            this.Content.Select();                  // Focus the main control content
+            this.Content?.Select();                 // Focus the main control content
         }
         #endregion
 
