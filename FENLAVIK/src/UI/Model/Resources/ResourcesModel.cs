@@ -299,7 +299,7 @@ namespace FENLAVIK.UI.Model.Resources
 					// The local catalogue can list a file that is no longer on disk. In that case
 					// the bundled copy is used so that a source is always returned.
 					if (File.Exists(path))
-						source = new ResourceSource(path);
+						source = new FileSource(path);
 					else
 						source = new ResourceSource(assemblyFileInfo.AbsolutePath);
 				}
