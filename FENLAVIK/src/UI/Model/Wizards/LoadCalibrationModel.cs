@@ -173,9 +173,9 @@ namespace FENLAVIK.UI.Model.Wizards
             if (reviewedModel != null)
             {
                 // Only candidates both selected and importable count. Tables and drivers are
-                // filtered by the same id list, so an approved table id also keeps a driver with
-                // that id.
-                List<ushort> approvedIds = analysis.Candidates.Where(c => c.Selected && c.Importable).Select(c => c.TargetModelId).Distinct().ToList();
+                // filtered by their own id lists, since a table and a driver can share an id.
+                List<ushort> approvedIds = analysis.Candidates.Where(c => c.Selected && c.Importable && c.Kind == CalibrationImportCandidateKind.Table).Select(c => c.TargetModelId).Distinct().ToList();
+                List<ushort> approvedDriverIds = analysis.Candidates.Where(c => c.Selected && c.Importable && c.Kind != CalibrationImportCandidateKind.Table).Select(c => c.TargetModelId).Distinct().ToList();
                 // ToList copies the values first so removal does not change the collection being
                 // enumerated.
                 foreach (TableModel table in reviewedModel.AllTables.Values.ToList())
@@ -187,7 +187,7 @@ namespace FENLAVIK.UI.Model.Wizards
                 }
                 foreach (DriverModel driver in reviewedModel.AllDrivers.Values.ToList())
                 {
-                    if (!approvedIds.Contains(driver.Id))
+                    if (!approvedDriverIds.Contains(driver.Id))
                     {
                         reviewedModel.RemoveEntity(driver);
                     }
