@@ -2075,6 +2075,8 @@ namespace FENLAVIK.UI.Component.Widgets.Table
                 // Right-drag only spins around one axis, at half the left-drag rate.
                 this.Graph3D.Rotate(0, 0, (e.X - this.prevGraphX) / 10);
                 this.Graph3D.Invalidate();
+                // Only the pixels turned into rotation are consumed, so a slow drag still turns.
+                this.prevGraphX += (e.X - this.prevGraphX) / 10 * 10;
             }
         }
 
