@@ -25,7 +25,7 @@ namespace FENLAVIK.UI.Model.Widgets
         /// <summary>
         /// The backing field for property <see cref="DataModels"/>.
         /// </summary>
-        private M[] dataModels;
+        private M[] dataModels = new M[0];
 
         #endregion
 
@@ -89,8 +89,7 @@ namespace FENLAVIK.UI.Model.Widgets
             dataModel.PropertyChanging += OnDataModelPropertyChanging;
 
             // The array is rebuilt rather than appended in place so that assigning DataModels goes
-            // through SetProperty and raises a change notification with a new reference. This
-            // assumes dataModels has already been set; if it is still null, ToList throws.
+            // through SetProperty and raises a change notification with a new reference.
             var list = this.dataModels.ToList();
             list.Add(dataModel);
             // Nothing here stops the same model from being added twice. A repeated add would

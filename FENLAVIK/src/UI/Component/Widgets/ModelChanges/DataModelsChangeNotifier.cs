@@ -30,6 +30,7 @@ namespace FENLAVIK.UI.Component.Widgets.ModelChanges
 		public DataModelsChangeNotifier(IApplicationModel applicationModel)
 		{
 			ApplicationModel = applicationModel;
+			ApplicationModel.PropertyChanged += ApplicationModel_PropertyChanged;
 		}
 
 		/// <summary>
@@ -44,7 +45,7 @@ namespace FENLAVIK.UI.Component.Widgets.ModelChanges
 				foreach (ushort id in dataIds.Keys)
 				{
 					DataId dataId = dataIds[id];
-					M? oldDataModel = dataModels[id];
+					dataModels.TryGetValue(id, out M? oldDataModel);
 
 					// get the corresponding model according to the new data model
 					// if the new data model does not contain the corresponding model, null
@@ -128,6 +129,35 @@ namespace FENLAVIK.UI.Component.Widgets.ModelChanges
 			}
 
 			AddDataIdListeners(dataId);
+			TrackDataId(dataId);
+		}
+
+		/// <summary>
+		/// Stores the DataId under its id and raises Added for the model it resolves to, unless a
+		/// model is already tracked under that id.
+		/// </summary>
+		private void TrackDataId(DataId dataId)
+		{
+			dataIds[dataId.Id] = dataId;
+			M? dataModel = dataId.Accept(this);
+			if (dataModel != null && !dataModels.ContainsKey(dataId.Id))
+			{
+				dataModels.Add(dataId.Id, dataModel);
+				OnDataModelAdded(dataModel);
+			}
+		}
+
+		/// <summary>
+		/// Drops the entries under the DataId's id and raises Removed for its model.
+		/// </summary>
+		private void UntrackDataId(DataId dataId)
+		{
+			dataIds.Remove(dataId.Id);
+			if (dataModels.TryGetValue(dataId.Id, out M? dataModel))
+			{
+				dataModels.Remove(dataId.Id);
+				OnDataModelRemoved(dataModel);
+			}
 		}
 
 		/// <summary>
@@ -142,7 +172,7 @@ namespace FENLAVIK.UI.Component.Widgets.ModelChanges
 			}
 			foreach (DataId dataId in dataIds)
 			{
-				AddDataIdListeners(dataId);
+				AddDataId(dataId);
 			}
 		}
 
@@ -167,6 +197,7 @@ namespace FENLAVIK.UI.Component.Widgets.ModelChanges
 				return;
 			}
 			RemoveDataIdListeners(dataId);
+			UntrackDataId(dataId);
 		}
 
 		/// <summary>
@@ -181,7 +212,7 @@ namespace FENLAVIK.UI.Component.Widgets.ModelChanges
 			}
 			foreach (DataId dataId in dataIds)
 			{
-				RemoveDataIdListeners(dataId);
+				RemoveDataId(dataId);
 			}
 		}
 
@@ -196,9 +227,8 @@ namespace FENLAVIK.UI.Component.Widgets.ModelChanges
 			DataId dataId = (DataId)sender;
 			if (e.PropertyName.Equals(nameof(DataId.Id)))
 			{
-				// Add throws if the new id is already a key. A null result from Accept is stored
-				// as a null entry. No Added or Removed event is raised for the move.
-				dataModels.Add(dataId.Id, dataId?.Accept(this));
+				// The entry comes back under the new id, and Added is raised for its model.
+				TrackDataId(dataId);
 			}
 		}
 
@@ -208,7 +238,7 @@ namespace FENLAVIK.UI.Component.Widgets.ModelChanges
 			if (e.PropertyName.Equals(nameof(DataId.Id)))
 			{
 				// Removing an id that isn't present does nothing.
-				dataModels.Remove(dataId.Id);
+				UntrackDataId(dataId);
 			}
 		}
 
