@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -53,6 +54,43 @@ namespace FENLAVIK.Tests
             }
             MainWindow.Close(form);
             File.Delete(log);
+        }
+
+        [Fact]
+        public void LogSavedWhileConnectedOnACommaDecimalMachinePlaysBackItsValues()
+        {
+            // The log is written as the unit's reports arrive and read back in the culture the user runs.
+            var culture = CultureInfo.CurrentCulture;
+            var threads = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            string folder = Path.Combine(Path.GetTempPath(), "fenlavik-log-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                using (var link = new EcuLink())
+                {
+                    var playback = link.Model.PlaybackStripModel;
+                    var rpm = link.Model.DeviceDataModel.GetDataLink(1);
+                    link.Hold(1, 88.5f);
+                    Assert.True(SpinWait.SpinUntil(() => rpm.Value == 88.5f, 5000), "the held engine speed");
+
+                    playback.Save(folder);
+                    var reports = new CountdownEvent(5);
+                    link.Model.ProtocolService.MessageFrameReceived += (s, frame) => { if (!reports.IsSet) reports.Signal(); };
+                    Assert.True(reports.Wait(5000));
+                    playback.Save(null);
+                    link.Hold(1, 3000f);
+                    Assert.True(SpinWait.SpinUntil(() => rpm.Value == 3000f, 5000), "the unit's new engine speed");
+
+                    Assert.True(playback.Load(Directory.GetFiles(folder).Single()));
+                    Assert.Equal(88.5f, rpm.Value);
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                CultureInfo.DefaultThreadCurrentCulture = threads;
+                if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            }
         }
     }
 }
