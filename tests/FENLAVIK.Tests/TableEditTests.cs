@@ -92,5 +92,63 @@ namespace FENLAVIK.Tests
                 UnitHolds(link, 4608, 2, stepped);
             }
         }
+
+        [Fact]
+        public void EscapeWithTheFocusOnAnInputBoxButtonCancelsTheBoxAndLeavesTheCell()
+        {
+            using (var link = new EcuLink())
+            {
+                float before = link.Model.DeviceDataModel.GetTableModel(4352).Output[0];
+                var control = Widget(link, new Table2DWidget { Table = new Table { Id = 4352 } });
+                var surface = Surface(control);
+                Ui.Until(() => control.ContextMenu?.MenuItems.Count > 0, "the table's menu");
+                Ui.Do(() => Ui.Call(surface, "SetCurrentCell", 1, 1));
+                Key(surface, Keys.Return);
+
+                // The user types a value, moves the focus onto the OK button, thinks better of it and presses Escape.
+                Form box = null;
+                Ui.Until(() => (box = Application.OpenForms.OfType<ControlMessageBox>().LastOrDefault(f => f.Visible)) != null, "the value's input box");
+                Ui.Do(() =>
+                {
+                    Ui.Find<InputBox>(box).Input = "55";
+                    var ok = Ui.Find<Button>(box, b => b.Text == "OK");
+                    ok.Focus();
+                    // The key reaches the focused button as the message loop hands it on; the button passes it to its form.
+                    var escape = Message.Create(ok.Handle, 0x100 /* WM_KEYDOWN */, (System.IntPtr)Keys.Escape, System.IntPtr.Zero);
+                    ok.PreProcessMessage(ref escape);
+                });
+                bool closed = SpinWait.SpinUntil(() => Ui.Get(() => !box.Visible), 5000);
+                if (!closed) Ui.Answer("Cancel");
+                Assert.True(closed, "Escape on the box's button to close it");
+                Assert.Equal(DialogResult.Cancel, Ui.Get(() => box.DialogResult));
+                Assert.Equal(before, Ui.Get(() => link.Model.DeviceDataModel.GetTableModel(4352).Output[0]));
+                Assert.Equal(before, link.EcuModel.GetTableModel(4352).Output[0]);
+            }
+        }
+
+        [Fact]
+        public void RightDragOnThe3DViewSpinsByTheDistanceDraggedNotFasterAndFaster()
+        {
+            using (var link = new EcuLink())
+            {
+                var control = Widget(link, new Table2DWidget { Table = new Table { Id = 4352 } });
+                Ui.Until(() => control.ContextMenu?.MenuItems.Count > 0, "the table's menu");
+                Ui.Do(() => Ui.Find<CheckBox>(control, c => c.Text == "3D").Checked = true);
+                var graph = Ui.Get(() => Ui.Find<Graph3D>(control));
+                var angleZ = typeof(Graph3D).GetField("angleZ", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                double before = Ui.Get(() => (double)angleZ.GetValue(graph));
+
+                // Pressed at 100 and dragged right 20 px an event, to 160.
+                Ui.Do(() =>
+                {
+                    Ui.Call(graph, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 100, 100, 0));
+                    foreach (int x in new[] { 120, 140, 160 })
+                        Ui.Call(graph, "OnMouseMove", new MouseEventArgs(MouseButtons.Right, 0, x, 100, 0));
+                    Ui.Call(graph, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 160, 100, 0));
+                });
+                // A right drag turns a degree per 10 px: 60 px is 6 degrees.
+                Assert.Equal((before + 6) % 360, Ui.Get(() => (double)angleZ.GetValue(graph)), 6);
+            }
+        }
     }
 }
