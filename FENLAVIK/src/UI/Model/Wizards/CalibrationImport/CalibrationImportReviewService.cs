@@ -90,17 +90,18 @@ namespace FENLAVIK.UI.Model.Wizards.CalibrationImport
             if (targetModel == null || sourceModel == null || decisions == null)
                 return;
 
+            // Tables and drivers are grouped apart, since a table and a driver can share an id.
             foreach (var driverGroup in decisions.Where(candidate => candidate.Selected && candidate.Importable)
-                         .GroupBy(candidate => candidate.TargetModelId))
+                         .GroupBy(candidate => new { candidate.TargetModelId, IsTable = candidate.Kind == CalibrationImportCandidateKind.Table }))
             {
-                DriverModel targetDriver = targetModel.GetDriverModel(driverGroup.Key);
+                DriverModel targetDriver = driverGroup.Key.IsTable ? null : targetModel.GetDriverModel(driverGroup.Key.TargetModelId);
                 if (targetDriver != null)
                 {
                     ApplyDriver(targetModel, sourceModel, targetDriver, driverGroup);
                     continue;
                 }
 
-                TableModel targetTable = targetModel.GetTableModel(driverGroup.Key);
+                TableModel targetTable = targetModel.GetTableModel(driverGroup.Key.TargetModelId);
                 if (targetTable != null)
                 {
                     // Only the first Table candidate in the group supplies the source table.
