@@ -65,7 +65,7 @@ namespace FENLAVIK.Tests
                 Ui.Answer("OK"); // the calibration's notes
                 Ui.Until(() => Application.OpenForms.OfType<LoadCalibrationWizard>().Any(w => w.Visible), "the load wizard");
                 var wizard = Ui.Get(() => Application.OpenForms.OfType<LoadCalibrationWizard>().Single());
-                string[] listed = Ui.Get(() => Nodes(Ui.Find<TreeView>(wizard).Nodes).Select(n => n.Text).ToArray());
+                string[] listed = Ui.Get(() => Ui.Find<TreeView>(wizard).Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).Select(n => n.Text).ToArray());
                 Ui.Post(() => Ui.Find<Button>(wizard, b => b.Text == "Load Calibration").PerformClick());
                 Ui.Answer("Yes");
                 Ui.Answer("OK"); // loaded
@@ -78,9 +78,6 @@ namespace FENLAVIK.Tests
             File.Delete(def);
             File.Delete(mecal);
         }
-
-        private static System.Collections.Generic.IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes) =>
-            nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
 
         /// <summary>The load wizard's review, notes and load answered; the unit holds the sample calibration.</summary>
         private static void Imported(EcuLink link)

@@ -40,8 +40,8 @@ namespace FENLAVIK.Util.ComponentModel
                 // The dispatchers at and above the new index move up one key first, so none is
                 // overwritten.
                 for (int index = List.Count - 1; index > e.NewStartingIndex; index--)
-                    MovePropertyDispatcher(index - 1, index);
-                PropertyDispatchers.Remove(PropertyName + "[" + e.NewStartingIndex.ToString() + "]");
+                    PutPropertyDispatcher(index, PropertyDispatcherAt(index - 1));
+                PutPropertyDispatcher(e.NewStartingIndex, null);
                 RegisterPropertyDispatcher(e.NewItems[0], PropertyName + "[" + e.NewStartingIndex.ToString() + "]");
             }
             else if (e.Action == NotifyCollectionChangedAction.Remove)
@@ -53,9 +53,9 @@ namespace FENLAVIK.Util.ComponentModel
                 // key [3]. An item without a dispatcher leaves its new key empty.
                 for (; oldIndex < List.Count; oldIndex++) //shift Property names
                 {
-                    MovePropertyDispatcher(oldIndex + 1, oldIndex);
+                    PutPropertyDispatcher(oldIndex, PropertyDispatcherAt(oldIndex + 1));
                 }
-                PropertyDispatchers.Remove(PropertyName + "[" + (oldIndex).ToString() + "]");
+                PutPropertyDispatcher(oldIndex, null);
             }
             else if (e.Action == NotifyCollectionChangedAction.Replace)
             {
@@ -66,17 +66,11 @@ namespace FENLAVIK.Util.ComponentModel
             {
                 // The moved item's dispatcher is set aside, the ones between the two indexes move
                 // one key towards the old index, and the moved one goes to the new index.
-                PropertyDispatchers.TryGetValue(PropertyName + "[" + e.OldStartingIndex.ToString() + "]", out PropertyChangedDispatcher<T> newValueDispatcher);
+                PropertyChangedDispatcher<T> newValueDispatcher = PropertyDispatcherAt(e.OldStartingIndex);
                 int step = e.NewStartingIndex > e.OldStartingIndex ? 1 : -1;
                 for (int index = e.OldStartingIndex; index != e.NewStartingIndex; index += step)
-                    MovePropertyDispatcher(index + step, index);
-
-                PropertyDispatchers.Remove(PropertyName + "[" + e.NewStartingIndex.ToString() + "]");
-                if (newValueDispatcher != null)
-                {
-                    PropertyDispatchers[PropertyName + "[" + e.NewStartingIndex.ToString() + "]"] = newValueDispatcher;
-                    newValueDispatcher.ParentPropertyName = PropertyName + "[" + e.NewStartingIndex.ToString() + "]";
-                }
+                    PutPropertyDispatcher(index, PropertyDispatcherAt(index + step));
+                PutPropertyDispatcher(e.NewStartingIndex, newValueDispatcher);
 
             }
             else if (e.Action == NotifyCollectionChangedAction.Reset)
@@ -105,19 +99,26 @@ namespace FENLAVIK.Util.ComponentModel
             }
         }
 
-        /// <summary>
-        /// Stores the dispatcher under key [from] under key [to] instead, or leaves [to] empty
-        /// when [from] has none.
-        /// </summary>
-        private void MovePropertyDispatcher(int from, int to)
+        private PropertyChangedDispatcher<T> PropertyDispatcherAt(int index)
         {
-            if (PropertyDispatchers.TryGetValue(PropertyName + "[" + from.ToString() + "]", out PropertyChangedDispatcher<T> dispatcher))
+            PropertyDispatchers.TryGetValue(PropertyName + "[" + index.ToString() + "]", out PropertyChangedDispatcher<T> dispatcher);
+            return dispatcher;
+        }
+
+        /// <summary>
+        /// Stores the dispatcher under key [index], named after it, or leaves the key empty when
+        /// the dispatcher is null. Nothing is disposed.
+        /// </summary>
+        private void PutPropertyDispatcher(int index, PropertyChangedDispatcher<T> dispatcher)
+        {
+            string propertyName = PropertyName + "[" + index.ToString() + "]";
+            if (dispatcher == null)
             {
-                PropertyDispatchers[PropertyName + "[" + to.ToString() + "]"] = dispatcher;
-                dispatcher.ParentPropertyName = PropertyName + "[" + to.ToString() + "]";
+                PropertyDispatchers.Remove(propertyName);
+                return;
             }
-            else
-                PropertyDispatchers.Remove(PropertyName + "[" + to.ToString() + "]");
+            PropertyDispatchers[propertyName] = dispatcher;
+            dispatcher.ParentPropertyName = propertyName;
         }
 
         private void UnregisterPropertyDispatcher(string propertyName)

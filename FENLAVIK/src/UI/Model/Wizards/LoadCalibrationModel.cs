@@ -172,22 +172,22 @@ namespace FENLAVIK.UI.Model.Wizards
             DeviceDataModel reviewedModel = ImportReviewService.BuildReviewedTargetModel(reservedTargetModel, ApplicationModel.DeviceDataModel, SourceCalibrationModel, analysis.Candidates);
             if (reviewedModel != null)
             {
-                // Only candidates both selected and importable count. Tables and drivers are
-                // filtered by their own id lists, since a table and a driver can share an id.
-                List<ushort> approvedIds = analysis.Candidates.Where(c => c.Selected && c.Importable && c.Kind == CalibrationImportCandidateKind.Table).Select(c => c.TargetModelId).Distinct().ToList();
-                List<ushort> approvedDriverIds = analysis.Candidates.Where(c => c.Selected && c.Importable && c.Kind != CalibrationImportCandidateKind.Table).Select(c => c.TargetModelId).Distinct().ToList();
+                // Only candidates both selected and importable count. Tables are kept by the ids
+                // under the lookup's true key and drivers by those under false, since a table and
+                // a driver can share an id.
+                ILookup<bool, ushort> approvedIds = analysis.Candidates.Where(c => c.Selected && c.Importable).ToLookup(c => c.Kind == CalibrationImportCandidateKind.Table, c => c.TargetModelId);
                 // ToList copies the values first so removal does not change the collection being
                 // enumerated.
                 foreach (TableModel table in reviewedModel.AllTables.Values.ToList())
                 {
-                    if (!approvedIds.Contains(table.Id))
+                    if (!approvedIds[true].Contains(table.Id))
                     {
                         reviewedModel.RemoveEntity(table);
                     }
                 }
                 foreach (DriverModel driver in reviewedModel.AllDrivers.Values.ToList())
                 {
-                    if (!approvedDriverIds.Contains(driver.Id))
+                    if (!approvedIds[false].Contains(driver.Id))
                     {
                         reviewedModel.RemoveEntity(driver);
                     }
