@@ -6,6 +6,9 @@ using System.Threading;
 using System.Windows.Forms;
 using EcuSim;
 using FENLAVIK.Comms;
+using FENLAVIK.Comms.Devices.Controller;
+using FENLAVIK.Comms.Devices.Model;
+using FENLAVIK.Comms.Devices.Serial;
 using FENLAVIK.IO;
 using FENLAVIK.Models;
 using FENLAVIK.UI.Component.Main.PortScan;
@@ -87,6 +90,37 @@ namespace FENLAVIK.Tests
             }
         }
 
+        /// <summary>
+        /// Auto-detect's probe of a port whose unit sends a frame with no content and a type the
+        /// program doesn't know before each answer: the probe reads past it to the unit's info.
+        /// </summary>
+        [Fact]
+        public void AutoDetectProbeReadsPastAShortFrameOfAnUnknownType()
+        {
+            const string port = "/dev/ttyUSB-FENLAVIK-noisy";
+            int master = posix_openpt(O_RDWR | O_NOCTTY);
+            Assert.Equal(0, grantpt(master) | unlockpt(master));
+            string slave = Marshal.PtrToStringAnsi(ptsname(master));
+            File.Delete(port);
+            Assert.Equal(0, symlink(slave, port));
+            int held = open(slave, O_RDWR | O_NOCTTY);
+            var stop = new CancellationTokenSource();
+            var ecu = new Ecu(new DeviceDataModel(null, new FileSource(EcuLink.SampleDef)), "SIM-TEST", true);
+            new Thread(() => ecu.Run(new NoisyEnd(master), stop.Token)) { IsBackground = true }.Start();
+            var probe = new DeviceController(new DeviceModel(new SerialDevice(port)));
+            try
+            {
+                Assert.Equal("SIM ECU", probe.Connect()?.ProductName);
+            }
+            finally
+            {
+                probe.Disconnect();
+                stop.Cancel();
+                close(held);
+                File.Delete(port);
+            }
+        }
+
         /// <summary>The stand-in's end of the pty, read and written unbuffered, so its reply and report threads can share it.</summary>
         private class PtyEnd : EcuLink.UnitEnd
         {
@@ -106,6 +140,17 @@ namespace FENLAVIK.Tests
             {
                 for (int written = 0, n; written < count; written += n)
                     if ((n = write(fd, buffer.Skip(offset + written).Take(count - written).ToArray(), (IntPtr)(count - written)).ToInt32()) <= 0) throw new IOException("write failed");
+            }
+        }
+
+        /// <summary>Puts a frame (sync, no content, type 0x7F, class, command, CRC) before each of the unit's writes.</summary>
+        private class NoisyEnd : PtyEnd
+        {
+            public NoisyEnd(int fd) : base(fd) { }
+            public override void Write(byte[] buffer, int offset, int count)
+            {
+                base.Write(new byte[] { (byte)'M', (byte)'E', 0, 0, 0x7F, 0, 0, 0, 0 }, 0, 9);
+                base.Write(buffer, offset, count);
             }
         }
 

@@ -60,7 +60,7 @@ namespace FENLAVIK.Comms.Messages.Factory {
             }
 
             if (null == result) {
-                Logger.LogVerbose("{0}:{1}:Result is null. Serious error ([MessageType={2}] [MessageClass={3}] [MessageCommandId={4}]). ", "MessageFactory", "createMessage", bytes[2], bytes[3], bytes[4]);
+                Logger.LogVerbose("{0}:{1}:Result is null. Serious error ([MessageType={2}] [MessageClass={3}] [MessageCommandId={4}]). ", "MessageFactory", "createMessage", bytes[index], bytes[index + 1], bytes[index + 2]);
             }
 
             return result;
