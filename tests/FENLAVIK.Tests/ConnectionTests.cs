@@ -42,13 +42,9 @@ namespace FENLAVIK.Tests
         public void AutoDetectListsTheUnitOnItsPortAndConnectsToIt()
         {
             const string port = "/dev/ttyUSB-FENLAVIK-test";
-            int master = posix_openpt(O_RDWR | O_NOCTTY);
-            Assert.Equal(0, grantpt(master) | unlockpt(master));
-            string slave = Marshal.PtrToStringAnsi(ptsname(master));
-            File.Delete(port);
-            Assert.Equal(0, symlink(slave, port));
+            int master = LinkedPty(port);
             // Held open, so the unit's end stays up while the scan opens and closes the port.
-            int held = open(slave, O_RDWR | O_NOCTTY);
+            int held = open(port, O_RDWR | O_NOCTTY);
             var stop = new CancellationTokenSource();
             var ecu = new Ecu(new DeviceDataModel(null, new FileSource(EcuLink.SampleDef)), "SIM-TEST", true);
             new Thread(() => ecu.Run(new PtyEnd(master), stop.Token)) { IsBackground = true }.Start();
@@ -57,10 +53,7 @@ namespace FENLAVIK.Tests
             // A silent port, scanned before the unit's while collections run (each one a signal to
             // a reader waiting on the port): the scan goes past it.
             const string silent = "/dev/ttyUSB-FENLAVIK-silent";
-            int quiet = posix_openpt(O_RDWR | O_NOCTTY);
-            Assert.Equal(0, grantpt(quiet) | unlockpt(quiet));
-            File.Delete(silent);
-            Assert.Equal(0, symlink(Marshal.PtrToStringAnsi(ptsname(quiet)), silent));
+            int quiet = LinkedPty(silent);
             var collections = new System.Threading.Timer(state => GC.Collect(), null, 0, 100);
             try
             {
@@ -98,12 +91,8 @@ namespace FENLAVIK.Tests
         public void AutoDetectProbeReadsPastAShortFrameOfAnUnknownType()
         {
             const string port = "/dev/ttyUSB-FENLAVIK-noisy";
-            int master = posix_openpt(O_RDWR | O_NOCTTY);
-            Assert.Equal(0, grantpt(master) | unlockpt(master));
-            string slave = Marshal.PtrToStringAnsi(ptsname(master));
-            File.Delete(port);
-            Assert.Equal(0, symlink(slave, port));
-            int held = open(slave, O_RDWR | O_NOCTTY);
+            int master = LinkedPty(port);
+            int held = open(port, O_RDWR | O_NOCTTY);
             var stop = new CancellationTokenSource();
             var ecu = new Ecu(new DeviceDataModel(null, new FileSource(EcuLink.SampleDef)), "SIM-TEST", true);
             new Thread(() => ecu.Run(new NoisyEnd(master), stop.Token)) { IsBackground = true }.Start();
@@ -119,6 +108,16 @@ namespace FENLAVIK.Tests
                 close(held);
                 File.Delete(port);
             }
+        }
+
+        /// <summary>Opens a pty and links its serial end as the given port; returns the unit's end.</summary>
+        private static int LinkedPty(string port)
+        {
+            int master = posix_openpt(O_RDWR | O_NOCTTY);
+            Assert.Equal(0, grantpt(master) | unlockpt(master));
+            File.Delete(port);
+            Assert.Equal(0, symlink(Marshal.PtrToStringAnsi(ptsname(master)), port));
+            return master;
         }
 
         /// <summary>The stand-in's end of the pty, read and written unbuffered, so its reply and report threads can share it.</summary>
